@@ -24,6 +24,17 @@ namespace LitJson
         public JsonIgnoreWhen Usage { get; private set; }
     }
 
+    /// <summary>
+    /// When a JsonIgnore applies
+    /// </summary>
+    [Flags]
+    public enum JsonIgnoreWhen
+    {
+        Never = 0,
+        Serializing = 1,
+        Deserializing = 2
+    }
+
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct, AllowMultiple = true)]
     public class JsonIgnoreMember : Attribute
     {

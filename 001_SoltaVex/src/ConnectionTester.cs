@@ -15,6 +15,7 @@ namespace SoltaVex
 		
 		//INTERNAL PROPERTIES
 		public static float pollSeconds = 10;
+		public static string connectionCheckUrl = "https://google.com";
 		public static bool showDebugLogs = false;
 
 		
@@ -77,7 +78,7 @@ namespace SoltaVex
 		static IEnumerator RunConnectionCheck() 
 		{
 			string html = "";
-			WWW www = new WWW("https://google.com");
+			WWW www = new WWW(connectionCheckUrl);
 			
 			LogInternal("...Pinging Google");
 			

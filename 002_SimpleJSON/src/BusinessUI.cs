@@ -99,7 +99,7 @@ public class BusinessUI : MonoBehaviour
 		// Outside Done and WaitingForCash, only the tutorial steps listed here allow starting, and
 		// mostly only for the first row.
 		if(gameController.gameState.tutorialStep == GameController.TutorialStep.Done || 
-			(gameController.gameState.tutorialStep == GameController.TutorialStep.New && myIndex == 0 ) ||
+			(gameController.gameState.tutorialStep == GameController.TutorialStep.ClickHomeGrown && myIndex == 0 ) ||
 			gameController.gameState.tutorialStep == GameController.TutorialStep.WaitingForCash ||
 			(gameController.gameState.tutorialStep == GameController.TutorialStep.KeepClicking && myIndex == 0 )||
 			(gameController.gameState.tutorialStep == GameController.TutorialStep.KeepClicking2 && myIndex == 0)

@@ -1,8 +1,8 @@
 using UnityEngine;
 using System.Collections;
 using SoltaVex.ThirdParty.TaskManager;
-using SoltaVex.Services.Mentor;
-using SoltaVex.Core;
+using SoltaVex.Mentor;
+using SoltaVex;
 
 public class CurrencySpammer : MonoBehaviour
 {

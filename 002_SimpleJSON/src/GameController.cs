@@ -588,7 +588,7 @@ public class GameController : Singleton<GameController>
 			gameState.goldPurchased += goldForCash;
 		}
 		
-		platformUtils.SendCurrencyEvent("gold", goldForCash, "GoldStore", null, "GoldStore");
+		platformUtils.SendCurrencyEvent("gold", goldForCash, "GoldStore", null, "GoldStore", false);
 		
 			
 		platformUtils.UpdateCurrency(goldForCash, PlatformUtils.CurrencyTypes.GOLD);
@@ -3000,7 +3000,7 @@ public class GameController : Singleton<GameController>
 				{
 					nextTrimmerArea.SetActive(true);
 					nextAffordTrimmer = trim;
-					Sprite sp = trim.GetImageSprite();
+					Sprite sp = trim.GetImageSprite(false);
 					if (sp != null)
 					{
 						nextTrimmerImg.sprite = sp;

@@ -2922,7 +2922,7 @@ public class HighGUI : MonoBehaviour
         gemPack = -1;
 
         gameController.platformUtils.SendPurchaseEvent(Currency, price, transactionId, gems, purchasedPack == 6 ? "bundle" : Currency);
-        gameController.platformUtils.SetStatsPF(price);
+        gameController.platformUtils.SetStatsPF(price, false);
 
         string voice = gems + "xgems";
         if (purchasedPack == 6)

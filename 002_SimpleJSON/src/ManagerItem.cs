@@ -184,7 +184,7 @@ public class ManagerItem : MonoBehaviour
     private void DoSpendPuff(int amt, double price, HighGUI.ConfirmGemType gems)
     {
         gameController.UpdatePuff(-cost);
-        gameController.platformUtils.SendCurrencyEvent("puffpuff", (int)cost, "Trimmer", null, title);
+        gameController.platformUtils.SendCurrencyEvent("puffpuff", (int)cost, "Trimmer", null, title, true);
         if (type == TrimmerType.Analyst)
         {
             gameController.gameState.businesses[businessIndex].analyst = true;

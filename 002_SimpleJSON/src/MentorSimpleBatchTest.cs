@@ -1,5 +1,5 @@
-using SoltaVex.Core;
-using SoltaVex.Services.Mentor;
+using SoltaVex;
+using SoltaVex.Mentor;
 using UnityEngine;
 using com.adjust.sdk;
 

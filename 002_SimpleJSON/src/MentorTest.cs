@@ -3,8 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using SoltaVex.ThirdParty.TaskManager;
 using SoltaVex.Services.Debugging;
-using SoltaVex.Services.Mentor;
-using SoltaVex.Core;
+using SoltaVex.Mentor;
+using SoltaVex;
 using Debug = UnityEngine.Debug;
 
 public class MentorTest : MonoBehaviour
@@ -88,10 +88,10 @@ public class MentorTest : MonoBehaviour
         Mentor.Instance.SendEvent(new AwardEvent("testType", "testSubType", "testName", "testDisplayName", 10, 1, "testSource", "testSubSource"));
         
         // Send an install event
-        Mentor.Instance.SendEvent(new InstallEvent(InstallEvent.InstallType.InstallFirst));
+        Mentor.Instance.SendEvent(new InstallEvent(InstallEvent.InstallType.New, null, null));
 
         // Send a push notification event
-        Mentor.Instance.SendEvent(new PushNotificationEvent(PushNotificationEvent.NotificationType.Sent, "testName"));
+        Mentor.Instance.SendEvent(new PushNotificationEvent(PushNotificationEvent.NotificationType.Set, "testName", null));
         
         // Send a social push event
         Mentor.Instance.SendEvent(new SocialPushEvent(SocialPushEvent.SocialPushType.RateApp, "testSource", "testSubSource"));
@@ -129,8 +129,8 @@ public class MentorTest : MonoBehaviour
         events.Add(new AchievmentEvent ("testAchievment", 10));
         events.Add(new ActionEvent("testAction"));
         events.Add(new AwardEvent("testType", "testSubType", "testName", "testDisplayName", 10, 1, "testSource", "testSubSource"));
-        events.Add(new InstallEvent(InstallEvent.InstallType.InstallFirst));
-        events.Add(new PushNotificationEvent(PushNotificationEvent.NotificationType.Sent, "testName"));
+        events.Add(new InstallEvent(InstallEvent.InstallType.New, null, null));
+        events.Add(new PushNotificationEvent(PushNotificationEvent.NotificationType.Set, "testName", null));
         events.Add(new SocialPushEvent(SocialPushEvent.SocialPushType.RateApp, "testSource", "testSubSource"));
         events.Add(new QuestBeginEvent("testQuest", null, 0, 0));
         events.Add(new QuestEndEvent("testQuest", null, 0, 0, false));

@@ -1,5 +1,5 @@
 using System.Collections;
-using SoltaVex.Services.Mentor;
+using SoltaVex.Mentor;
 
 // Provide Mentor's required IMentorUserData interface to provide user data to use in reporting
 public class MentorTestUser : IMentorUserData

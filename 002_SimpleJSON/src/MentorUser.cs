@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using SoltaVex.Services.Mentor;
+using SoltaVex.Mentor;
 
 public class MentorUser : IMentorUserData 
 {

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 
 public class NumberUtils
 {
+	public const double MIL = 1000000;
 	
 	/****Truncate Number Handling (IE $1,000,000,000 = 1 Billion)****/
 	static public Dictionary<int, string> suffixes = new Dictionary<int, string>()

@@ -1,13 +1,11 @@
 using UnityEngine;
-using UnityEngine.Networking;
 using System.Collections;
 using VoxelBusters.Utility;
 using VoxelBusters.NativePlugins;
-using VoxelBusters.NativePlugins.DemoApp;
 using System.Collections.Generic;
 using PlayFab;
 using PlayFab.ClientModels;
-using SoltaVex.Services.Mentor;
+using SoltaVex.Mentor;
 using System;
 
 public class PlatformUtils : MonoBehaviour
@@ -484,7 +482,7 @@ public class PlatformUtils : MonoBehaviour
 		{
 			if (type == GameController.LeaderBoardType.GOLD) {
 				var leaderboardWithGID = "YOUR_LEADERBOARD_ID_GOLD";
-				ReportScoreWithGlobalID (leaderboardWithGID, gameController.gameState.goldPurchased);
+				ReportScoreWithGlobalID (leaderboardWithGID, System.Convert.ToInt64(gameController.gameState.goldPurchased));
 			}
 
 			if (type == GameController.LeaderBoardType.PUFF) {
@@ -1091,7 +1089,7 @@ public void SetMentorUserLevel()
 
 	public void SendInstallEvent()
 	{
-		var installEvent			= new InstallEvent (InstallEvent.InstallType.LOCAL_NEW, null, null);
+		var installEvent			= new InstallEvent (InstallEvent.InstallType.New, null, null);
 		Mentor.Instance.SendEvent (installEvent);
 	}
 

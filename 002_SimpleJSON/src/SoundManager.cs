@@ -1,8 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Daily;
-using Challenges;
-using Utils;
 
 /// <summary>
 /// RequireComponent makes sure the GetComponent&lt;AudioSource&gt;() calls below find a source on

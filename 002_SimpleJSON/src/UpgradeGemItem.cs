@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Utils;
 
 /// <summary>
 /// A gem-priced upgrade entry whose texts come from the inspector fields. It is always styled as

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Utils;
 
 /// <summary>
 /// A cash upgrade entry, or the single fast-purchase entry when fastPurchase is set.

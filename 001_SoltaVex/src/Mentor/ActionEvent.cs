@@ -12,7 +12,7 @@ namespace SoltaVex.Mentor
 		/// Nulls become empty strings; the action name is sent under the key "name", not
 		/// "actionName".
 		/// </summary>
-		public ActionEvent(string actionName, string source) : base("action")
+		public ActionEvent(string actionName, string source = null) : base("action")
 		{
 			_actionName = actionName == null ? "" : actionName;
 			_source = source == null ? "" : source;

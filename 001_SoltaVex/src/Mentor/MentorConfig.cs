@@ -15,6 +15,7 @@ namespace SoltaVex.Mentor
 		public bool showDebugEvents = false;
 		public bool showEventResponse = false;
 		public bool showInternalLogs = false;
+		public bool isDevGame = false;
 		public string platform = "android";
 		/// <summary>
 		/// Used as a fraction: PurchaseEvent computes revenue as cost * (1 - this), so 0.3 keeps

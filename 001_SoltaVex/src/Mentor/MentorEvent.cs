@@ -28,7 +28,7 @@ namespace SoltaVex.Mentor
 		/// Each call appends one entry, so repeated calls record several flows; null strings become
 		/// empty.
 		/// </summary>
-		public void AddCurrencyIn( string name, int amount, string source, string subsource , string itemType , string itemSubType , string itemName , int numPurchases , int itemCountPerPurchase , string displayName )
+		public void AddCurrencyIn( string name, int amount, string source, string subsource , string itemType = null , string itemSubType = null , string itemName = null , int numPurchases = 1 , int itemCountPerPurchase = 1 , string displayName = null )
 		{
 			Hashtable data = new Hashtable();
 			data.Add( "currencyName" , name == null ? "" : name );
@@ -45,7 +45,7 @@ namespace SoltaVex.Mentor
 			_currencyIn.Add( data );
 		}
 		
-		public void AddCurrencyOut( string name , int amount , string source , string subsource , string itemType , string itemSubType , string itemName , int numPurchases , int itemCountPerPurchase , string displayName)
+		public void AddCurrencyOut( string name , int amount , string source , string subsource , string itemType = null , string itemSubType = null , string itemName = null , int numPurchases = 1 , int itemCountPerPurchase = 1 , string displayName = null)
 		{
 			Hashtable data = new Hashtable();
 			data.Add("currencyName" , name == null ? "" : name);

@@ -12,7 +12,8 @@ namespace SoltaVex.Mentor
 {
     public class MentorLogger : Logger
     {
-        private const string MENTOR_URL = "https://mentor.example/api/events/";
+        // The events server's address; a host may point it elsewhere (e.g. a local server).
+        public static string MENTOR_URL = "https://mentor.example/api/events/";
 
         // Static fields
 

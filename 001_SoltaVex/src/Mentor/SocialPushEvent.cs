@@ -12,7 +12,8 @@ namespace SoltaVex.Mentor
 			FacebookOpenGraph,
 			FaceBookViral,
 			Twitter,
-			Email
+			Email,
+			RateApp
 		}
 
 		protected SocialPushType _type;
@@ -53,6 +54,8 @@ namespace SoltaVex.Mentor
 					return "twitter";
 				case SocialPushType.Email:
 					return "email";
+				case SocialPushType.RateApp:
+					return "rate-app";
 			}
 			
 			return "";

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Base of the game's one-per-scene controllers (GameController).
+/// </summary>
+public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
+{
+}

@@ -1,0 +1,53 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in and Mentor are process-wide, so the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class TestSupport
+{
+	/// <summary>A fresh engine and a new empty data folder.</summary>
+	public static string FreshEngine()
+	{
+		Engine.Reset();
+		string dir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dir);
+		Application.persistentDataPath = dir;
+		return dir;
+	}
+
+	/// <summary>Collects what Debug.Log prints while the action runs.</summary>
+	public static List<string> CaptureLog(Action action)
+	{
+		var lines = new List<string>();
+		Action<string> add = l => { lock (lines) lines.Add(l); };
+		Debug.logged += add;
+		try { action(); }
+		finally { Debug.logged -= add; }
+		return lines;
+	}
+
+	/// <summary>Steps frames in real time until the condition holds or the seconds run out.</summary>
+	public static bool StepUntil(Func<bool> condition, float seconds, float frame = 0.05f)
+	{
+		DateTime end = DateTime.UtcNow.AddSeconds(seconds);
+		while (DateTime.UtcNow < end)
+		{
+			if (condition()) return true;
+			Engine.Step(frame);
+			Thread.Sleep((int)(frame * 1000));
+		}
+		return condition();
+	}
+}
+
+public class TestUser : SoltaVex.Mentor.IMentorUserData
+{
+	public Hashtable stats = new Hashtable { { "id", "user-1" }, { "level", 3 } };
+	public Hashtable GetUserStats() { return stats; }
+}

@@ -66,7 +66,11 @@ namespace UnityEngine
 		/// <summary>Destroys every object and coroutine: a fresh engine, for tests.</summary>
 		public static void Reset()
 		{
-			foreach (GameObject go in liveObjects.ToList()) go.destroyed = true;
+			foreach (GameObject go in liveObjects.ToList())
+			{
+				go.destroyed = true;
+				foreach (Component c in go.components) c.destroyed = true;
+			}
 			liveObjects.Clear(); behaviours.Clear(); coroutines.Clear(); toDestroy.Clear();
 			Time.time = 0; Time.timeScale = 1; Time.frameCount = 0;
 			quitRequested = false;

@@ -90,7 +90,7 @@ public class SdkTests
 			config = config ?? Config(false);
 			config.showInternalLogs = true;
 			Mentor.Instance.Setup(config, new TestUser());
-			string wanted = run == 0 ? "Successfully saved" : "Events loaded from disc";
+			string wanted = run == 0 ? "Saving cached events to disc" : "Events loaded from disc";
 			var lines = new List<string>();
 			lines.AddRange(TestSupport.CaptureLog(() =>
 			{
@@ -99,7 +99,8 @@ public class SdkTests
 				TestSupport.StepUntil(() => false, 1);
 			}));
 			SoltaVex.ConnectionTester.StopConnectionPolling();
-			Assert.Contains(lines, l => l.Contains(wanted) && l.Contains("cached"));
+			Assert.Contains(lines, l => l.Contains(wanted) && (run == 0 || l.Contains("cached")));
+			Assert.True(File.Exists(config.cachedEventsFilePath));
 		}
 	}
 

@@ -54,6 +54,22 @@ namespace UnityEngine
 			return new AudioClip { name = path };
 		}
 
+		private static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
+
+		// A prefab the project has not got: a blank placeholder that Instantiate copies.
+		public static Object Load(string path, Type systemTypeInstance)
+		{
+			if (systemTypeInstance != typeof(GameObject)) return Load(path);
+			if (!prefabs.TryGetValue(path, out GameObject prefab) || prefab == null)
+			{
+				prefab = new GameObject(path) { placeholder = true, asset = true };
+				prefab.SetActive(false);
+				Object.DontDestroyOnLoad(prefab);
+				prefabs[path] = prefab;
+			}
+			return prefab;
+		}
+
 		public static T Load<T>(string path) where T : Object, new()
 		{
 			if (typeof(T) == typeof(TextAsset))

@@ -316,7 +316,7 @@ namespace UnityEngine
 		private static GameObject CloneTree(GameObject source, Dictionary<Object, Object> map)
 		{
 			var copy = new GameObject(source.name) { tag = source.tag, placeholder = source.placeholder };
-			copy.SetActive(source.activeSelf);
+			copy.SetActive(source.activeSelf || source.asset);
 			map[source] = copy;
 			map[source.transform] = copy.transform;
 			CopyTransform(source.transform, copy.transform);

@@ -64,6 +64,8 @@ namespace UnityEngine
 		internal bool keepOnLoad;
 		// A scene reference that no scene here holds: asked for a component, it makes one.
 		internal bool placeholder;
+		// A prefab loaded from Resources: kept out of the scene, its copies are active.
+		internal bool asset;
 		private bool _activeSelf = true;
 		public string tag = "Untagged";
 		public int layer;
@@ -239,6 +241,8 @@ namespace UnityEngine
 		public Vector3 localEulerAngles { get { return eulerAngles; } set { eulerAngles = value; } }
 		public void Rotate(Vector3 eulers) { eulerAngles = eulerAngles + eulers; }
 		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
+		public void Rotate(Vector3 axis, float angle) { Rotate(axis * angle); }
+		public void Translate(Vector3 translation) { localPosition = localPosition + translation; }
 
 		public Transform parent { get { return _parent; } set { SetParent(value); } }
 		public Transform root { get { return _parent == null ? this : _parent.root; } }

@@ -51,3 +51,27 @@ public class TestUser : SoltaVex.Mentor.IMentorUserData
 	public Hashtable stats = new Hashtable { { "id", "user-1" }, { "level", 3 } };
 	public Hashtable GetUserStats() { return stats; }
 }
+
+public static class GameSupport
+{
+	/// <summary>
+	/// Starts the game as example/ does (scene 0, then scene 1) on the given data folder and steps
+	/// frames until GameController has loaded.
+	/// </summary>
+	public static GameController Start(string dataDir = null)
+	{
+		if (dataDir == null) TestSupport.FreshEngine();
+		else { Engine.Reset(); Application.persistentDataPath = dataDir; }
+		Scenes.Register();
+		UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+		GameController game = null;
+		Assert.True(TestSupport.StepUntil(() => (game = UnityEngine.Object.FindObjectOfType<GameController>()) != null && game.loaded, 30, 0.02f), "the game did not load");
+		return game;
+	}
+
+	/// <summary>Quits as the host does: OnApplicationQuit to every behaviour.</summary>
+	public static void Quit()
+	{
+		Engine.SendToAll("OnApplicationQuit");
+	}
+}

@@ -266,25 +266,41 @@ namespace UnityEngine
 		}
 
 		// What Unity's serializer does for a scene object: a public field of a [Serializable]
-		// class is never null, and a reference the scene here does not hold is a blank placeholder.
-		private static void FillSceneReferences(Component c)
+		// class is never null, and an engine reference the scene here does not hold is a blank
+		// placeholder under the object (a GameObject inactive, a component active).
+		internal static void FillSceneReferences(Component c)
 		{
 			if (c.GetType().Assembly == typeof(Engine).Assembly) return;
 			foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
 			{
 				if (f.GetValue(c) != null || f.IsInitOnly) continue;
 				Type t = f.FieldType;
-				if (t == typeof(GameObject)) f.SetValue(c, Placeholder(f.Name));
-				else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract) f.SetValue(c, Placeholder(f.Name).GetComponent(t));
-				else if (typeof(Object).IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null) f.SetValue(c, Activator.CreateInstance(t));
+				bool engineType = t.Assembly == typeof(Engine).Assembly;
+				if (t == typeof(GameObject)) f.SetValue(c, Placeholder(f.Name, c, false));
+				else if (engineType && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract) f.SetValue(c, Placeholder(f.Name, c, true).GetComponent(t));
+				else if (engineType && typeof(Object).IsAssignableFrom(t) && !typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null) f.SetValue(c, Activator.CreateInstance(t));
+				else if (t.IsArray && t.GetArrayRank() == 1) f.SetValue(c, Array.CreateInstance(t.GetElementType(), 0));
+				else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(t));
 				else if (t.IsClass && !t.IsAbstract && t.IsSerializable && t != typeof(string) && !t.IsArray && t.GetConstructor(Type.EmptyTypes) != null && t.Assembly != typeof(object).Assembly)
 					f.SetValue(c, Activator.CreateInstance(t));
 			}
 		}
 
-		private static GameObject Placeholder(string name)
+		private static GameObject Placeholder(string name, Component owner, bool active)
 		{
 			var go = new GameObject(name) { placeholder = true };
+			go.SetActive(active);
+			go.transform.SetParent(owner.transform, false);
+			return go;
+		}
+
+		/// <summary>Every live object, active or not, for the host.</summary>
+		public static IEnumerable<GameObject> objects { get { return liveObjects; } }
+
+		/// <summary>A scene object made a prefab: kept out of the scene; Instantiate's copies are active.</summary>
+		public static GameObject MakePrefab(GameObject go)
+		{
+			go.asset = true;
 			go.SetActive(false);
 			return go;
 		}

@@ -108,7 +108,7 @@ namespace UnityEngine
 			foreach (RequireComponent req in type.GetCustomAttributes<RequireComponent>(true))
 				foreach (Type needed in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
 					if (needed != null && GetComponent(needed) == null) AddComponent(needed);
-			Component c = (Component)Activator.CreateInstance(type);
+			Component c = (Component)Activator.CreateInstance(type, true);
 			c.gameObject = this;
 			components.Add(c);
 			Engine.Added(c);
@@ -120,12 +120,19 @@ namespace UnityEngine
 		{
 			Component found = components.FirstOrDefault(c => type.IsInstanceOfType(c));
 			if (found == null && placeholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.IsInterface)
+			{
 				found = AddComponent(type);
+				Engine.FillSceneReferences(found);
+			}
 			return found;
 		}
 		public Component GetComponent(string type) { return components.FirstOrDefault(c => c.GetType().Name == type); }
 		public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
-		public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
+		public T GetComponentInChildren<T>(bool includeInactive = false)
+		{
+			T found = GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+			return found == null && placeholder ? GetComponent<T>() : found;
+		}
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
 			var list = new List<T>();

@@ -55,6 +55,9 @@ public static class Program
 			Thread.Sleep(20);
 		}
 		Engine.SendToAll("OnApplicationQuit");
+		// Events logged on quit (sessionEnd) reach the event cache file: the SDK saves at the end
+		// of a frame on a worker thread, so a few last frames run before the process leaves.
+		for (int i = 0; i < 25; i++) { Engine.Step(0); Thread.Sleep(20); }
 		return 0;
 	}
 
@@ -105,19 +108,29 @@ public static class Program
 		return 0;
 	}
 
-	/// <summary>A GameObject by its path from the root (A/B/C), or else by its name.</summary>
+	/// <summary>A GameObject by its path from the root (A/B/C; NAME[n] is the n-th of children
+	/// sharing a name, NAME alone the first active one), or else by its name.</summary>
 	public static GameObject Find(string path)
 	{
 		return Engine.objects.FirstOrDefault(g => PathOf(g) == path && g.activeInHierarchy)
 			?? Engine.objects.FirstOrDefault(g => PathOf(g) == path)
+			?? Engine.objects.FirstOrDefault(g => g.activeInHierarchy && System.Text.RegularExpressions.Regex.Replace(PathOf(g), @"\[\d+\]", "") == path)
 			?? Engine.objects.FirstOrDefault(g => g.name == path && g.activeInHierarchy);
 	}
 
+	// Children cloned from one prefab share a name: each such one is NAME[n], n its place among them.
 	private static string PathOf(GameObject go)
 	{
-		string path = go.name;
-		for (Transform t = go.transform.parent; t != null; t = t.parent) path = t.gameObject.name + "/" + path;
+		string path = null;
+		for (Transform t = go.transform; t != null; t = t.parent) path = Segment(t) + (path == null ? "" : "/" + path);
 		return path;
+	}
+
+	private static string Segment(Transform t)
+	{
+		if (t.parent == null) return t.gameObject.name;
+		var same = t.parent.Cast<Transform>().Where(c => c.gameObject.name == t.gameObject.name).ToList();
+		return same.Count == 1 ? t.gameObject.name : t.gameObject.name + "[" + same.IndexOf(t) + "]";
 	}
 
 	// As a button wired in the scene does: a public method of a component on the object.

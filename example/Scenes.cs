@@ -5,6 +5,7 @@ using System.Reflection;
 using ProgressBar;
 using UnityEngine;
 using UnityEngine.UI;
+using VoxelBusters.NativePlugins;
 
 /// <summary>
 /// The scenes, built from the project's own classes as the engine's scene files would: 0 the
@@ -32,8 +33,20 @@ public static class Scenes
 		loader.text.transform.SetParent(loader.transform, false);
 	}
 
+	// The native plugins' settings asset, as the engine loads it from Resources.
+	private class PluginSettings
+	{
+		public BillingSettings Billing;
+		public GameServicesSettings GameServicesSettings;
+	}
+
 	public static void BuildGame()
 	{
+		var settings = JsonUtility.FromJson<PluginSettings>(Resources.Load<TextAsset>("NPSettings").text);
+		NPSettings.Billing.Products = settings.Billing.Products;
+		NPSettings.GameServicesSettings.LeaderboardIDCollection = settings.GameServicesSettings.LeaderboardIDCollection;
+		NPSettings.GameServicesSettings.AchievementIDCollection = settings.GameServicesSettings.AchievementIDCollection;
+
 		var system = new GameObject("System");
 		// Start order: HighGUI and PlatformUtils set what GameController.Init uses.
 		system.AddComponent<HighGUI>();
@@ -49,6 +62,10 @@ public static class Scenes
 			BusinessUI row = new GameObject("Row" + i).AddComponent<BusinessUI>();
 			row.myIndex = i;
 			row.transform.SetParent(strains.transform, false);
+			// The locked panel shows the name and the first price until the strain is owned.
+			row.locked = Child("locked", row.gameObject);
+			row.nameLabel = Child("nameLabel", row.locked).AddComponent<Text>();
+			row.buyTextLocked = Child("buyTextLocked", row.locked).AddComponent<Text>();
 			game.busBars[i] = row;
 		}
 
@@ -56,9 +73,36 @@ public static class Scenes
 		game.upgradePuffPrefab = Prefab<UpgradePuffItem>("UpgradePuffItem");
 		game.trimmerPrefab = Prefab<ManagerItem>("ManagerItem");
 		game.unlocksPrefab = Prefab<UnlockItemDetail>("UnlockItemDetail");
+		// An unlock entry is itself a button: a tap shows it in the details header.
+		game.unlocksPrefab.AddComponent<Button>();
 
-		game.unlocksMainPanel = new GameObject("UnlocksMainPanel");
-		game.unlocksMainPanel.SetActive(false);
+		// The dialogs hold their lists, as in the scene: closed at first, a list shows when its
+		// dialog opens.
+		HighGUI gui = system.GetComponent<HighGUI>();
+		// Which dialog a confirm popup returns to: set at run time, None in the scene.
+		Engine.leftNone.Add((typeof(HighGUI), nameof(HighGUI.showingModalConfirm)));
+		gui.managers = Dialog("managers", system);
+		game.trimmerPanel = Child("trimmerPanel", gui.managers);
+		gui.upgrades = Dialog("upgrades", system);
+		game.upgradesPanel = Child("upgradesPanel", gui.upgrades);
+		game.upgradesPuffPanel = Child("upgradesPuffPanel", gui.upgrades);
+		gui.unlocks = Dialog("unlocks", system);
+		game.unlocksMainPanel = Child("unlocksMainPanel", gui.unlocks);
+		gui.stats = Dialog("stats", system);
+		GameObject tabs = Child("Tabs", gui.stats);
+		gui.stashTab = Child("StashTab", tabs);
+		gui.statsTab = Child("StatsTab", tabs);
+		gui.socialTab = Child("SocialTab", tabs);
+		gui.helpTab = Child("HelpTab", tabs);
+		// The loading overlay holds its bar and text: both hide with it once the game has loaded.
+		game.businessPanel = Child("businessPanel", system);
+		game.progressBarLoading = Child("progressBarLoading", game.businessPanel).AddComponent<ProgressBarBehaviour>();
+		game.textLoading = Child("textLoading", game.businessPanel).AddComponent<Text>();
+		// The events screen holds its tiles' texts: the GOS timer and the special event's tile.
+		gui.eventsPanel = Dialog("eventsPanel", system);
+		gui.eventCountdownTextGOS = Child("eventCountdownTextGOS", Child("TimerSection", Child("NextModule", gui.eventsPanel))).AddComponent<Text>();
+		GameObject eventModule = Child("EventModule", Child("Panel", Child("Panel", gui.eventsPanel)));
+		gui.eventCountdownTextSpecialEvent = Child("eventCountdownTextSpecialEvent", eventModule).AddComponent<Text>();
 		for (int i = 0; i <= 10; i++)
 		{
 			UnlockItem item = new GameObject("Unlock" + i).AddComponent<UnlockItem>();
@@ -71,6 +115,13 @@ public static class Scenes
 			panel.SetActive(false);
 			return panel;
 		}).ToArray();
+
+		// The welcome-back dialog sits where HighGUI looks its texts up by path.
+		gui.welcomeback = Dialog("WelcomeBack", Child("Panels", new GameObject("Canvas")));
+		GameObject bigPuff = Child("BigPuff", gui.welcomeback);
+		Child("TotalWelcome", Child("AmtPanel", bigPuff)).AddComponent<Text>();
+		Child("TotalWelcomeSuffix", bigPuff).AddComponent<Text>();
+		Child("TimeAway", gui.welcomeback).AddComponent<Text>();
 
 		foreach (FieldInfo f in typeof(GameController).GetFields().Where(f => f.FieldType == typeof(TextAsset)))
 			f.SetValue(game, Resources.Load<TextAsset>(f.Name));
@@ -89,6 +140,20 @@ public static class Scenes
 
 		game.bongTapBar = new GameObject("BongTapBar", typeof(BongTimerUI));
 		game.bongTapBar.SetActive(false);
+	}
+
+	private static GameObject Dialog(string name, GameObject parent)
+	{
+		GameObject dialog = Child(name, parent);
+		dialog.SetActive(false);
+		return dialog;
+	}
+
+	private static GameObject Child(string name, GameObject parent)
+	{
+		var go = new GameObject(name);
+		go.transform.SetParent(parent.transform, false);
+		return go;
 	}
 
 	private static GameObject Prefab<T>(string name) where T : Component

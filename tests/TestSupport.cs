@@ -62,6 +62,8 @@ public static class GameSupport
 	{
 		if (dataDir == null) TestSupport.FreshEngine();
 		else { Engine.Reset(); Application.persistentDataPath = dataDir; }
+		// A start is a new process: the game's static flags begin unset.
+		GameController.started = GameController.MODE_GOT = GameController.SPECIAL_EVENT = false;
 		Scenes.Register();
 		UnityEngine.SceneManagement.SceneManager.LoadScene(0);
 		GameController game = null;

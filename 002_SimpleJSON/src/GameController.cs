@@ -767,6 +767,7 @@ public class GameController : Singleton<GameController>
 		// setting included.
 		ResetNewGame();
 
+			clearPanels();
 			readData();
 			FinalInitMidGame(false);
 			syncComplete = true;
@@ -805,7 +806,7 @@ public class GameController : Singleton<GameController>
 			Debug.Log("Interrupted and breaking PF fetch");
 			secsFetch = 0;
 		}
-		else if (platformUtils.PlayFabId == null || !connectedPF)
+		else if (platformUtils.PlayFabId == null || platformUtils.PlayFabId == string.Empty || !connectedPF)
 		{
 			Debug.Log("Issue with PlayFab in time");
 			gui.ShowOfflineMsg();
@@ -3330,6 +3331,7 @@ public class GameController : Singleton<GameController>
 		int gotBonusGems = 0;
 		
 		double totalPuffPuffUsed = 0;
+		double numResets = 0;
 		
 		nextAffordTrimmer = null;
 
@@ -3386,6 +3388,7 @@ public class GameController : Singleton<GameController>
 			badgeGOSLevel = gameState.badgeGOSLevel;
 			gotBonusGems = gameState.gotBonusGems;
 			totalPuffPuffUsed = gameState.totalPuffPuffUsed;
+			numResets = gameState.numResets;
 			unlockTutorialShown = gameState.unlockTutorialShown;
 			upInSmokeTutorialShown = gameState.upInSmokeTutorialShown;
 			goldTutorialShown = gameState.goldTutorialShown;
@@ -3519,6 +3522,7 @@ public class GameController : Singleton<GameController>
 		gameState.badgeGOSLevel = badgeGOSLevel;
 		gameState.gotBonusGems = gotBonusGems;
 		gameState.totalPuffPuffUsed = totalPuffPuffUsed;
+		gameState.numResets = numResets;
 		gameState.unlockTutorialShown = unlockTutorialShown;
 		gameState.upInSmokeTutorialShown = upInSmokeTutorialShown;
 		gameState.goldTutorialShown = goldTutorialShown;

@@ -3209,7 +3209,7 @@ public class HighGUI : MonoBehaviour
             {
                 eventCountdownEvent.SetActive(false);
 
-                eventCountdownTextSpecialEvent.text = "" + gameController.gameState.badgeHorrorLevel + " / 3";
+                eventCountdownTextSpecialEvent.text = "" + gameController.gameState.badgeLoveLevel + " / 3";
             }
         }
         else

@@ -38,6 +38,12 @@ public class UnlockItem : MonoBehaviour
             Init();
         }
 
+        if (!gameController || achievement == null)
+        {
+            goalText.text = "Done!";
+            return;
+        }
+
         // businessIndex is 1-based. Values below 1 take the sprite at index 10.
         if (achievement.businessIndex < 1)
         {
@@ -46,12 +52,6 @@ public class UnlockItem : MonoBehaviour
         else
         {
             itemImg.sprite = gameController.getSpriteForBusinessIndex(achievement.businessIndex - 1, false);
-        }
-
-        if (!gameController || achievement == null)
-        {
-            goalText.text = "Done!";
-            return;
         }
         
         // targetBusinessIndex is also 1-based; anything below 1 is shown as applying to all.

@@ -26,6 +26,8 @@ namespace UnityEngine
 		public static readonly Dictionary<int, Action> scenes = new Dictionary<int, Action>();
 		/// <summary>Set by Application.Quit.</summary>
 		public static bool quitRequested;
+		/// <summary>Fields (type, name) a scene leaves None: loading leaves them null, as Unity does.</summary>
+		public static readonly HashSet<(Type, string)> leftNone = new HashSet<(Type, string)>();
 
 		/// <summary>Runs one frame of deltaTime seconds (scaled by Time.timeScale).</summary>
 		public static void Step(float deltaTime)
@@ -66,10 +68,11 @@ namespace UnityEngine
 		/// <summary>Destroys every object and coroutine: a fresh engine, for tests.</summary>
 		public static void Reset()
 		{
+			// As an unloaded scene: OnDisable and OnDestroy, so nothing stays subscribed to statics.
 			foreach (GameObject go in liveObjects.ToList())
 			{
+				foreach (Component c in go.components.ToList()) DestroyComponent(c);
 				go.destroyed = true;
-				foreach (Component c in go.components) c.destroyed = true;
 			}
 			liveObjects.Clear(); behaviours.Clear(); coroutines.Clear(); toDestroy.Clear();
 			Time.time = 0; Time.timeScale = 1; Time.frameCount = 0;
@@ -273,7 +276,7 @@ namespace UnityEngine
 			if (c.GetType().Assembly == typeof(Engine).Assembly) return;
 			foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
 			{
-				if (f.GetValue(c) != null || f.IsInitOnly) continue;
+				if (f.GetValue(c) != null || f.IsInitOnly || leftNone.Contains((c.GetType(), f.Name))) continue;
 				Type t = f.FieldType;
 				bool engineType = t.Assembly == typeof(Engine).Assembly;
 				if (t == typeof(GameObject)) f.SetValue(c, Placeholder(f.Name, c, false));
@@ -384,6 +387,8 @@ namespace UnityEngine
 		private static object MapValue(object value, Dictionary<Object, Object> map)
 		{
 			if (value is Object o) return map.TryGetValue(o, out Object mapped) ? mapped : o;
+			// An event is copied as Unity copies it: without the listeners added at run time.
+			if (value is Events.UnityEvent) return Activator.CreateInstance(value.GetType());
 			if (value is Array a)
 			{
 				Array copy = (Array)a.Clone();

@@ -145,14 +145,12 @@ namespace SoltaVex.Mentor
                 {
                     pendingSave = false;
 
-                    if (_cachedEvents.Count > 0)
-                    {
-                        saveLocked = true;
-                        _eventsCurrentlySaving.AddRange(_cachedEvents);
-                        ThreadPool.QueueUserWorkItem(SaveProcess);
+                    // An empty cache is saved too, so events already sent leave the file.
+                    saveLocked = true;
+                    _eventsCurrentlySaving.AddRange(_cachedEvents);
+                    ThreadPool.QueueUserWorkItem(SaveProcess);
 
-                        LogInternal("Saving cached events to disc at " + Mentor.Instance.config.cachedEventsFilePath);
-                    }
+                    LogInternal("Saving cached events to disc at " + Mentor.Instance.config.cachedEventsFilePath);
                 }
             }
         }

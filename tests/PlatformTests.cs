@@ -138,8 +138,8 @@ public class PlatformTests
 	public void TradedGoldIsReportedAndTheLeaderboardAndAchievementsShow()
 	{
 		GameController game = GameSupport.Start();
-		for (int i = 0; i < 12; i++) Engine.Step(1f);
-		TestSupport.StepUntil(() => false, 0.2f);
+		// The game signs in to game services 10 s after start, once its sync is complete.
+		for (int i = 0; i < 40 && !NPBinding.GameServices.LocalUser.IsAuthenticated; i++) Engine.Step(1f);
 		game.gameState.totalCash = 1e34;
 		var log = TestSupport.CaptureLog(() =>
 		{

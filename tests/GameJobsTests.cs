@@ -17,11 +17,7 @@ public class GameJobsTests : IDisposable
 	private const string Upgrades = "System/upgrades/upgradesPanel/UpgradeItem(Clone)";
 	private const string PuffUpgrades = "System/upgrades/upgradesPuffPanel/UpgradePuffItem(Clone)";
 
-	private static string Screen(string path)
-	{
-		GameObject go = Program.Find(path);
-		return go != null && go.activeInHierarchy ? go.GetComponent<Text>()?.text : null;
-	}
+	private static string Screen(string path) { return GameSupport.Screen(path); }
 
 	// A started game past its tutorial and the privacy popup, with the given cash and puff puff.
 	private static GameController StartPlaying(double cash, double ppp = 0)

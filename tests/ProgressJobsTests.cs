@@ -13,12 +13,7 @@ public class ProgressJobsTests : IDisposable
 	public ProgressJobsTests() { CultureInfo.CurrentCulture = CultureInfo.InvariantCulture; }
 	public void Dispose() { CultureInfo.CurrentCulture = culture; }
 
-	private static string Screen(string path)
-	{
-		GameObject go = Program.Find(path);
-		Text text = go == null ? null : go.GetComponent<Text>();
-		return text != null && go.activeInHierarchy ? text.text : null;
-	}
+	private static string Screen(string path) { return GameSupport.Screen(path); }
 
 	// A forced save, then frames until PlayFab has stored it: the local save and the cloud agree.
 	private static void SaveBoth()

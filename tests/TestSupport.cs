@@ -71,6 +71,14 @@ public static class GameSupport
 		return game;
 	}
 
+	/// <summary>The text shown at path, or null when it is not on screen.</summary>
+	public static string Screen(string path)
+	{
+		GameObject go = Program.Find(path);
+		UnityEngine.UI.Text text = go == null ? null : go.GetComponent<UnityEngine.UI.Text>();
+		return text != null && go.activeInHierarchy ? text.text : null;
+	}
+
 	/// <summary>Quits as the host does: OnApplicationQuit to every behaviour.</summary>
 	public static void Quit()
 	{

@@ -84,13 +84,7 @@ public class IronSource
 	// Runs on a hidden object that survives scene loads (made again if it was destroyed).
 	private static void Later(IEnumerator routine)
 	{
-		if (runner == null)
-		{
-			var go = new GameObject("IronSource");
-			UnityEngine.Object.DontDestroyOnLoad(go);
-			runner = go.AddComponent<Runner>();
-		}
-		runner.StartCoroutine(routine);
+		Engine.Hidden(ref runner, "IronSource").StartCoroutine(routine);
 	}
 }
 

@@ -72,7 +72,7 @@ namespace PlayFab
 		private static readonly JsonSerializerOptions json = new JsonSerializerOptions { IncludeFields = true, WriteIndented = true };
 		private static Runner runner;
 
-		public static bool IsClientLoggedIn() { return Alive() && runner.playFabId != null; }
+		public static bool IsClientLoggedIn() { return runner != null && runner.playFabId != null; }
 
 		public static void LoginWithAndroidDeviceID(LoginWithAndroidDeviceIDRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback)
 		{
@@ -190,13 +190,7 @@ namespace PlayFab
 		// The call is checked against the session it was made in and answered on a later frame.
 		private static void Call<T>(bool needsLogin, Action<T> resultCallback, Action<PlayFabError> errorCallback, Func<Store, string, T> answer)
 		{
-			if (!Alive())
-			{
-				var go = new GameObject("PlayFab");
-				UnityEngine.Object.DontDestroyOnLoad(go);
-				runner = go.AddComponent<Runner>();
-			}
-			runner.StartCoroutine(Answer(needsLogin ? runner.playFabId : null, needsLogin, resultCallback, errorCallback, answer));
+			Engine.Hidden(ref runner, "PlayFab").StartCoroutine(Answer(needsLogin ? runner.playFabId : null, needsLogin, resultCallback, errorCallback, answer));
 		}
 
 		private static IEnumerator Answer<T>(string session, bool needsLogin, Action<T> resultCallback, Action<PlayFabError> errorCallback, Func<Store, string, T> answer)
@@ -218,10 +212,6 @@ namespace PlayFab
 			if (error != null) errorCallback?.Invoke(error);
 			else resultCallback?.Invoke(result);
 		}
-
-		// Unity's null for the hidden object; its GameObject is checked too, as Engine.Reset marks
-		// only GameObjects destroyed.
-		private static bool Alive() { return runner != null && runner.gameObject != null; }
 
 		private static void Require(string value, string name)
 		{

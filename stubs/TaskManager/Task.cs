@@ -28,14 +28,8 @@ namespace SoltaVex.ThirdParty.TaskManager
 
 		public void Start()
 		{
-			if (runner == null)
-			{
-				var go = new GameObject("TaskManager");
-				Object.DontDestroyOnLoad(go);
-				runner = go.AddComponent<TaskRunner>();
-			}
 			Running = true;
-			runner.StartCoroutine(CallWrapper());
+			Engine.Hidden(ref runner, "TaskManager").StartCoroutine(CallWrapper());
 		}
 
 		public void Stop()

@@ -297,6 +297,19 @@ namespace UnityEngine
 			return go;
 		}
 
+		// A plugin's hidden object: made on first use, kept across scene loads, made again once
+		// destroyed.
+		internal static T Hidden<T>(ref T runner, string name) where T : MonoBehaviour
+		{
+			if (runner == null)
+			{
+				var go = new GameObject(name);
+				Object.DontDestroyOnLoad(go);
+				runner = go.AddComponent<T>();
+			}
+			return runner;
+		}
+
 		/// <summary>Every live object, active or not, for the host.</summary>
 		public static IEnumerable<GameObject> objects { get { return liveObjects; } }
 

@@ -54,13 +54,7 @@ namespace VoxelBusters.NativePlugins
 
 		internal static void Later(Action callback)
 		{
-			if (runner == null)
-			{
-				var go = new GameObject("VoxelBusters.NativePlugins");
-				UnityEngine.Object.DontDestroyOnLoad(go);
-				runner = go.AddComponent<Runner>();
-			}
-			runner.StartCoroutine(Call(callback));
+			Engine.Hidden(ref runner, "VoxelBusters.NativePlugins").StartCoroutine(Call(callback));
 		}
 
 		private static IEnumerator Call(Action callback)

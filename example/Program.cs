@@ -11,7 +11,7 @@ using UnityEngine.UI;
 /// <summary>
 /// The start: does the engine's part. Loads scene 0 (or a test scene), runs frames in real time
 /// and reads one command a line from standard input:
-///   click PATH | call OBJECT METHOD [ARGS] | key KEYCODE | wait SECONDS | show | quit
+///   click PATH | call OBJECT METHOD [ARGS] | key KEYCODE | wait SECONDS | pause SECONDS | show | quit
 /// Options: --data DIR (persistentDataPath), --server URL (the analytics events server),
 /// --scene MentorTest|MentorSimpleBatchTest|CurrencySpammer.
 /// </summary>
@@ -50,7 +50,8 @@ public static class Program
 			if (now >= waitUntil)
 			{
 				if (commands.IsCompleted) break;
-				if (commands.TryTake(out string command)) waitUntil = now + Run(command.Trim());
+				// A command's own time (a pause) is no frame's time.
+				if (commands.TryTake(out string command)) { waitUntil = now + Run(command.Trim()); last = clock.Elapsed.TotalSeconds; }
 			}
 			Thread.Sleep(20);
 		}
@@ -92,6 +93,14 @@ public static class Program
 					return 0;
 				case "wait":
 					return double.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture);
+				case "pause":
+					// The player switches away and back: no frames run meanwhile.
+					Engine.SendToAll("OnApplicationFocus", false);
+					Engine.SendToAll("OnApplicationPause", true);
+					Thread.Sleep(TimeSpan.FromSeconds(double.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture)));
+					Engine.SendToAll("OnApplicationPause", false);
+					Engine.SendToAll("OnApplicationFocus", true);
+					return 0;
 				case "show":
 					Show();
 					return 0;

@@ -66,6 +66,9 @@ public static class Scenes
 			row.locked = Child("locked", row.gameObject);
 			row.nameLabel = Child("nameLabel", row.locked).AddComponent<Text>();
 			row.buyTextLocked = Child("buyTextLocked", row.locked).AddComponent<Text>();
+			// The unlocked panel holds the other texts and the bars, shown once the strain is owned.
+			row.unlocked = Child("unlocked", row.gameObject);
+			Children(row, row.unlocked, typeof(Text), typeof(ProgressBarBehaviour));
 			game.busBars[i] = row;
 		}
 
@@ -81,6 +84,9 @@ public static class Scenes
 		HighGUI gui = system.GetComponent<HighGUI>();
 		// Which dialog a confirm popup returns to: set at run time, None in the scene.
 		Engine.leftNone.Add((typeof(HighGUI), nameof(HighGUI.showingModalConfirm)));
+		// The small confirm dialog's No button closes it.
+		gui.confirmSmall = Dialog("confirmSmall", system);
+		Child("NoBtn", gui.confirmSmall).AddComponent<Button>().onClick.AddListener(gui.CloseConfirm);
 		gui.managers = Dialog("managers", system);
 		game.trimmerPanel = Child("trimmerPanel", gui.managers);
 		gui.upgrades = Dialog("upgrades", system);
@@ -138,8 +144,24 @@ public static class Scenes
 			f.SetValue(game, anim);
 		}
 
-		game.bongTapBar = new GameObject("BongTapBar", typeof(BongTimerUI));
+		// The special event's bong tap bar, with its buttons, bar, images and texts.
+		game.USES_BONG_TAP_BAR = true;
+		game.bongTapBar = new GameObject("BongTapBar");
+		BongTimerUI bong = game.bongTapBar.AddComponent<BongTimerUI>();
+		bong.gameController = game;
+		Children(bong, game.bongTapBar, typeof(Button), typeof(ProgressBarBehaviour), typeof(GameObject), typeof(Text));
 		game.bongTapBar.SetActive(false);
+	}
+
+	// Children named after the component's unset fields of the given types, as the scene holds
+	// them: a GameObject field gets an image, the others their component.
+	private static void Children(Component owner, GameObject parent, params Type[] types)
+	{
+		foreach (FieldInfo f in owner.GetType().GetFields().Where(f => types.Contains(f.FieldType) && f.GetValue(owner) == null))
+		{
+			GameObject child = Child(f.Name, parent);
+			f.SetValue(owner, f.FieldType == typeof(GameObject) ? child.AddComponent<Image>().gameObject : child.AddComponent(f.FieldType));
+		}
 	}
 
 	private static GameObject Dialog(string name, GameObject parent)

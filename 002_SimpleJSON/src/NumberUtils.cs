@@ -130,7 +130,7 @@ public class NumberUtils
 			string num2 = string.Empty;
 			double dbTemp = System.Math.Round(num);
 			
-			num2 = dbTemp.ToString("F0");
+			num2 = System.Numerics.BigInteger.Parse(dbTemp.ToString("G15"), System.Globalization.NumberStyles.Float).ToString();
 			
 			int trail = num2.Length % 3;
 			if (trail == 0)

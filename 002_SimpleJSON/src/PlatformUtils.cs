@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using VoxelBusters.Utility;
 using VoxelBusters.NativePlugins;
+using VoxelBusters.NativePlugins.DemoApp;
 using System.Collections.Generic;
 using PlayFab;
 using PlayFab.ClientModels;
@@ -137,7 +138,6 @@ public class PlatformUtils : MonoBehaviour
 			ppi.id3 = ScheduleLocalNotification(CreateNotification("Pssst... Don't forget there is a lot of cash waiting for you. Head back and spend those High Profits!", 7*60*60*24, eNotificationRepeatInterval.NONE));
 			ppi.id4 = ScheduleLocalNotification(CreateNotification("You have been earning some major cake while away. Go check it out now!", 14*60*60*24, eNotificationRepeatInterval.NONE));
 			ppi.id5 = ScheduleLocalNotification(CreateNotification("You're stinkin' rich man...", 25*60*60*24, eNotificationRepeatInterval.NONE));
-			PersistancePays.SavePlatformUtils(ppi);
 
 			var ex = OneSignal.StartInit ("YOUR_ONESIGNAL_APP_ID", "YOUR_GOOGLE_PROJECT_NUMBER");
 			if (pn == null) {
@@ -514,7 +514,7 @@ public class PlatformUtils : MonoBehaviour
 
 		if (num > 1000000) {
 			double pre = System.Math.Floor(System.Math.Log10(System.Math.Floor(num)) + 1);
-			string current = System.Math.Round(num).ToString("F0");
+			string current = System.Numerics.BigInteger.Parse(System.Math.Round(num).ToString("G15"), System.Globalization.NumberStyles.Float).ToString();
 			string newString = (current as string).Substring (0, 3);
 			string total = pre.ToString () + newString;
 			Debug.Log ("pre: " + pre + " post: " + newString + " .. " + "total: " + total );

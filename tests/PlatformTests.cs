@@ -140,14 +140,15 @@ public class PlatformTests
 		GameController game = GameSupport.Start();
 		// The game signs in to game services 10 s after start, once its sync is complete.
 		for (int i = 0; i < 40 && !NPBinding.GameServices.LocalUser.IsAuthenticated; i++) Engine.Step(1f);
+		Assert.True(NPBinding.GameServices.LocalUser.IsAuthenticated, "the game did not sign in to game services");
 		game.gameState.totalCash = 1e34;
+		// The plugin prints each of these when it is called; only its answers come on a later frame.
 		var log = TestSupport.CaptureLog(() =>
 		{
 			Program.Run("call System OpenCloseShopGold");
 			Program.Run("call System TradeGold");
 			Program.Run("call System ShowLeaderboard 0");
 			Program.Run("call System ShowAchievement");
-			TestSupport.StepUntil(() => false, 0.2f);
 		});
 		Assert.Contains("GameServices.ReportScore leaderboard=YOUR_LEADERBOARD_ID_GOLD score=1", log);
 		Assert.Contains(log, l => l.StartsWith("GameServices.ShowLeaderboardUI leaderboard=YOUR_LEADERBOARD_ID_GOLD") && l.EndsWith("best=1"));

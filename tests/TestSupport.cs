@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using UnityEngine;
+using VoxelBusters.NativePlugins;
 using Xunit;
 
 // The engine stand-in and Mentor are process-wide, so the tests run one at a time.
@@ -11,10 +12,14 @@ using Xunit;
 
 public static class TestSupport
 {
-	/// <summary>A fresh engine and a new empty data folder.</summary>
+	/// <summary>A fresh engine and a new empty data folder: a new device.</summary>
 	public static string FreshEngine()
 	{
 		Engine.Reset();
+		// The game-services plugin keeps its local user and the best scores for the whole process:
+		// a new device begins signed out (on the first frame), so that a score counts only once
+		// the game itself has signed in.
+		if (NPBinding.GameServices.LocalUser.IsAuthenticated) NPBinding.GameServices.LocalUser.SignOut(null);
 		string dir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(dir);
 		Application.persistentDataPath = dir;

@@ -43,12 +43,9 @@ public class GameJobsTests : IDisposable
 	private static GameController Restart()
 	{
 		string dir = Application.persistentDataPath;
-		var log = TestSupport.CaptureLog(() =>
-		{
-			Program.Run("call System SaveState true");
-			TestSupport.StepUntil(() => false, 0.5f, 0.02f);
-		});
-		Assert.Contains(log, l => l.StartsWith("Successfully updated user data"));
+		Predicate<string> stored = l => l.StartsWith("Successfully updated user data");
+		var log = TestSupport.CaptureLog(() => Program.Run("call System SaveState true"), stored);
+		Assert.Contains(log, stored);
 		GameSupport.Quit();
 		return GameSupport.Start(dir);
 	}

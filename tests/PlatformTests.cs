@@ -17,12 +17,9 @@ public class PlatformTests
 		Program.Run("click Strains/Row0/startBtn");
 		Assert.True(TestSupport.StepUntil(() => game.gameState.totalCash > 0, 5), "tapping earned nothing");
 		double cash = game.gameState.totalCash;
-		var log = TestSupport.CaptureLog(() =>
-		{
-			Engine.SendToAll("OnApplicationPause", true);
-			TestSupport.StepUntil(() => false, 0.5f, 0.02f);
-		});
-		Assert.Contains(log, l => l.StartsWith("Successfully updated user data"));
+		Predicate<string> stored = l => l.StartsWith("Successfully updated user data");
+		var log = TestSupport.CaptureLog(() => Engine.SendToAll("OnApplicationPause", true), stored);
+		Assert.Contains(log, stored);
 		return cash;
 	}
 
@@ -106,11 +103,7 @@ public class PlatformTests
 	{
 		GameController game = GameSupport.Start();
 		Program.Run("call System OpenCloseShopGems");
-		var log = TestSupport.CaptureLog(() =>
-		{
-			Program.Run("call System BuyGems 0");
-			TestSupport.StepUntil(() => false, 0.5f);
-		});
+		var log = TestSupport.CaptureLog(() => Program.Run("call System BuyGems 0"), l => l == "Transaction State = FAILED");
 		Assert.Contains("Transaction State = FAILED", log);
 		Assert.Equal(0, game.gameState.gems);
 

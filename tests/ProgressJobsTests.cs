@@ -18,12 +18,9 @@ public class ProgressJobsTests : IDisposable
 	// A forced save, then frames until PlayFab has stored it: the local save and the cloud agree.
 	private static void SaveBoth()
 	{
-		var log = TestSupport.CaptureLog(() =>
-		{
-			Program.Run("call System SaveState true");
-			TestSupport.StepUntil(() => false, 0.5f, 0.02f);
-		});
-		Assert.Contains(log, l => l.StartsWith("Successfully updated user data"));
+		Predicate<string> stored = l => l.StartsWith("Successfully updated user data");
+		var log = TestSupport.CaptureLog(() => Program.Run("call System SaveState true"), stored);
+		Assert.Contains(log, stored);
 	}
 
 	// A new player's first forced save reloads the first cloud copy (DataVersion 1 is stored but

@@ -26,13 +26,20 @@ public static class TestSupport
 		return dir;
 	}
 
-	/// <summary>Collects what Debug.Log prints while the action runs.</summary>
-	public static List<string> CaptureLog(Action action)
+	/// <summary>
+	/// Collects what Debug.Log prints while the action runs and, given until, while frames are
+	/// stepped after it until a line matches (or the seconds run out).
+	/// </summary>
+	public static List<string> CaptureLog(Action action, Predicate<string> until = null, float seconds = 5)
 	{
 		var lines = new List<string>();
 		Action<string> add = l => { lock (lines) lines.Add(l); };
 		Debug.logged += add;
-		try { action(); }
+		try
+		{
+			action();
+			if (until != null) StepUntil(() => { lock (lines) return lines.Exists(until); }, seconds, 0.02f);
+		}
 		finally { Debug.logged -= add; }
 		return lines;
 	}

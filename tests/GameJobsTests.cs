@@ -43,9 +43,7 @@ public class GameJobsTests : IDisposable
 	private static GameController Restart()
 	{
 		string dir = Application.persistentDataPath;
-		Predicate<string> stored = l => l.StartsWith("Successfully updated user data");
-		var log = TestSupport.CaptureLog(() => Program.Run("call System SaveState true"), stored);
-		Assert.Contains(log, stored);
+		GameSupport.SaveToPlayFab();
 		GameSupport.Quit();
 		return GameSupport.Start(dir);
 	}

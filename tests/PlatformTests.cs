@@ -17,9 +17,7 @@ public class PlatformTests
 		Program.Run("click Strains/Row0/startBtn");
 		Assert.True(TestSupport.StepUntil(() => game.gameState.totalCash > 0, 5), "tapping earned nothing");
 		double cash = game.gameState.totalCash;
-		Predicate<string> stored = l => l.StartsWith("Successfully updated user data");
-		var log = TestSupport.CaptureLog(() => Engine.SendToAll("OnApplicationPause", true), stored);
-		Assert.Contains(log, stored);
+		GameSupport.SaveToPlayFab(() => Engine.SendToAll("OnApplicationPause", true));
 		return cash;
 	}
 

@@ -15,14 +15,6 @@ public class ProgressJobsTests : IDisposable
 
 	private static string Screen(string path) { return GameSupport.Screen(path); }
 
-	// A forced save, then frames until PlayFab has stored it: the local save and the cloud agree.
-	private static void SaveBoth()
-	{
-		Predicate<string> stored = l => l.StartsWith("Successfully updated user data");
-		var log = TestSupport.CaptureLog(() => Program.Run("call System SaveState true"), stored);
-		Assert.Contains(log, stored);
-	}
-
 	// A new player's first forced save reloads the first cloud copy (DataVersion 1 is stored but
 	// not kept; reported), so the restart tests play as a returning player.
 	private static GameController ReturningPlayer()
@@ -165,7 +157,7 @@ public class ProgressJobsTests : IDisposable
 		game.gameState.businesses[1].baseAmount = 10; // 600 every 3 s, automatic
 		game.gameState.businesses[1].automatic = true;
 		game.gameState.stopTime = GameController.UnixTimeNow() - 3 * 3600;
-		SaveBoth();
+		GameSupport.SaveToPlayFab();
 
 		game = GameSupport.Start(dir);
 		double earned = 3600 * 600; // 3 h / 3 s cycles
@@ -200,7 +192,7 @@ public class ProgressJobsTests : IDisposable
 		game.gameState.gems = 9;
 		game.gameState.businesses[2].baseAmount = 3;
 		Program.Run("call System AgreedPrivacy");
-		SaveBoth();
+		GameSupport.SaveToPlayFab();
 		GameSupport.Quit();
 		Assert.Equal(1234, PersistancePays.Load().totalCash);
 

@@ -91,6 +91,13 @@ public static class GameSupport
 		return text != null && go.activeInHierarchy ? text.text : null;
 	}
 
+	/// <summary>A forced save (or the given save), then frames until PlayFab has stored it.</summary>
+	public static void SaveToPlayFab(Action save = null)
+	{
+		Predicate<string> stored = l => l.StartsWith("Successfully updated user data");
+		Assert.Contains(TestSupport.CaptureLog(save ?? (() => Program.Run("call System SaveState true")), stored), stored);
+	}
+
 	/// <summary>Quits as the host does: OnApplicationQuit to every behaviour.</summary>
 	public static void Quit()
 	{

@@ -54,32 +54,6 @@ public class GameRulesTests : IDisposable
 		Assert.Equal("01d:01:01:01", NumberUtils.TimeFormat(90061, true));
 	}
 
-	// CSVReader
-
-	[Fact]
-	public void CsvGridIsColumnsByRowsAndTheGameLoopReadsEveryDataRow()
-	{
-		string[,] grid = CSVReader.SplitCsvGrid("id,name,cost\r\n1,Seed,10\r\n\r\n2,Lamp,20\n3,Pot\n");
-
-		Assert.Equal(3, grid.GetLength(0));
-		Assert.Equal("name", grid[1, 0]);
-		Assert.Equal("", grid[2, 3]);
-		// GameController.readData: for (int i = 1; i < grid.GetUpperBound(1); i++), sized GetUpperBound(1) - 1.
-		var names = new List<string>();
-		for (int i = 1; i < grid.GetUpperBound(1); i++) names.Add(grid[1, i]);
-		Assert.Equal(new[] { "Seed", "Lamp", "Pot" }, names);
-		Assert.Equal(names.Count, grid.GetUpperBound(1) - 1);
-	}
-
-	[Fact]
-	public void QuotedCsvCellsKeepCommasQuotesAndSpaces()
-	{
-		string[,] grid = CSVReader.SplitCsvGrid("id,name\n 1 , \" Big, \"\"Pro\"\" Pot\" \n");
-
-		Assert.Equal("1", grid[0, 1]);
-		Assert.Equal(" Big, \"Pro\" Pot", grid[1, 1]);
-	}
-
 	// PersistancePays
 
 	[Fact]

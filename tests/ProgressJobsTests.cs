@@ -15,15 +15,6 @@ public class ProgressJobsTests : IDisposable
 
 	private static string Screen(string path) { return GameSupport.Screen(path); }
 
-	// A new player's first forced save reloads the first cloud copy (DataVersion 1 is stored but
-	// not kept; reported), so the restart tests play as a returning player.
-	private static GameController ReturningPlayer()
-	{
-		GameSupport.Start();
-		GameSupport.Quit();
-		return GameSupport.Start(Application.persistentDataPath);
-	}
-
 	[Fact]
 	public void UpInSmokeResetsStrainsKeepsPlayerValuesAddsPuffAndCountsEveryReset()
 	{
@@ -152,7 +143,7 @@ public class ProgressJobsTests : IDisposable
 	[Fact]
 	public void ASaveStoppedHoursAgoPaysAtStartAndWelcomesBackWithTimeAndAmount()
 	{
-		GameController game = ReturningPlayer();
+		GameController game = GameSupport.Start();
 		string dir = Application.persistentDataPath;
 		game.gameState.businesses[1].baseAmount = 10; // 600 every 3 s, automatic
 		game.gameState.businesses[1].automatic = true;
@@ -171,7 +162,7 @@ public class ProgressJobsTests : IDisposable
 	[Fact]
 	public void SavesAreWrittenOnPlayPauseAndQuitAndARestartLoadsBoth()
 	{
-		GameController game = ReturningPlayer();
+		GameController game = GameSupport.Start();
 		string dir = Application.persistentDataPath;
 		string save = Path.Combine(dir, "savedGames.gd");
 		string items = Path.Combine(dir, "platformItems.gd");

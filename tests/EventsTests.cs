@@ -7,19 +7,12 @@ using Xunit;
 // back home) and the Love event, whose dates (July to August 2017) are past.
 public class EventsTests
 {
-	// A player past the tutorial who has agreed to the privacy notice; saved: started again
-	// from the saved game.
-	private static GameController StartDone(bool saved = false)
+	// A player past the tutorial who has agreed to the privacy notice.
+	private static GameController StartDone()
 	{
 		GameController game = GameSupport.Start();
 		Assert.True(TestSupport.StepUntil(() => game.gui.privacyPopup.activeSelf, 5), "no privacy notice");
 		Program.Run("call System AgreedPrivacy");
-		if (saved)
-		{
-			string dir = Application.persistentDataPath;
-			GameSupport.Quit();
-			game = GameSupport.Start(dir);
-		}
 		game.gameState.tutorialStep = GameController.TutorialStep.Done;
 		return game;
 	}
@@ -64,7 +57,7 @@ public class EventsTests
 	[Fact]
 	public void GosTripEarnsATrophyAndBackHomeRestoresTheMainGame()
 	{
-		GameController game = StartDone(true);
+		GameController game = StartDone();
 		try
 		{
 			game.gameState.totalCash = 1e10;

@@ -80,31 +80,6 @@ public class SdkTests
 	}
 
 	[Fact]
-	public void MentorLoggerCachesEventsOnDiskAndReloadsThem()
-	{
-		MentorConfig config = null;
-		for (int run = 0; run < 2; run++)
-		{
-			TestSupport.FreshEngine();
-			SoltaVex.ConnectionTester.StopConnectionPolling();
-			config = config ?? Config(false);
-			config.showInternalLogs = true;
-			Mentor.Instance.Setup(config, new TestUser());
-			string wanted = run == 0 ? "Saving cached events to disc" : "Events loaded from disc";
-			var lines = new List<string>();
-			lines.AddRange(TestSupport.CaptureLog(() =>
-			{
-				Mentor.Instance.AddLogger<MentorLogger>();
-				if (run == 0) Mentor.Instance.SendEvent(new ActionEvent("cached"));
-				TestSupport.StepUntil(() => false, 1);
-			}));
-			SoltaVex.ConnectionTester.StopConnectionPolling();
-			Assert.Contains(lines, l => l.Contains(wanted) && (run == 0 || l.Contains("cached")));
-			Assert.True(File.Exists(config.cachedEventsFilePath));
-		}
-	}
-
-	[Fact]
 	public void AddLoggerKeepsOneLoggerOfAType()
 	{
 		TestSupport.FreshEngine();

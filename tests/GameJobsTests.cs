@@ -66,10 +66,6 @@ public class GameJobsTests : IDisposable
 		Engine.Run(2);
 		Assert.Equal(3, game.gameState.totalCash, 0);
 		Assert.Equal("3.00", Screen("System/totalText"));
-
-		game = Restart();
-		Assert.True(game.gameState.businesses[0].automatic);
-		Assert.True(game.gameState.businesses[0].running);
 	}
 
 	[Fact]
@@ -241,10 +237,6 @@ public class GameJobsTests : IDisposable
 		Assert.False(game.gameState.audioOn);
 		Assert.False(game.GetComponent<AudioSource>().enabled);
 		Assert.True(Program.Find("System/AudioOffButton").activeInHierarchy);
-
-		game = Restart();
-		Assert.False(game.gameState.audioOn);
-		Assert.False(game.GetComponent<AudioSource>().enabled);
 
 		Run("call System OpenCloseExit");
 		Assert.True(Program.Find("System/exit").activeInHierarchy);

@@ -183,6 +183,7 @@ public class ProgressJobsTests : IDisposable
 		game.gameState.gems = 9;
 		game.gameState.businesses[2].baseAmount = 3;
 		Program.Run("call System AgreedPrivacy");
+		Program.Run("call System ToggleAudio");
 		GameSupport.SaveToPlayFab();
 		GameSupport.Quit();
 		Assert.Equal(1234, PersistancePays.Load().totalCash);
@@ -194,5 +195,7 @@ public class ProgressJobsTests : IDisposable
 		Assert.Equal(9, s.gems);
 		Assert.Equal(3, s.businesses[2].baseAmount);
 		Assert.True(game.gui.showedPrivacy);
+		// The start applies the saved audio setting.
+		Assert.False(game.GetComponent<AudioSource>().enabled);
 	}
 }

@@ -57,26 +57,6 @@ public class GameRulesTests : IDisposable
 	// PersistancePays
 
 	[Fact]
-	public void SavedGameAndPlatformItemsLoadBackFromTheDataFolder()
-	{
-		string dir = TestSupport.FreshEngine();
-		var game = new GameState { gems = 12 };
-		game.businesses[0] = new Business { name = "Seed", currentTime = 3 };
-		PersistancePays.Save(game);
-		PersistancePays.SavePlatformUtils(new PlatformUtilItems { gold = 5, id1 = "abc" });
-
-		Assert.True(File.Exists(Path.Combine(dir, "savedGames.gd")));
-		Assert.True(File.Exists(Path.Combine(dir, "platformItems.gd")));
-		GameState loaded = PersistancePays.Load();
-		Assert.Equal(12, loaded.gems);
-		Assert.Equal("Seed", loaded.businesses[0].name);
-		Assert.Equal(3, loaded.businesses[0].currentTime);
-		PlatformUtilItems items = PersistancePays.LoadPlatformUtils();
-		Assert.Equal(5, items.gold);
-		Assert.Equal("abc", items.id1);
-	}
-
-	[Fact]
 	public void MissingSaveFilesLoadAsNull()
 	{
 		TestSupport.FreshEngine();

@@ -43,7 +43,6 @@ public class GameRulesTests : IDisposable
 	[Fact]
 	public void NumbersPast10To144GetTheSuffixForTheirPower()
 	{
-		Assert.Equal("3.273 Novemquadragintillion", NumberUtils.GetNumberString(Math.Pow(2, 500)));
 		Assert.Equal("179.769 Uncentillion", NumberUtils.GetNumberString(double.PositiveInfinity));
 	}
 

@@ -1,5 +1,3 @@
-using System;
-using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -7,12 +5,8 @@ using Xunit;
 
 // Tapping and buying strains, milestone unlocks, trimmers and upgraders, cash and puff-puff
 // upgrades, and the screens, through the game as example/ runs it.
-public class GameJobsTests : IDisposable
+public class GameJobsTests : InvariantCultureTests
 {
-	private readonly CultureInfo culture = CultureInfo.CurrentCulture;
-	public GameJobsTests() { CultureInfo.CurrentCulture = CultureInfo.InvariantCulture; }
-	public void Dispose() { CultureInfo.CurrentCulture = culture; }
-
 	private const string Trimmers = "System/managers/trimmerPanel/ManagerItem(Clone)";
 	private const string Upgrades = "System/upgrades/upgradesPanel/UpgradeItem(Clone)";
 	private const string PuffUpgrades = "System/upgrades/upgradesPuffPanel/UpgradePuffItem(Clone)";

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using LitJson;
@@ -9,13 +8,8 @@ using SimpleJSON;
 using UnityEngine;
 using Xunit;
 
-public class GameRulesTests : IDisposable
+public class GameRulesTests : InvariantCultureTests
 {
-	// NumberUtils formats with the current culture, so these tests pin it.
-	private readonly CultureInfo culture = CultureInfo.CurrentCulture;
-	public GameRulesTests() { CultureInfo.CurrentCulture = CultureInfo.InvariantCulture; }
-	public void Dispose() { CultureInfo.CurrentCulture = culture; }
-
 	// NumberUtils
 
 	[Fact]

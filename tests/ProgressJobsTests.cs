@@ -1,5 +1,3 @@
-using System;
-using System.Globalization;
 using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
@@ -7,12 +5,8 @@ using Xunit;
 
 // Up in Smoke, gold shop and guano, gem upgrades, offline earnings and saving, through the game
 // as example/ runs it.
-public class ProgressJobsTests : IDisposable
+public class ProgressJobsTests : InvariantCultureTests
 {
-	private readonly CultureInfo culture = CultureInfo.CurrentCulture;
-	public ProgressJobsTests() { CultureInfo.CurrentCulture = CultureInfo.InvariantCulture; }
-	public void Dispose() { CultureInfo.CurrentCulture = culture; }
-
 	private static string Screen(string path) { return GameSupport.Screen(path); }
 
 	[Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Threading;
 using UnityEngine;
@@ -56,6 +57,17 @@ public static class TestSupport
 		}
 		return condition();
 	}
+}
+
+/// <summary>
+/// A test class whose tests run with the invariant culture: the game formats numbers with the
+/// current culture. The culture before is put back after each test.
+/// </summary>
+public abstract class InvariantCultureTests : IDisposable
+{
+	private readonly CultureInfo culture = CultureInfo.CurrentCulture;
+	protected InvariantCultureTests() { CultureInfo.CurrentCulture = CultureInfo.InvariantCulture; }
+	public void Dispose() { CultureInfo.CurrentCulture = culture; }
 }
 
 public class TestUser : SoltaVex.Mentor.IMentorUserData

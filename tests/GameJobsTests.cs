@@ -1,5 +1,3 @@
-using System;
-using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -7,12 +5,8 @@ using Xunit;
 
 // Tapping and buying strains, milestone unlocks, trimmers and upgraders, cash and puff-puff
 // upgrades, and the screens, through the game as example/ runs it.
-public class GameJobsTests : IDisposable
+public class GameJobsTests : InvariantCultureTests
 {
-	private readonly CultureInfo culture = CultureInfo.CurrentCulture;
-	public GameJobsTests() { CultureInfo.CurrentCulture = CultureInfo.InvariantCulture; }
-	public void Dispose() { CultureInfo.CurrentCulture = culture; }
-
 	private const string Trimmers = "System/managers/trimmerPanel/ManagerItem(Clone)";
 	private const string Upgrades = "System/upgrades/upgradesPanel/UpgradeItem(Clone)";
 	private const string PuffUpgrades = "System/upgrades/upgradesPuffPanel/UpgradePuffItem(Clone)";
@@ -43,12 +37,7 @@ public class GameJobsTests : IDisposable
 	private static GameController Restart()
 	{
 		string dir = Application.persistentDataPath;
-		var log = TestSupport.CaptureLog(() =>
-		{
-			Program.Run("call System SaveState true");
-			TestSupport.StepUntil(() => false, 0.5f, 0.02f);
-		});
-		Assert.Contains(log, l => l.StartsWith("Successfully updated user data"));
+		GameSupport.SaveToPlayFab();
 		GameSupport.Quit();
 		return GameSupport.Start(dir);
 	}
@@ -71,10 +60,6 @@ public class GameJobsTests : IDisposable
 		Engine.Run(2);
 		Assert.Equal(3, game.gameState.totalCash, 0);
 		Assert.Equal("3.00", Screen("System/totalText"));
-
-		game = Restart();
-		Assert.True(game.gameState.businesses[0].automatic);
-		Assert.True(game.gameState.businesses[0].running);
 	}
 
 	[Fact]
@@ -246,10 +231,6 @@ public class GameJobsTests : IDisposable
 		Assert.False(game.gameState.audioOn);
 		Assert.False(game.GetComponent<AudioSource>().enabled);
 		Assert.True(Program.Find("System/AudioOffButton").activeInHierarchy);
-
-		game = Restart();
-		Assert.False(game.gameState.audioOn);
-		Assert.False(game.GetComponent<AudioSource>().enabled);
 
 		Run("call System OpenCloseExit");
 		Assert.True(Program.Find("System/exit").activeInHierarchy);

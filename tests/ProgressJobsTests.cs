@@ -1,5 +1,3 @@
-using System;
-using System.Globalization;
 using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
@@ -7,33 +5,9 @@ using Xunit;
 
 // Up in Smoke, gold shop and guano, gem upgrades, offline earnings and saving, through the game
 // as example/ runs it.
-public class ProgressJobsTests : IDisposable
+public class ProgressJobsTests : InvariantCultureTests
 {
-	private readonly CultureInfo culture = CultureInfo.CurrentCulture;
-	public ProgressJobsTests() { CultureInfo.CurrentCulture = CultureInfo.InvariantCulture; }
-	public void Dispose() { CultureInfo.CurrentCulture = culture; }
-
 	private static string Screen(string path) { return GameSupport.Screen(path); }
-
-	// A forced save, then frames until PlayFab has stored it: the local save and the cloud agree.
-	private static void SaveBoth()
-	{
-		var log = TestSupport.CaptureLog(() =>
-		{
-			Program.Run("call System SaveState true");
-			TestSupport.StepUntil(() => false, 0.5f, 0.02f);
-		});
-		Assert.Contains(log, l => l.StartsWith("Successfully updated user data"));
-	}
-
-	// A new player's first forced save reloads the first cloud copy (DataVersion 1 is stored but
-	// not kept; reported), so the restart tests play as a returning player.
-	private static GameController ReturningPlayer()
-	{
-		GameSupport.Start();
-		GameSupport.Quit();
-		return GameSupport.Start(Application.persistentDataPath);
-	}
 
 	[Fact]
 	public void UpInSmokeResetsStrainsKeepsPlayerValuesAddsPuffAndCountsEveryReset()
@@ -163,12 +137,12 @@ public class ProgressJobsTests : IDisposable
 	[Fact]
 	public void ASaveStoppedHoursAgoPaysAtStartAndWelcomesBackWithTimeAndAmount()
 	{
-		GameController game = ReturningPlayer();
+		GameController game = GameSupport.Start();
 		string dir = Application.persistentDataPath;
 		game.gameState.businesses[1].baseAmount = 10; // 600 every 3 s, automatic
 		game.gameState.businesses[1].automatic = true;
 		game.gameState.stopTime = GameController.UnixTimeNow() - 3 * 3600;
-		SaveBoth();
+		GameSupport.SaveToPlayFab();
 
 		game = GameSupport.Start(dir);
 		double earned = 3600 * 600; // 3 h / 3 s cycles
@@ -182,7 +156,7 @@ public class ProgressJobsTests : IDisposable
 	[Fact]
 	public void SavesAreWrittenOnPlayPauseAndQuitAndARestartLoadsBoth()
 	{
-		GameController game = ReturningPlayer();
+		GameController game = GameSupport.Start();
 		string dir = Application.persistentDataPath;
 		string save = Path.Combine(dir, "savedGames.gd");
 		string items = Path.Combine(dir, "platformItems.gd");
@@ -203,7 +177,8 @@ public class ProgressJobsTests : IDisposable
 		game.gameState.gems = 9;
 		game.gameState.businesses[2].baseAmount = 3;
 		Program.Run("call System AgreedPrivacy");
-		SaveBoth();
+		Program.Run("call System ToggleAudio");
+		GameSupport.SaveToPlayFab();
 		GameSupport.Quit();
 		Assert.Equal(1234, PersistancePays.Load().totalCash);
 
@@ -214,5 +189,7 @@ public class ProgressJobsTests : IDisposable
 		Assert.Equal(9, s.gems);
 		Assert.Equal(3, s.businesses[2].baseAmount);
 		Assert.True(game.gui.showedPrivacy);
+		// The start applies the saved audio setting.
+		Assert.False(game.GetComponent<AudioSource>().enabled);
 	}
 }

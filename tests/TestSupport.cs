@@ -1,9 +1,11 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Threading;
 using UnityEngine;
+using VoxelBusters.NativePlugins;
 using Xunit;
 
 // The engine stand-in and Mentor are process-wide, so the tests run one at a time.
@@ -11,23 +13,34 @@ using Xunit;
 
 public static class TestSupport
 {
-	/// <summary>A fresh engine and a new empty data folder.</summary>
+	/// <summary>A fresh engine and a new empty data folder: a new device.</summary>
 	public static string FreshEngine()
 	{
 		Engine.Reset();
+		// The game-services plugin keeps its local user and the best scores for the whole process:
+		// a new device begins signed out (on the first frame), so that a score counts only once
+		// the game itself has signed in.
+		if (NPBinding.GameServices.LocalUser.IsAuthenticated) NPBinding.GameServices.LocalUser.SignOut(null);
 		string dir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(dir);
 		Application.persistentDataPath = dir;
 		return dir;
 	}
 
-	/// <summary>Collects what Debug.Log prints while the action runs.</summary>
-	public static List<string> CaptureLog(Action action)
+	/// <summary>
+	/// Collects what Debug.Log prints while the action runs and, given until, while frames are
+	/// stepped after it until a line matches (or the seconds run out).
+	/// </summary>
+	public static List<string> CaptureLog(Action action, Predicate<string> until = null, float seconds = 5)
 	{
 		var lines = new List<string>();
 		Action<string> add = l => { lock (lines) lines.Add(l); };
 		Debug.logged += add;
-		try { action(); }
+		try
+		{
+			action();
+			if (until != null) StepUntil(() => { lock (lines) return lines.Exists(until); }, seconds, 0.02f);
+		}
 		finally { Debug.logged -= add; }
 		return lines;
 	}
@@ -44,6 +57,17 @@ public static class TestSupport
 		}
 		return condition();
 	}
+}
+
+/// <summary>
+/// A test class whose tests run with the invariant culture: the game formats numbers with the
+/// current culture. The culture before is put back after each test.
+/// </summary>
+public abstract class InvariantCultureTests : IDisposable
+{
+	private readonly CultureInfo culture = CultureInfo.CurrentCulture;
+	protected InvariantCultureTests() { CultureInfo.CurrentCulture = CultureInfo.InvariantCulture; }
+	public void Dispose() { CultureInfo.CurrentCulture = culture; }
 }
 
 public class TestUser : SoltaVex.Mentor.IMentorUserData
@@ -77,6 +101,13 @@ public static class GameSupport
 		GameObject go = Program.Find(path);
 		UnityEngine.UI.Text text = go == null ? null : go.GetComponent<UnityEngine.UI.Text>();
 		return text != null && go.activeInHierarchy ? text.text : null;
+	}
+
+	/// <summary>A forced save (or the given save), then frames until PlayFab has stored it.</summary>
+	public static void SaveToPlayFab(Action save = null)
+	{
+		Predicate<string> stored = l => l.StartsWith("Successfully updated user data");
+		Assert.Contains(TestSupport.CaptureLog(save ?? (() => Program.Run("call System SaveState true")), stored), stored);
 	}
 
 	/// <summary>Quits as the host does: OnApplicationQuit to every behaviour.</summary>

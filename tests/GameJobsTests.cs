@@ -72,12 +72,12 @@ public class GameJobsTests : InvariantCultureTests
 		Assert.Equal(100000 - one, game.gameState.totalCash, 6);
 
 		Run("call System changeAmountMultiplier");
-		Assert.Equal("*10", Screen("Strains/Row0/buyAmtText"));
+		Assert.Equal("*10", Screen("Strains/Row0/unlocked/buyAmtText"));
 		double ten = game.getCostForNext(0, 10);
-		Assert.Equal(NumberUtils.GetNumberString(ten, false, true, 1000), Screen("Strains/Row0/buyText"));
+		Assert.Equal(NumberUtils.GetNumberString(ten, false, true, 1000), Screen("Strains/Row0/unlocked/buyText"));
 		double cash = game.gameState.totalCash;
 		Run("click Strains/Row0/buyBtn");
-		Assert.Equal("12", Screen("Strains/Row0/currentAmtLabel"));
+		Assert.Equal("12", Screen("Strains/Row0/unlocked/currentAmtLabel"));
 		Assert.Equal(cash - ten, game.gameState.totalCash, 6);
 
 		// 100 Maui Waui cost far more than the cash: nothing changes and the row stays locked.
@@ -94,7 +94,7 @@ public class GameJobsTests : InvariantCultureTests
 		Run("click Strains/Row1/buyBtn");
 		Assert.True(max > 1);
 		Assert.Equal(max, game.gameState.businesses[1].baseAmount);
-		Assert.Equal("" + max, Screen("Strains/Row1/currentAmtLabel"));
+		Assert.Equal("" + max, Screen("Strains/Row1/unlocked/currentAmtLabel"));
 		Assert.Null(Screen("Strains/Row1/locked/nameLabel"));
 	}
 

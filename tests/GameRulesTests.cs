@@ -41,6 +41,13 @@ public class GameRulesTests : InvariantCultureTests
 	}
 
 	[Fact]
+	public void BigNumbersShowTheirFifteenSignificantDigits()
+	{
+		Assert.Equal("1 Decillion", NumberUtils.GetNumberString(1e33));
+		Assert.Equal("3 Undecillion", NumberUtils.GetNumberString(3e36));
+	}
+
+	[Fact]
 	public void TimeFormatShowsDaysOnlyWhenAsked()
 	{
 		Assert.Equal("01:01:01", NumberUtils.TimeFormat(90061));

@@ -1,4 +1,5 @@
 using System.IO;
+using SoltaVex.Mentor;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -19,6 +20,8 @@ public class ProgressJobsTests : InvariantCultureTests
 		s.totalCash = 5000;
 		s.gems = 40;
 		s.businesses[1].baseAmount = 5;
+		Program.Run("click Strains/Row1/buyBtn");
+		Assert.Equal("6", Screen("Strains/Row1/unlocked/currentAmtLabel"));
 
 		Program.Run("call System OpenPuffPuf");
 		Assert.Equal("15", Screen("System/puffpuff/BigPuff/ResetBtn/ClaimTxt"));
@@ -29,6 +32,7 @@ public class ProgressJobsTests : InvariantCultureTests
 		Assert.Equal(15, s.ppp);
 		Assert.Equal(0, s.totalCash);
 		Assert.Equal(0, s.businesses[1].baseAmount);
+		Assert.Null(Screen("Strains/Row1/unlocked/currentAmtLabel"));
 		Assert.Equal(40, s.gems);
 		Assert.Equal(1, s.numResets);
 
@@ -154,23 +158,34 @@ public class ProgressJobsTests : InvariantCultureTests
 	}
 
 	[Fact]
-	public void SavesAreWrittenOnPlayPauseAndQuitAndARestartLoadsBoth()
+	public void APauseSavesEndsTheSessionAndPaysTheTimeAwayOnReturn()
+	{
+		GameController game = GameSupport.Start();
+		game.gameState.businesses[1].baseAmount = 10; // 600 every 3 s, automatic
+		game.gameState.businesses[1].automatic = true;
+		string items = Path.Combine(Application.persistentDataPath, "platformItems.gd");
+		File.Delete(items);
+		double cash = game.gameState.totalCash;
+		Mentor.Instance.AddLogger<DebugLogger>();
+		var log = TestSupport.CaptureLog(() => Program.Run("pause 3"));
+		Mentor.Instance.RemoveLogger<DebugLogger>();
+
+		Assert.True(File.Exists(items));
+		Assert.True(PersistancePays.Load().stopTime > 0);
+		Assert.Contains(log, l => l.Contains("sessionEnd") && l.Contains("Lost Focus"));
+		Assert.Equal(600, game.gameState.totalCash - cash);
+	}
+
+	[Fact]
+	public void SavesAreWrittenOnPlayAndQuitAndARestartLoadsBoth()
 	{
 		GameController game = GameSupport.Start();
 		string dir = Application.persistentDataPath;
 		string save = Path.Combine(dir, "savedGames.gd");
-		string items = Path.Combine(dir, "platformItems.gd");
 
 		// Autosave: a payout saves the local copy.
 		File.Delete(save);
 		Assert.True(TestSupport.StepUntil(() => (File.Exists(save) && PersistancePays.Load().totalCash > 0) || Program.Run("click Strains/Row0/startBtn") < 0, 5), "a payout did not save");
-
-		// Going to the background stamps the stop time into both files.
-		File.Delete(items);
-		Engine.SendToAll("OnApplicationPause", true);
-		Assert.True(File.Exists(items));
-		Assert.Equal(game.gameState.stopTime, PersistancePays.Load().stopTime);
-		Engine.SendToAll("OnApplicationPause", false);
 
 		game.gameState.totalCash = 1234;
 		game.gameState.gold = 7;

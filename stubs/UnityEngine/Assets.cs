@@ -1,4 +1,4 @@
-// Stand-in for Unity's assets and audio (Sprite, Texture2D, TextAsset, AudioClip, AudioSource),
+// Stand-in for Unity's assets and audio (Sprite, TextAsset, AudioClip, AudioSource),
 // Resources (the game's data files from a folder the host sets; missing art and sound are blank
 // placeholders) and JsonUtility (public fields of [Serializable] types, through System.Text.Json).
 using System;
@@ -10,9 +10,6 @@ using System.Text.Json;
 namespace UnityEngine
 {
 	public class Sprite : Object { }
-	public class Texture2D : Object { }
-	public class Font : Object { }
-	public class Material : Object { }
 
 	public class TextAsset : Object
 	{
@@ -27,10 +24,7 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public float volume = 1;
-		public bool loop, mute, playOnAwake = true;
-		public bool isPlaying { get; private set; }
-		public void Play() { isPlaying = enabled && clip != null; }
-		public void Stop() { isPlaying = false; }
+		public void Play() { }
 		public void PlayOneShot(AudioClip clip) { if (clip == null) Debug.LogWarning("PlayOneShot was called with a null AudioClip."); }
 	}
 

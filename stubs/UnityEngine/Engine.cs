@@ -33,7 +33,6 @@ namespace UnityEngine
 		public static void Step(float deltaTime)
 		{
 			Time.frameCount++;
-			Time.unscaledDeltaTime = deltaTime;
 			Time.deltaTime = deltaTime * Time.timeScale;
 			Time.time += Time.deltaTime;
 			Input.BeginFrame();
@@ -177,7 +176,6 @@ namespace UnityEngine
 				else if (endOfFrame) ready = false;
 				else if (w == null) ready = c.frame < Time.frameCount;
 				else if (w is WaitForSeconds) ready = Time.time >= c.resumeAt;
-				else if (w is WaitForSecondsRealtime) ready = Time.realtimeSinceStartup >= c.resumeAt;
 				else if (w is Coroutine inner) ready = inner.done;
 				else if (w is CustomYieldInstruction custom) ready = !custom.keepWaiting;
 				else if (w is AsyncOperation op) ready = op.isDone;
@@ -207,7 +205,6 @@ namespace UnityEngine
 				c.waitingOn = y;
 				c.frame = Time.frameCount;
 				if (y is WaitForSeconds ws) c.resumeAt = Time.time + ws.seconds;
-				if (y is WaitForSecondsRealtime wr) c.resumeAt = Time.realtimeSinceStartup + wr.waitTime;
 				return;
 			}
 		}
@@ -347,7 +344,7 @@ namespace UnityEngine
 
 		private static GameObject CloneTree(GameObject source, Dictionary<Object, Object> map)
 		{
-			var copy = new GameObject(source.name) { tag = source.tag, placeholder = source.placeholder };
+			var copy = new GameObject(source.name) { placeholder = source.placeholder };
 			copy.SetActive(source.activeSelf || source.asset);
 			map[source] = copy;
 			map[source.transform] = copy.transform;
@@ -377,7 +374,7 @@ namespace UnityEngine
 			if (from is RectTransform rf && to is RectTransform rt)
 			{
 				rt.anchoredPosition = rf.anchoredPosition; rt.sizeDelta = rf.sizeDelta;
-				rt.anchorMin = rf.anchorMin; rt.anchorMax = rf.anchorMax; rt.pivot = rf.pivot;
+				rt.pivot = rf.pivot;
 			}
 		}
 
@@ -436,12 +433,6 @@ namespace UnityEngine
 	{
 		internal readonly float seconds;
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
-	}
-
-	public sealed class WaitForSecondsRealtime : YieldInstruction
-	{
-		internal readonly float waitTime;
-		public WaitForSecondsRealtime(float time) { waitTime = time; }
 	}
 
 	public sealed class WaitForEndOfFrame : YieldInstruction { }

@@ -9,13 +9,11 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
-	public delegate void UnityAction<T0>(T0 arg0);
 
 	public class UnityEvent
 	{
 		private readonly List<UnityAction> listeners = new List<UnityAction>();
 		public void AddListener(UnityAction call) { listeners.Add(call); }
-		public void RemoveListener(UnityAction call) { listeners.Remove(call); }
 		public void RemoveAllListeners() { listeners.Clear(); }
 		public void Invoke() { foreach (UnityAction call in listeners.ToArray()) call(); }
 	}
@@ -31,7 +29,7 @@ namespace UnityEngine.EventSystems
 	public class EventSystem : MonoBehaviour
 	{
 		private static EventSystem _current;
-		public static EventSystem current { get { return _current; } set { _current = value; } }
+		public static EventSystem current { get { return _current; } }
 		void OnEnable() { if (_current == null) _current = this; }
 	}
 
@@ -59,23 +57,18 @@ namespace UnityEngine.UI
 	public class Graphic : Behaviour
 	{
 		public Color color = Color.white;
-		public bool raycastTarget = true;
 	}
 
 	public class Text : Graphic
 	{
 		public string text = "";
 		public int fontSize = 14;
-		public Font font;
 	}
 
 	public class Image : Graphic
 	{
-		public enum Type { Simple, Sliced, Tiled, Filled }
 		public Sprite sprite;
 		public float fillAmount = 1;
-		public bool preserveAspect;
-		public Type type;
 	}
 
 	public class Selectable : Behaviour
@@ -100,14 +93,12 @@ namespace UnityEngine.UI
 	public class Outline : Behaviour
 	{
 		public Vector2 effectDistance = new Vector2(1, -1);
-		public Color effectColor = Color.black;
 	}
 
 	public class ScrollRect : Behaviour
 	{
 		public RectTransform content;
 		public float verticalNormalizedPosition;
-		public float horizontalNormalizedPosition;
 	}
 
 	public class GridLayoutGroup : Behaviour

@@ -11,10 +11,9 @@ namespace UnityEngine
 	{
 		internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
 		public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value)); }
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 	}
 
-	public class WWW : CustomYieldInstruction, IDisposable
+	public class WWW : CustomYieldInstruction
 	{
 		private static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 		private volatile bool _isDone;
@@ -23,7 +22,6 @@ namespace UnityEngine
 
 		public WWW(string url, WWWForm form)
 		{
-			this.url = url;
 			HttpRequestMessage request = form == null
 				? new HttpRequestMessage(HttpMethod.Get, url)
 				: new HttpRequestMessage(HttpMethod.Post, url) { Content = new FormUrlEncodedContent(form.fields) };
@@ -36,8 +34,7 @@ namespace UnityEngine
 			{
 				using (HttpResponseMessage response = await client.SendAsync(request))
 				{
-					bytes = await response.Content.ReadAsByteArrayAsync();
-					text = System.Text.Encoding.UTF8.GetString(bytes);
+					text = System.Text.Encoding.UTF8.GetString(await response.Content.ReadAsByteArrayAsync());
 					if (!response.IsSuccessStatusCode) error = (int)response.StatusCode + " " + response.ReasonPhrase;
 				}
 			}
@@ -45,19 +42,14 @@ namespace UnityEngine
 			{
 				error = e.InnerException != null ? e.InnerException.Message : e.Message;
 				text = "";
-				bytes = new byte[0];
 			}
 			_isDone = true;
 		}
 
-		public string url { get; private set; }
-		public bool isDone { get { return _isDone; } }
 		public string error { get; private set; }
 		public string text { get; private set; } = "";
-		public byte[] bytes { get; private set; }
 		public override bool keepWaiting { get { return !_isDone; } }
 
 		public static string EscapeURL(string s) { return HttpUtility.UrlEncode(s); }
-		public void Dispose() { }
 	}
 }

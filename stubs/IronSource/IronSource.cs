@@ -91,9 +91,6 @@ public class IronSource
 public static class IronSourceAdUnits
 {
 	public const string REWARDED_VIDEO = "rewardedvideo";
-	public const string INTERSTITIAL = "interstitial";
-	public const string OFFERWALL = "offerwall";
-	public const string BANNER = "banner";
 }
 
 public static class IronSourceEvents
@@ -138,8 +135,6 @@ public class IronSourceError
 		description = errorDescription;
 	}
 
-	public int getCode() { return code; }
-	public string getDescription() { return description; }
 	public override string ToString() { return code + " : " + description; }
 }
 
@@ -156,8 +151,5 @@ public class IronSourcePlacement
 		this.rewardAmount = rewardAmount;
 	}
 
-	public string getPlacementName() { return placementName; }
-	public string getRewardName() { return rewardName; }
-	public int getRewardAmount() { return rewardAmount; }
 	public override string ToString() { return placementName + " : " + rewardName + " : " + rewardAmount; }
 }

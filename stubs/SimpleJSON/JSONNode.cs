@@ -7,9 +7,7 @@ namespace SimpleJSON
 {
 	public enum JSONBinaryTag
 	{
-		Array = 1,
-		Class = 2,
-		Value = 3
+		Array = 1
 	}
 
 	public class JSONNode
@@ -28,9 +26,7 @@ namespace SimpleJSON
 
 	public class JSONLazyCreator : JSONNode
 	{
-		private readonly JSONNode m_Node;
-
-		public JSONLazyCreator(JSONNode aNode) { m_Node = aNode; }
+		public JSONLazyCreator(JSONNode aNode) { }
 
 		public override string ToString() { return ""; }
 		public override string ToString(string aPrefix) { return ""; }

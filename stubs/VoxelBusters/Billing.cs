@@ -14,9 +14,7 @@ namespace VoxelBusters.NativePlugins
 	public enum eBillingTransactionState
 	{
 		PURCHASED,
-		FAILED,
-		RESTORED,
-		REFUNDED
+		FAILED
 	}
 
 	public enum eBillingTransactionVerificationState
@@ -30,11 +28,9 @@ namespace VoxelBusters.NativePlugins
 	{
 		public delegate void RequestForBillingProductsCompletion(BillingProduct[] _products, string _error);
 		public delegate void ProductPurchaseCompletion(BillingTransaction _transaction);
-		public delegate void RestorePurchasesCompletion(BillingTransaction[] _transactions, string _error);
 
 		public static event RequestForBillingProductsCompletion DidFinishRequestForBillingProductsEvent;
 		public static event ProductPurchaseCompletion DidFinishProductPurchaseEvent;
-		public static event RestorePurchasesCompletion DidFinishRestoringPurchasesEvent;
 
 		/// <summary>For tests only: when true a purchase succeeds. Nothing else may set it.</summary>
 		public static bool purchasesSucceed = false;
@@ -77,9 +73,7 @@ namespace VoxelBusters.NativePlugins
 
 		public void RestoreCompletedTransactions()
 		{
-			BillingTransaction[] restored = purchased.Select(t => t.Restored()).ToArray();
-			Debug.Log("Billing.RestoreCompletedTransactions count=" + restored.Length);
-			NPCallbacks.Later(() => DidFinishRestoringPurchasesEvent?.Invoke(restored, null));
+			Debug.Log("Billing.RestoreCompletedTransactions count=" + purchased.Count);
 		}
 
 		public bool IsProductPurchased(string _productIdentifier)
@@ -148,13 +142,6 @@ namespace VoxelBusters.NativePlugins
 			TransactionIdentifier = null;
 			TransactionReceipt = null;
 			Error = error;
-		}
-
-		internal BillingTransaction Restored()
-		{
-			var copy = (BillingTransaction)MemberwiseClone();
-			copy.TransactionState = eBillingTransactionState.RESTORED;
-			return copy;
 		}
 
 		/// <summary>The game's own receipt check is done: records its verdict.</summary>

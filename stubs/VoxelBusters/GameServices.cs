@@ -11,15 +11,11 @@ namespace VoxelBusters.NativePlugins
 {
 	public enum eLeaderboardTimeScope
 	{
-		TODAY,
-		WEEK,
-		ALL_TIME
+		TODAY
 	}
 
 	public enum eLeaderboardPageDirection
 	{
-		NEXT,
-		PREVIOUS
 	}
 
 	public class GameServices
@@ -56,7 +52,6 @@ namespace VoxelBusters.NativePlugins
 			{
 				Achievement achievement = CreateAchievementWithGlobalID(_achievementID);
 				achievement.PercentageCompleted = Math.Max(achievement.PercentageCompleted, _percentageCompleted);
-				achievement.LastReportedDate = DateTime.Now;
 				achievements[_achievementID] = achievement;
 			}
 			NPCallbacks.Later(() => _onCompletion?.Invoke(error == null, error));
@@ -206,7 +201,6 @@ namespace VoxelBusters.NativePlugins
 		public User User { get; private set; }
 		public long Value { get; private set; }
 		public int Rank { get; private set; }
-		public DateTime Date { get; private set; }
 
 		internal Score(string leaderboardGlobalID, User user, long value)
 		{
@@ -214,7 +208,6 @@ namespace VoxelBusters.NativePlugins
 			User = user;
 			Value = value;
 			Rank = 1;
-			Date = DateTime.Now;
 		}
 
 		public override string ToString()
@@ -228,7 +221,6 @@ namespace VoxelBusters.NativePlugins
 		public string GlobalID { get; private set; }
 		public double PercentageCompleted { get; internal set; }
 		public bool IsCompleted { get { return PercentageCompleted >= 100; } }
-		public DateTime LastReportedDate { get; internal set; }
 
 		internal Achievement(string globalID) { GlobalID = globalID; }
 

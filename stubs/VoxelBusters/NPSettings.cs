@@ -42,6 +42,5 @@ namespace VoxelBusters.NativePlugins
 		public string GlobalID;
 
 		public IDContainer() { }
-		public IDContainer(string globalID) { GlobalID = globalID; }
 	}
 }

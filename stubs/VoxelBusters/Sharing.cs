@@ -4,7 +4,6 @@ namespace VoxelBusters.NativePlugins
 {
 	public enum eShareResult
 	{
-		CLOSED,
-		COMPLETED
+		CLOSED
 	}
 }

@@ -24,15 +24,9 @@ namespace PlayFab.ClientModels
 		public Dictionary<string, object> Body;
 	}
 
-	public class WriteEventResponse
-	{
-		public string EventId;
-	}
+	public class WriteEventResponse { }
 
-	public class GetPlayerStatisticsRequest
-	{
-		public List<string> StatisticNames;
-	}
+	public class GetPlayerStatisticsRequest { }
 
 	public class GetPlayerStatisticsResult
 	{
@@ -101,12 +95,7 @@ namespace PlayFab.ClientModels
 		public int Amount;
 	}
 
-	public class ModifyUserVirtualCurrencyResult
-	{
-		public string VirtualCurrency;
-		public int BalanceChange;
-		public int Balance;
-	}
+	public class ModifyUserVirtualCurrencyResult { }
 
 	public class GetTitleDataRequest { }
 

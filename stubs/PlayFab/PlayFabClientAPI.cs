@@ -1,12 +1,12 @@
 // Stand-in for the PlayFab client SDK (PlayFabClientAPI, PlayFabError): no service is reached.
 // Logging in with an Android device id gives a PlayFab id derived from that id (the same id for
-// the same device, run after run); user data, statistics, virtual currency, linked custom id and
-// written events are kept per player in one file, playfab-standin.json under
-// Application.persistentDataPath, read and written with System.Text.Json at every call (a test
-// may write it; a "TitleData" object in it answers GetTitleData). Each call is answered on a later
-// frame by a coroutine of a hidden MonoBehaviour that survives scene loads; the session lives on
-// that object, so a fresh engine (Engine.Reset) is a fresh app that must log in again. A call
-// other than the login, made while not logged in, fails with NotAuthenticated.
+// the same device, run after run); user data, statistics and virtual currency are kept per
+// player in one file, playfab-standin.json under Application.persistentDataPath, read and written
+// with System.Text.Json at every call (a test may write it; a "TitleData" object in it answers
+// GetTitleData). Each call is answered on a later frame by a coroutine of a hidden MonoBehaviour
+// that survives scene loads; the session lives on that object, so a fresh engine (Engine.Reset)
+// is a fresh app that must log in again. A call other than the login, made while not logged in,
+// fails with NotAuthenticated.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -20,7 +20,7 @@ using UnityEngine;
 
 namespace PlayFab
 {
-	public enum PlayFabErrorCode { Unknown, InvalidParams, AccountNotFound, NotAuthenticated }
+	public enum PlayFabErrorCode { InvalidParams, NotAuthenticated }
 
 	public class PlayFabError
 	{
@@ -53,20 +53,9 @@ namespace PlayFab
 
 		private class Player
 		{
-			public string AndroidDeviceId;
-			public string CustomId;
 			public Dictionary<string, string> Data = new Dictionary<string, string>();
 			public Dictionary<string, int> Statistics = new Dictionary<string, int>();
 			public Dictionary<string, int> VirtualCurrency = new Dictionary<string, int>();
-			public List<PlayerEvent> Events = new List<PlayerEvent>();
-		}
-
-		private class PlayerEvent
-		{
-			public string EventId;
-			public string EventName;
-			public DateTime Timestamp;
-			public Dictionary<string, object> Body;
 		}
 
 		private static readonly JsonSerializerOptions json = new JsonSerializerOptions { IncludeFields = true, WriteIndented = true };
@@ -78,12 +67,10 @@ namespace PlayFab
 		{
 			Call(false, resultCallback, errorCallback, (store, session) =>
 			{
-				Require(request.TitleId, "TitleId");
 				Require(request.AndroidDeviceId, "AndroidDeviceId");
 				string id = IdFor(request.AndroidDeviceId);
 				bool created = !store.Players.ContainsKey(id);
-				if (created && request.CreateAccount != true) throw new Refused(PlayFabErrorCode.AccountNotFound, "User not found");
-				if (created) store.Players[id] = new Player { AndroidDeviceId = request.AndroidDeviceId };
+				if (created) store.Players[id] = new Player();
 				runner.playFabId = id;
 				return new LoginResult { PlayFabId = id, NewlyCreated = created };
 			});
@@ -93,10 +80,7 @@ namespace PlayFab
 		{
 			Call(true, resultCallback, errorCallback, (store, session) =>
 			{
-				string id = string.IsNullOrEmpty(request.PlayFabId) ? session : request.PlayFabId;
-				if (id != session && !store.Players.ContainsKey(id)) throw new Refused(PlayFabErrorCode.AccountNotFound, "User not found");
-				var data = PlayerOf(store, id).Data
-					.Where(pair => request.Keys == null || request.Keys.Contains(pair.Key))
+				var data = PlayerOf(store, session).Data
 					.ToDictionary(pair => pair.Key, pair => new UserDataRecord { Value = pair.Value });
 				return new GetUserDataResult { Data = data };
 			});
@@ -121,7 +105,6 @@ namespace PlayFab
 			Call(true, resultCallback, errorCallback, (store, session) =>
 			{
 				var statistics = PlayerOf(store, session).Statistics
-					.Where(pair => request.StatisticNames == null || request.StatisticNames.Count == 0 || request.StatisticNames.Contains(pair.Key))
 					.Select(pair => new StatisticValue { StatisticName = pair.Key, Value = pair.Value })
 					.ToList();
 				return new GetPlayerStatisticsResult { Statistics = statistics };
@@ -132,8 +115,6 @@ namespace PlayFab
 		{
 			Call(true, resultCallback, errorCallback, (store, session) =>
 			{
-				if (request.Statistics == null || request.Statistics.Count == 0) throw new Refused(PlayFabErrorCode.InvalidParams, "Statistics is required");
-				foreach (StatisticUpdate update in request.Statistics) Require(update.StatisticName, "StatisticName");
 				Player player = PlayerOf(store, session);
 				foreach (StatisticUpdate update in request.Statistics) player.Statistics[update.StatisticName] = update.Value;
 				return new UpdatePlayerStatisticsResult();
@@ -142,23 +123,12 @@ namespace PlayFab
 
 		public static void WritePlayerEvent(WriteClientPlayerEventRequest request, Action<WriteEventResponse> resultCallback, Action<PlayFabError> errorCallback)
 		{
-			Call(true, resultCallback, errorCallback, (store, session) =>
-			{
-				Require(request.EventName, "EventName");
-				var written = new PlayerEvent { EventId = Guid.NewGuid().ToString("N"), EventName = request.EventName, Timestamp = DateTime.UtcNow, Body = request.Body };
-				PlayerOf(store, session).Events.Add(written);
-				return new WriteEventResponse { EventId = written.EventId };
-			});
+			Call(true, resultCallback, errorCallback, (store, session) => new WriteEventResponse());
 		}
 
 		public static void LinkCustomID(LinkCustomIDRequest request, Action<LinkCustomIDResult> resultCallback, Action<PlayFabError> errorCallback)
 		{
-			Call(true, resultCallback, errorCallback, (store, session) =>
-			{
-				Require(request.CustomId, "CustomId");
-				PlayerOf(store, session).CustomId = request.CustomId;
-				return new LinkCustomIDResult();
-			});
+			Call(true, resultCallback, errorCallback, (store, session) => new LinkCustomIDResult());
 		}
 
 		public static void AddUserVirtualCurrency(AddUserVirtualCurrencyRequest request, Action<ModifyUserVirtualCurrencyResult> resultCallback, Action<PlayFabError> errorCallback)
@@ -179,12 +149,10 @@ namespace PlayFab
 
 		private static ModifyUserVirtualCurrencyResult ChangeCurrency(Player player, string currency, int amount, int sign)
 		{
-			Require(currency, "VirtualCurrency");
-			if (amount < 0) throw new Refused(PlayFabErrorCode.InvalidParams, "Amount must not be negative");
 			player.VirtualCurrency.TryGetValue(currency, out int before);
 			int after = (int)Math.Clamp((long)before + sign * (long)amount, int.MinValue, int.MaxValue);
 			player.VirtualCurrency[currency] = after;
-			return new ModifyUserVirtualCurrencyResult { VirtualCurrency = currency, BalanceChange = after - before, Balance = after };
+			return new ModifyUserVirtualCurrencyResult();
 		}
 
 		// The call is checked against the session it was made in and answered on a later frame.

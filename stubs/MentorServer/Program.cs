@@ -2,8 +2,8 @@
 // and tests: listens on http://127.0.0.1:PORT/ only. A POST to .../logBatchEvent/ has its batch
 // signature and each event's signature checked with the app secret by the SDK's own rule
 // (HMACAuthenticator/QueryWriter), its events printed, and the answer is
-// {"authentication":<all signatures good>,"success":<parsed and stored>}; only authenticated
-// batches are stored. GET answers a page that ConnectionTester's check accepts.
+// {"authentication":<all signatures good>,"success":<parsed and authenticated>}. GET answers a
+// page that ConnectionTester's check accepts.
 // Usage: MentorServer [--port 8085] [--secret SECRET]
 using System;
 using System.Collections;
@@ -20,7 +20,6 @@ public static class Program
 	// The secret the game's PlatformUtils.StartAnalytics sets (its release placeholder).
 	private const string DefaultSecret = "YOUR_MENTOR_APP_SECRET";
 	private const string Page = "<!doctype html><html itemscope itemtype=\"http://schema.org/WebPage\"><head><title>Mentor stand-in</title></head><body>Mentor events server stand-in</body></html>";
-	private static readonly List<Hashtable> stored = new List<Hashtable>();
 	private static string secret = DefaultSecret;
 
 	public static int Main(string[] args)
@@ -66,7 +65,6 @@ public static class Program
 				foreach (string key in form.AllKeys) if (key != null) fields[key] = form[key];
 				auth = SignatureOk(fields);
 				JsonData events = JsonMapper.ToObject(form["events"]);
-				var batch = new List<Hashtable>();
 				for (int i = 0; i < events.Count; i++)
 				{
 					var ev = new Hashtable();
@@ -77,14 +75,13 @@ public static class Program
 					}
 					bool evOk = SignatureOk(ev);
 					auth &= evOk;
-					batch.Add(ev);
 					var keys = new List<string>();
 					foreach (string k in ev.Keys) keys.Add(k);
 					keys.Sort(StringComparer.Ordinal);
 					Console.WriteLine("event " + ev["event"] + " user " + UserId(ev) + " signature " + (evOk ? "ok" : "BAD") + " keys " + string.Join(",", keys));
 				}
-				if (auth) { stored.AddRange(batch); success = true; }
-				Console.WriteLine("batch of " + events.Count + " from app " + form["appId"] + ": authentication " + auth + ", success " + success + ", stored " + stored.Count);
+				success = auth;
+				Console.WriteLine("batch of " + events.Count + " from app " + form["appId"] + ": authentication " + auth + ", success " + success);
 			}
 			catch (Exception e)
 			{

@@ -30,7 +30,6 @@ namespace LitJson
     [Flags]
     public enum JsonIgnoreWhen
     {
-        Never = 0,
         Serializing = 1,
         Deserializing = 2
     }

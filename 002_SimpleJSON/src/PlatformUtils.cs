@@ -138,6 +138,7 @@ public class PlatformUtils : MonoBehaviour
 			ppi.id3 = ScheduleLocalNotification(CreateNotification("Pssst... Don't forget there is a lot of cash waiting for you. Head back and spend those High Profits!", 7*60*60*24, eNotificationRepeatInterval.NONE));
 			ppi.id4 = ScheduleLocalNotification(CreateNotification("You have been earning some major cake while away. Go check it out now!", 14*60*60*24, eNotificationRepeatInterval.NONE));
 			ppi.id5 = ScheduleLocalNotification(CreateNotification("You're stinkin' rich man...", 25*60*60*24, eNotificationRepeatInterval.NONE));
+			PersistancePays.SavePlatformUtils(ppi);
 
 			var ex = OneSignal.StartInit ("YOUR_ONESIGNAL_APP_ID", "YOUR_GOOGLE_PROJECT_NUMBER");
 			if (pn == null) {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using LitJson;
@@ -24,6 +25,8 @@ public class GameRulesTests : InvariantCultureTests
 	{
 		Assert.Equal("1.23", NumberUtils.GetNumberString(1234567, false, true));
 		Assert.Equal("Million", NumberUtils.GetNumberString(1234567, true));
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		Assert.Equal("1,23", NumberUtils.GetNumberString(1234567, false, true));
 	}
 
 	[Fact]
@@ -57,7 +60,7 @@ public class GameRulesTests : InvariantCultureTests
 	// PersistancePays
 
 	[Fact]
-	public void MissingSaveFilesLoadAsNull()
+	public void MissingEmptyOrCorruptSaveFilesLoadAsNullAndTheNextSaveWrites()
 	{
 		TestSupport.FreshEngine();
 		GameState game = null;
@@ -66,6 +69,15 @@ public class GameRulesTests : InvariantCultureTests
 		Assert.Null(game);
 		Assert.Contains("savedGames not found.", log);
 		Assert.Null(PersistancePays.LoadPlatformUtils());
+
+		string save = Path.Combine(Application.persistentDataPath, "savedGames.gd");
+		foreach (byte[] bytes in new[] { new byte[0], new byte[] { 1, 2, 3 } })
+		{
+			File.WriteAllBytes(save, bytes);
+			Assert.Null(PersistancePays.Load());
+			PersistancePays.Save(new GameState { gems = 5 });
+			Assert.Equal("5", PersistancePays.Load().TurnToDict()["gems"]);
+		}
 	}
 
 	// ObjectCopier

@@ -60,6 +60,24 @@ public class PlatformTests
 		finally { SystemInfo.deviceUniqueIdentifier = device; }
 	}
 
+	[Fact]
+	public void AUserDataFetchThatNeverAnswersStartsTheLocalGameAndSaysSo()
+	{
+		TestSupport.FreshEngine();
+		string dir = Application.persistentDataPath;
+		GameController.started = GameController.MODE_GOT = GameController.SPECIAL_EVENT = false;
+		Scenes.Register();
+		UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+		GameController game = null;
+		Assert.True(TestSupport.StepUntil(() => (game = UnityEngine.Object.FindObjectOfType<GameController>()) != null && game.platformUtils != null && !string.IsNullOrEmpty(game.platformUtils.PlayFabId), 15), "no login");
+		// Logged in, then the service stops answering.
+		File.WriteAllText(Path.Combine(dir, "playfab-standin.json"), "down");
+		for (int i = 0; i < 120 && !game.loaded; i++) Engine.Step(1f);
+		Assert.True(game.loaded, "the game did not load");
+		Assert.NotNull(game.gameState);
+		Assert.Equal("Problem Connecting!", Program.Find("System/confirmSmall/Title").GetComponent<UnityEngine.UI.Text>().text);
+	}
+
 	private static void SetResetStatistic(string dir)
 	{
 		string store = Path.Combine(dir, "playfab-standin.json");
@@ -126,6 +144,26 @@ public class PlatformTests
 	}
 
 	[Fact]
+	public void AVideoClosedBeforeItsRewardGivesTheSoundBack()
+	{
+		GameController game = GameSupport.Start();
+		IronSource.closedBeforeReward = true;
+		try
+		{
+			var log = TestSupport.CaptureLog(() =>
+			{
+				Program.Run("call System OpenVideoad");
+				Program.Run("click System/confirmVideo/YesBtn");
+			}, l => l == "IronSource Video End");
+			Assert.Contains("IronSource Video End", log);
+		}
+		finally { IronSource.closedBeforeReward = false; }
+		Assert.True(UnityEngine.Object.FindObjectsOfType<AudioSource>()[1].enabled, "the game sound stayed off");
+		Assert.False(game.platformUtils.goingToBackgroundForAd);
+		Assert.False(game.gui.videoTimer.activeInHierarchy);
+	}
+
+	[Fact]
 	public void TradedGoldIsReportedAndTheLeaderboardAndAchievementsShow()
 	{
 		GameController game = GameSupport.Start();
@@ -160,7 +198,7 @@ public class PlatformTests
 	}
 
 	[Fact]
-	public void TheAllStrainsGoalOf25AsksForAReview()
+	public void TheAllStrainsGoalOf25AsksForAReviewAndALaterGoalCountsForAStrainWithNoBonusLeft()
 	{
 		GameController game = GameSupport.Start();
 		game.gameState.tutorialStep = GameController.TutorialStep.Done;
@@ -170,5 +208,11 @@ public class PlatformTests
 		Engine.Run(0.1f);
 		var log = TestSupport.CaptureLog(() => Program.Run("click Strains/Row0/buyBtn"));
 		Assert.Contains(log, l => l.StartsWith("RateMyApp.AskForReviewNow"));
+
+		// Strain 0 has earned all its own bonuses; its buy completes the all-strains 50.
+		for (int i = 0; i < game.gameState.businesses.Length; i++) game.gameState.businesses[i].baseAmount = i == 0 ? 49 : 50;
+		game.gameState.businesses[0].nextBonusIndex = -1;
+		Program.Run("click Strains/Row0/buyBtn");
+		Assert.Equal(100, game.gameState.nextEntrepreneurUnlock);
 	}
 }

@@ -174,6 +174,9 @@ public class ProgressJobsTests : InvariantCultureTests
 		Assert.True(PersistancePays.Load().stopTime > 0);
 		Assert.Contains(log, l => l.Contains("sessionEnd") && l.Contains("Lost Focus"));
 		Assert.Equal(600, game.gameState.totalCash - cash);
+		// A second resume, with nothing paused between, pays nothing more.
+		Engine.SendToAll("OnApplicationPause", false);
+		Assert.Equal(600, game.gameState.totalCash - cash);
 	}
 
 	[Fact]

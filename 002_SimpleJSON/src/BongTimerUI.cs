@@ -46,10 +46,10 @@ public class BongTimerUI : MonoBehaviour
 			return;
 		}
 		gameController.soundManager.PlayTransition();
-		UpdateUI();
 		// Each tap restarts the countdown. The value is .1 rather than 0 because tokeTime > 0 is
 		// what marks the bonus as active.
 		tokeTime = .1f;
+		UpdateUI();
 	}
 
 	/// <summary>

@@ -456,7 +456,7 @@ public class BusinessUI : MonoBehaviour
 			return;
 		}
 		if(gameController.gameState.businesses[myIndex].running){
-			startBtn.gameObject.transform.rotation = new Quaternion(0f, 0f , 0f, 0f); //Set to zero if started running so it stops rocking
+			startBtn.gameObject.transform.rotation = Quaternion.identity; //No rotation while running so it stops rocking
 			if(gameController.gameState.businesses[myIndex].cooldownTime <= SHOW_GLINT){
 				progressBar.SetFillerSizeAsPercentage(100, false);
 				timeLabel.text = "" + NumberUtils.TimeFormat(0);

@@ -1051,8 +1051,12 @@ public class GameController : Singleton<GameController>
 		if (spevent == SpecialEvents.NONE)
 		{
 			// gameStateCopy is the snapshot ResetNewGameEvent(false) took when the event was
-			// entered, so it must exist before NONE is requested.
-			gameState = ObjectCopier.Clone(gameStateCopy);
+			// entered. Outside an event (a failed sync in the main game) none was taken, and the
+			// main state stays.
+			if (MODE_GOT || SPECIAL_EVENT)
+			{
+				gameState = ObjectCopier.Clone(gameStateCopy);
+			}
 		}
 		else if (spevent == SpecialEvents.LOVE)
 		{
@@ -1146,7 +1150,7 @@ public class GameController : Singleton<GameController>
 			needsReset = true;
 		}
 
-		eventInfoButton.SetActive(false);
+		eventInfoButton.SetActive(SPECIAL_EVENT);
 		
 		// Old rows must go before readData creates the rows for the current mode.
 		clearPanels();
@@ -1837,6 +1841,7 @@ public class GameController : Singleton<GameController>
 		checkTokeTime();
 		
 		earnedWhileOffline = 0; //how much was earned while the game was closed
+		timePassed = 0;
 		if (gameState.stopTime != 0)
 		{
 			double now = UnixTimeNow();
@@ -4260,7 +4265,7 @@ public class GameController : Singleton<GameController>
 		double coeffecient = gameState.businesses[idx].coeffecient;
 		int baseAmount = gameState.businesses[idx].baseAmount;
 		
-		double gp = costPerCycle * System.Math.Pow(1 - coeffecient, baseAmount);
+		double gp = costPerCycle * (1 - System.Math.Pow(coeffecient, baseAmount));
 		double sm = (1 - coeffecient);
 
 		gp = gp / sm;
@@ -4502,6 +4507,7 @@ public class GameController : Singleton<GameController>
 		{
 			Debug.Log("No more unlocks.");
 			Debug.Log("Unlocks List " + idx + " = " + gameState.businesses[idx].nextBonusIndex);
+			while (EntrepreneurUnlockCheck()){};
 			SaveState();
 			return;
 		}

@@ -78,19 +78,18 @@ public class GameState
     public Dictionary<string, string> TurnToDict()
     {
         Dictionary<string, string> dictionary = new Dictionary<string, string>();
-        // Only public properties are read here. Public fields are not returned by GetProperties,
-        // so the fields declared above never appear in the dictionary.
-        PropertyInfo[] properties = this.GetType().GetProperties();
-        for (int i = 0; i < properties.Length; i++)
+        // The state is held in public fields, so those are what is read here.
+        FieldInfo[] fields = this.GetType().GetFields();
+        for (int i = 0; i < fields.Length; i++)
         {
-            PropertyInfo propertyInfo = properties[i];
-            Debug.Log(propertyInfo.Name);
-            // A property whose value is null throws on ToString, and that stops the whole
+            FieldInfo fieldInfo = fields[i];
+            Debug.Log(fieldInfo.Name);
+            // A field whose value is null throws on ToString, and that stops the whole
             // conversion.
-            dictionary.Add(propertyInfo.Name, propertyInfo.GetValue(this, null).ToString());
+            dictionary.Add(fieldInfo.Name, fieldInfo.GetValue(this).ToString());
         }
 
-        // Logging is a separate pass, so each entry is printed only after every property has been
+        // Logging is a separate pass, so each entry is printed only after every field has been
         // converted.
         foreach (string item in dictionary.Keys)
         {

@@ -1129,7 +1129,7 @@ public class HighGUI : MonoBehaviour
             {
                 sub_text.text = "EARN SOME EXCLUSIVE SWAG YO! BE A PART OF THE " + EVENT_NAME +" EVENT IN JULY!";
             }
-            else if (totalSecondsToStart <= 0 || totalSecs2 > 0)
+            else if (totalSecondsToStart <= 0 && totalSecs2 > 0)
             {
                 CloseEventComing();
                 ShowBadgeProgressPopup(true);
@@ -3297,7 +3297,7 @@ public class HighGUI : MonoBehaviour
             {
                 if (startsSoon && !gameController.cheatMode)
                 {
-                    ShowEventComingPopup(2);
+                    ShowEventComingPopup(4);
                     return;
                 }
                 else if (!stillValidTime420)

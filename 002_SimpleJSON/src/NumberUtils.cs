@@ -164,7 +164,7 @@ public class NumberUtils
 				
 				if(prefixOnly)
 				{
-					double num3 = double.Parse(num2);
+					double num3 = double.Parse(num2, System.Globalization.CultureInfo.InvariantCulture);
 					num2 = (System.Math.Truncate(num3*100)/100.0f).ToString("0.##");
 				}
 				return num2;

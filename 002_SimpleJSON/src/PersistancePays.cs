@@ -8,7 +8,6 @@ public static class PersistancePays
 	private static System.Object locker = new System.Object();
 	
     private const string INTERNAL_DATA_PATH = "/data/data/com.soltavex.potfarmhighprofits/files";
-    private const string EXTERNAL_DATA_PATH = "/mnt/sdcard/Android/data/com.soltavex.potfarmhighprofits/files";
 
 
     public static void Save(GameState game)
@@ -28,6 +27,10 @@ public static class PersistancePays
 			}catch(System.Exception e)
 			{
 				Debug.Log("saveGame exception " + e);
+				if(file != null)
+				{
+					file.Close();
+				}
 				return;
 			}
 			if(file != null)
@@ -47,10 +50,11 @@ public static class PersistancePays
 
         if (File.Exists(path + "/savedGames.gd"))
         {
+            FileStream file = null;
             try
             {
                 BinaryFormatter bf = new BinaryFormatter();
-                FileStream file = File.Open(path + "/savedGames.gd", FileMode.Open);
+                file = File.Open(path + "/savedGames.gd", FileMode.Open);
 				long len = file.Length;
 				if(len.Equals(0))
 				{
@@ -66,6 +70,13 @@ public static class PersistancePays
 			catch (System.Exception e)
 			{
 				Debug.Log("loadGame exception " + e);
+			}
+			finally
+			{
+				if (file != null)
+				{
+					file.Close();
+				}
 			}
         }
         else
@@ -154,11 +165,6 @@ public static class PersistancePays
                             path = INTERNAL_DATA_PATH;
                         }
                     }
-                }
-                if (!File.Exists(path + "/" + filename) && File.Exists(EXTERNAL_DATA_PATH + "/" + filename))
-                {
-                    Debug.Log("The external /mnt/sdcard/Android/data/com.soltavex.potfarmhighprofits/files worked!");
-                    path = EXTERNAL_DATA_PATH;
                 }
             }
             catch (Exception e)

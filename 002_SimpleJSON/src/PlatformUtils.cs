@@ -305,9 +305,6 @@ public class PlatformUtils : MonoBehaviour
 			return;
 		}
 		
-		gameController.gameState.videoWatched++;
-		gameController.gameState.lastWatchedVideoTime = GameController.UnixTimeNow ();
-
 		if(adProvider == -1){
 			adProvider = 2;
 		}
@@ -318,13 +315,14 @@ public class PlatformUtils : MonoBehaviour
             source = "IronSource";
             IronSource.Agent.showRewardedVideo();
             Debug.Log("IronSource Ads");
+            gameController.gameState.videoWatched++;
+            gameController.gameState.lastWatchedVideoTime = GameController.UnixTimeNow ();
+            SendEvent ("Saw Video", source);
         } else {
             Debug.Log("IronSource Ads Not Ready");
             adProvider++;
             failed = true;
 		}
-
-		SendEvent ("Saw Video", source);
 
 		adProvider++;
 		if(adProvider >= 3)
@@ -389,7 +387,7 @@ public class PlatformUtils : MonoBehaviour
 
 	void RewardedVideoAdOpenedEvent()
 	{
-		showingAdNow = false;
+		showingAdNow = true;
 		Debug.Log("IronSource Reward Video Start");
 		ShowingAd ();
 	}
@@ -397,6 +395,9 @@ public class PlatformUtils : MonoBehaviour
 	void RewardedVideoAdClosedEvent()
 	{
 		Debug.Log("IronSource Video End");
+		showingAdNow = false;
+		goingToBackgroundForAd = false;
+		gameController.gui.SwitchSoundForAds (true);
 	}
 
 	void VideoAvailabilityChangedEvent (bool available)
@@ -825,22 +826,26 @@ public class PlatformUtils : MonoBehaviour
 				var lastlifetimeAchievement = "YOUR_ACHIEVEMENT_ID_EARNINGS_1";
 				ReportProgressWithGlobalID (lastlifetimeAchievement);
 
-			} else if (gameController.gameState.lifetimeEarnings >= Math.Pow (10, 48) && lastLifetimeEarnings < Math.Pow (10, 48)) {
+			}
+			if (gameController.gameState.lifetimeEarnings >= Math.Pow (10, 48) && lastLifetimeEarnings < Math.Pow (10, 48)) {
 				SendAchievementEvent ("achievement_2", 1);
 
 				var lastlifetimeAchievement = "YOUR_ACHIEVEMENT_ID_EARNINGS_2";
 				ReportProgressWithGlobalID (lastlifetimeAchievement);
-			} else if (gameController.gameState.lifetimeEarnings >= Math.Pow (10, 69) && lastLifetimeEarnings < Math.Pow (10, 69)) {
+			}
+			if (gameController.gameState.lifetimeEarnings >= Math.Pow (10, 69) && lastLifetimeEarnings < Math.Pow (10, 69)) {
 				SendAchievementEvent ("achievement_3", 1);
 
 				var lastlifetimeAchievement = "YOUR_ACHIEVEMENT_ID_EARNINGS_3";
 				ReportProgressWithGlobalID (lastlifetimeAchievement);
-			} else if (gameController.gameState.lifetimeEarnings >= Math.Pow (10, 84) && lastLifetimeEarnings < Math.Pow (10, 84)) {
+			}
+			if (gameController.gameState.lifetimeEarnings >= Math.Pow (10, 84) && lastLifetimeEarnings < Math.Pow (10, 84)) {
 				SendAchievementEvent ("achievement_4", 1);
 
 				var lastlifetimeAchievement = "YOUR_ACHIEVEMENT_ID_EARNINGS_4";
 				ReportProgressWithGlobalID (lastlifetimeAchievement);
-			} else if (gameController.gameState.lifetimeEarnings >= Math.Pow (10, 102) && lastLifetimeEarnings < Math.Pow (10, 102)) {
+			}
+			if (gameController.gameState.lifetimeEarnings >= Math.Pow (10, 102) && lastLifetimeEarnings < Math.Pow (10, 102)) {
 				SendAchievementEvent ("achievement_5", 1);
 
 				var lastlifetimeAchievement = "YOUR_ACHIEVEMENT_ID_EARNINGS_5";
@@ -1541,6 +1546,7 @@ public void SetMentorUserLevel()
 					this.gameController.gameState.synchedPlayfab = true;
 					if (GameController.MODE_GOT || GameController.SPECIAL_EVENT) {
 						Debug.LogError ("Trying to save user data but in wrong spot");
+						gameController.syncComplete = true;
 						return;
 					}
 					SetUserDataPF(GameController.SpecialEvents.NONE);

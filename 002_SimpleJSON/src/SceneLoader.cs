@@ -90,14 +90,14 @@ public class SceneLoader : MonoBehaviour
 
             // Below 80 the bar gains one point per tick whatever the real progress is. Starting
             // from 1 it reaches 80 after 79 ticks, about 1.6 s, and then follows async.progress *
-            // 100.
+            // 100 once that is ahead; it never moves back.
             if (pct < 80 && lastPct < 80)
             {
                 lastPct += 1;
             }
             else
             {
-                lastPct = pct;
+                lastPct = Mathf.Max(lastPct, pct);
             }
 
             progressBar.SetFillerSizeAsPercentage(lastPct, false);

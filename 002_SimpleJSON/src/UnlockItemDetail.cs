@@ -90,11 +90,11 @@ public class UnlockItemDetail : MonoBehaviour
 
             if (achieved)
             {
-                holder.sprite = gameController.unlocksLockedActive;
+                holder.sprite = gameController.unlockedUnlockedActive;
             }
             else
             {
-                holder.sprite = gameController.unlockedUnlockedActive;
+                holder.sprite = gameController.unlocksLockedActive;
             }
 
             if (achieved)

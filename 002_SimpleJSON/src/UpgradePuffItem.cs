@@ -126,11 +126,6 @@ public class UpgradePuffItem : MonoBehaviour
 			} else {
 				DoSpendPuff (0, upgrade.price, HighGUI.ConfirmGemType.PUFF, viaFastPurchase);
 			}
-			// This runs whenever the balance was enough, even if only the dialog was opened.
-			if (!viaFastPurchase) {
-				soundManager.PlayPurchase ();
-				gameController.SaveState (false);
-			}
 		} else {
 			soundManager.PlayErrorSound ();
 			Debug.Log ("Not enough money");
@@ -179,6 +174,12 @@ public class UpgradePuffItem : MonoBehaviour
 		gameController.removeUpgradePuff ();
 
 		gameController.UpdatePuff (-price, viaFastPurchase);
+
+		// During a bulk purchase each item skips its sound and save, leaving both to the caller.
+		if (!viaFastPurchase) {
+			soundManager.PlayPurchase ();
+			gameController.SaveState (false);
+		}
 	}
 
 	public bool checkIfCanAfford ()

@@ -1,7 +1,8 @@
 // Stand-in for the ironSource ads SDK: IronSource.Agent (init, rewarded video, pause),
 // IronSourceEvents, IronSourceAdUnits, IronSourceError and IronSourcePlacement. After init a
 // rewarded video is available; showing it plays and reports opened, started, ended, rewarded
-// (with a placement) and closed through IronSourceEvents, each on a later frame.
+// (with a placement) and closed through IronSourceEvents, each on a later frame. A test may set
+// closedBeforeReward: the player then closes the video before its end, and no reward comes.
 using System;
 using System.Collections;
 using UnityEngine;
@@ -13,6 +14,7 @@ public class IronSource
 	private static readonly IronSource agent = new IronSource();
 	private static Runner runner;
 
+	public static bool closedBeforeReward;
 	private bool rewardedVideoLoaded;
 	private bool playing;
 
@@ -73,9 +75,12 @@ public class IronSource
 		yield return null;
 		IronSourceEvents.Ended();
 		yield return null;
-		Debug.Log("IronSource rewarded " + placement);
-		IronSourceEvents.Rewarded(placement);
-		yield return null;
+		if (!closedBeforeReward)
+		{
+			Debug.Log("IronSource rewarded " + placement);
+			IronSourceEvents.Rewarded(placement);
+			yield return null;
+		}
 		playing = false;
 		IronSourceEvents.Closed();
 		yield return LoadRewardedVideo();

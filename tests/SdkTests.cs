@@ -54,6 +54,16 @@ public class SdkTests
 	}
 
 	[Fact]
+	public void UnixTimeStampsCountFrom1970Utc()
+	{
+		long before = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+		long ms = SoltaVex.TimeUtils.GetUnixTimeStampInMilliseconds(), s = SoltaVex.TimeUtils.GetUnixTimeStampInSeconds();
+		long after = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+		Assert.InRange(ms, before, after);
+		Assert.InRange(s, before / 1000, after / 1000);
+	}
+
+	[Fact]
 	public void EventWithoutIdOrLevelThrows()
 	{
 		TestSupport.FreshEngine();

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
@@ -51,6 +52,25 @@ public class SdkTests
 			Assert.Equal("test", (string)json["appVersion"]);
 		}
 		Assert.Equal("rate-app", (string)JsonMapper.ToObject(TestSupport.CaptureLog(() => Mentor.Instance.SendEvent(cases[6].e)).Single())["type"]);
+	}
+
+	[Fact]
+	public void PurchaseAmountsHaveADotDecimalInACommaCulture()
+	{
+		TestSupport.FreshEngine();
+		MentorConfig config = Config(true);
+		config.platformRevenueCutPercent = 0.5f;
+		Mentor.Instance.Setup(config, new TestUser());
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			var purchase = new PurchaseEvent("EUR", 4.99f, "tx", "currency", "premium", "bucks", 100, 1, "Bucks");
+			JsonData json = JsonMapper.ToObject(TestSupport.CaptureLog(() => Mentor.Instance.SendEvent(purchase)).Single());
+			Assert.Equal("4.99", (string)json["cost"]);
+			Assert.Equal("2.495", (string)json["revenue"]);
+		}
+		finally { CultureInfo.CurrentCulture = culture; }
 	}
 
 	[Fact]

@@ -40,10 +40,9 @@ namespace SoltaVex.Mentor
 			base.AddEventData(data);
 
 			data["currency"] = _currencyCode;
-			// Cost and revenue are sent as strings from float.ToString, which follows the current
-			// culture's number format.
-			data["cost"] = _cost.ToString();
-			data["revenue"] = _revenue.ToString();
+			// Cost and revenue are sent as strings with a '.' decimal, whatever the device's culture.
+			data["cost"] = _cost.ToString(System.Globalization.CultureInfo.InvariantCulture);
+			data["revenue"] = _revenue.ToString(System.Globalization.CultureInfo.InvariantCulture);
 			data["transactionId"] = _transactionId;
 			data["itemType"] = _itemType;
 			data["itemSubtype"] = _itemSubType;

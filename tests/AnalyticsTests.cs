@@ -130,17 +130,23 @@ public class AnalyticsTests : IDisposable
 	{
 		string dir = TestSupport.FreshEngine();
 		string cacheFile = Path.Combine(dir, "eventCache.dat");
+		// A corrupt cache file from an earlier run: the logger goes on and writes the file anew.
+		File.WriteAllText(cacheFile, "corrupt");
 		int port = FreePort();
 		bool polled = false;
 		ConnectionTester.ConnectionStatusUpdate heard = c => polled = true;
 		ConnectionTester.OnConnectionStatusUpdate += heard;
 		try
 		{
-			// Server down: the check fails, the event stays in the cache file.
+			// Server down: the check fails, the events stay in the cache file; a save that fails (the
+			// file locked) does not stop the next one.
 			StartLogger(port, cacheFile);
 			Assert.True(TestSupport.StepUntil(() => polled, 10), "the connection was never checked");
+			Predicate<string> saveFailed = l => l.StartsWith("Could not save cached events");
+			using (File.Open(cacheFile, FileMode.Open, FileAccess.Read, FileShare.None))
+				Assert.Contains(TestSupport.CaptureLog(() => Mentor.Instance.SendEvent(new ActionEvent("locked")), saveFailed), saveFailed);
 			Mentor.Instance.SendEvent(new ActionEvent("offline"));
-			Assert.True(TestSupport.StepUntil(() => File.Exists(cacheFile), 5), "the event was not cached on disk");
+			Assert.True(TestSupport.StepUntil(() => new FileInfo(cacheFile).Length > "corrupt".Length, 5), "the events were not cached on disk");
 			TestSupport.StepUntil(() => false, 0.5f);
 		}
 		finally { ConnectionTester.OnConnectionStatusUpdate -= heard; }
@@ -149,8 +155,8 @@ public class AnalyticsTests : IDisposable
 		Listen(port);
 		StartLogger(port, cacheFile);
 		Hashtable batch = null;
-		Assert.True(TestSupport.StepUntil(() => batches.TryDequeue(out batch), 10), "the cached event was not sent after the restart");
-		Assert.Equal("offline", (string)Events(batch).Single()["name"]);
+		Assert.True(TestSupport.StepUntil(() => batches.TryDequeue(out batch), 10), "the cached events were not sent after the restart");
+		Assert.Equal(new[] { "locked", "offline" }, Events(batch).Select(e => (string)e["name"]));
 
 		// Another restart: what was sent has left the cache and is not sent again.
 		TestSupport.StepUntil(() => false, 0.5f);

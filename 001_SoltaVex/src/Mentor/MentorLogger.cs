@@ -89,12 +89,23 @@ namespace SoltaVex.Mentor
 
             if (File.Exists(cachedEventsFilePath))
             {
-                var stream = File.Open(cachedEventsFilePath, FileMode.Open);
+                FileStream stream = null;
+                try
+                {
+                    stream = File.Open(cachedEventsFilePath, FileMode.Open);
 
-                var binaryFormatter = new BinaryFormatter();
-                binaryFormatter.Binder = new VersionDeserializationBinder();
-                _newlyLoadedEvents = (List<Hashtable>) binaryFormatter.Deserialize(stream);
-                stream.Close();
+                    var binaryFormatter = new BinaryFormatter();
+                    binaryFormatter.Binder = new VersionDeserializationBinder();
+                    _newlyLoadedEvents = (List<Hashtable>) binaryFormatter.Deserialize(stream);
+                }
+                catch (System.Exception e)
+                {
+                    Debug.Log("Could not load cached events: " + e.Message);
+                }
+                finally
+                {
+                    if (stream != null) stream.Close();
+                }
             }
 
             saveLocked = false;
@@ -102,16 +113,27 @@ namespace SoltaVex.Mentor
 
         private static void SaveProcess(object saveInfo)
         {
-            var stream = File.Open(Mentor.Instance.config.cachedEventsFilePath, FileMode.Create);
+            FileStream stream = null;
+            try
+            {
+                stream = File.Open(Mentor.Instance.config.cachedEventsFilePath, FileMode.Create);
 
-            var binaryFormatter = new BinaryFormatter();
-            binaryFormatter.Binder = new VersionDeserializationBinder();
-            binaryFormatter.Serialize(stream, _eventsCurrentlySaving);
-            stream.Close();
+                var binaryFormatter = new BinaryFormatter();
+                binaryFormatter.Binder = new VersionDeserializationBinder();
+                binaryFormatter.Serialize(stream, _eventsCurrentlySaving);
+            }
+            catch (System.Exception e)
+            {
+                Debug.Log("Could not save cached events: " + e.Message);
+            }
+            finally
+            {
+                if (stream != null) stream.Close();
 
-            _eventsCurrentlySaving.Clear();
+                _eventsCurrentlySaving.Clear();
 
-            saveLocked = false;
+                saveLocked = false;
+            }
         }
 
         private IEnumerator EndOfFrameLoop()

@@ -22,8 +22,9 @@ public class AnalyticsTests : IDisposable
 	private readonly string url0 = MentorLogger.MENTOR_URL, check0 = ConnectionTester.connectionCheckUrl;
 	private readonly float poll0 = ConnectionTester.pollSeconds;
 	private HttpListener listener;
-	// The form fields of each batch the listener received.
+	// The form fields of each batch the listener took; the first failPosts batches get an HTTP 500.
 	private readonly ConcurrentQueue<Hashtable> batches = new ConcurrentQueue<Hashtable>();
+	private int failPosts;
 
 	public void Dispose()
 	{
@@ -69,7 +70,12 @@ public class AnalyticsTests : IDisposable
 				{
 					HttpListenerContext ctx = listener.GetContext();
 					string reply = "<html itemtype=\"http://schema.org/WebPage\"></html>";
-					if (ctx.Request.HttpMethod == "POST")
+					if (ctx.Request.HttpMethod == "POST" && failPosts > 0)
+					{
+						failPosts--;
+						ctx.Response.StatusCode = 500;
+					}
+					else if (ctx.Request.HttpMethod == "POST")
 					{
 						var form = HttpUtility.ParseQueryString(new StreamReader(ctx.Request.InputStream).ReadToEnd());
 						var fields = new Hashtable();
@@ -115,10 +121,12 @@ public class AnalyticsTests : IDisposable
 		int port = FreePort();
 		Listen(port);
 		StartLogger(port, Path.Combine(dir, "eventCache.dat"));
+		// The first try gets a server error: the batch is kept and sent again.
+		failPosts = 1;
 		Mentor.Instance.SendBatchEvents(new List<MentorEvent> { new ActionEvent("Manager", "Flat Tyrell"), new ActionEvent("Upgrade", "x3") });
 
 		Hashtable batch = null;
-		Assert.True(TestSupport.StepUntil(() => batches.TryDequeue(out batch), 10), "no batch reached the server");
+		Assert.True(TestSupport.StepUntil(() => batches.TryDequeue(out batch), 10), "the batch was not sent again after a server error");
 		Assert.True(SignatureOk(batch), "the batch signature does not check");
 		List<Hashtable> events = Events(batch);
 		Assert.Equal(new[] { "Manager", "Upgrade" }, events.Select(e => (string)e["name"]));

@@ -188,6 +188,10 @@ namespace SoltaVex.Mentor
                 LogInternal("Received Mentor Response with " + System.Environment.NewLine +
                             "error: " + request.error + System.Environment.NewLine +
                             "text: " + request.text);
+
+                // The batch was not taken: put its events back at the front of the cache.
+                _cachedEvents.InsertRange(0, _pendingEvents);
+                SaveCachedEventsToDisk();
             }
 
             _pendingEvents.Clear();

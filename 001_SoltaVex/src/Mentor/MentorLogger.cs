@@ -217,6 +217,14 @@ namespace SoltaVex.Mentor
         private void CacheEvent(Hashtable eventData)
         {
             _cachedEvents.Add(eventData);
+
+            var maxEvents = Mentor.Instance.config.maxSavedCachedEvents;
+            if (_cachedEvents.Count > maxEvents)
+            {
+                // Offline too: remove oldest to stay within the limit for cached events.
+                _cachedEvents.RemoveRange(0, _cachedEvents.Count - maxEvents);
+            }
+
             SaveCachedEventsToDisk();
         }
 

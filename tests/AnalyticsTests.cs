@@ -21,6 +21,7 @@ public class AnalyticsTests : IDisposable
 	private const string Secret = "test-secret";
 	private readonly string url0 = MentorLogger.MENTOR_URL, check0 = ConnectionTester.connectionCheckUrl;
 	private readonly float poll0 = ConnectionTester.pollSeconds;
+	private readonly bool logs0 = ConnectionTester.showDebugLogs;
 	private HttpListener listener;
 	// The form fields of each batch the listener took; the first failPosts batches get an HTTP 500.
 	private readonly ConcurrentQueue<Hashtable> batches = new ConcurrentQueue<Hashtable>();
@@ -33,6 +34,7 @@ public class AnalyticsTests : IDisposable
 		MentorLogger.MENTOR_URL = url0;
 		ConnectionTester.connectionCheckUrl = check0;
 		ConnectionTester.pollSeconds = poll0;
+		ConnectionTester.showDebugLogs = logs0;
 	}
 
 	private static int FreePort()
@@ -171,6 +173,28 @@ public class AnalyticsTests : IDisposable
 		StartLogger(port, cacheFile);
 		TestSupport.StepUntil(() => false, 1.5f);
 		Assert.Empty(batches);
+	}
+
+	[Fact]
+	public void TheMentorTestSceneSetsUpAndSendsOnce()
+	{
+		TestSupport.FreshEngine();
+		ConnectionTester.StopConnectionPolling();
+		ConnectionTester.pollSeconds = 0.2f;
+		Program.SetServer("http://127.0.0.1:" + FreePort());
+		int polls = 0;
+		ConnectionTester.ConnectionStatusUpdate heard = c => polls++;
+		ConnectionTester.OnConnectionStatusUpdate += heard;
+		List<string> lines;
+		try
+		{
+			Scenes.Register();
+			Scenes.BuildTestScene("MentorTest");
+			lines = TestSupport.CaptureLog(() => { UnityEngine.SceneManagement.SceneManager.LoadScene(0); TestSupport.StepUntil(() => polls >= 3, 10); });
+		}
+		finally { ConnectionTester.OnConnectionStatusUpdate -= heard; }
+		Assert.True(polls >= 3, "the connection was not polled three times");
+		Assert.Single(lines, l => l == "Sending individual events...");
 	}
 
 	[Fact]

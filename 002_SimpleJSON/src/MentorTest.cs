@@ -12,8 +12,8 @@ public class MentorTest : MonoBehaviour
     void Start()
     {
 		ConnectionTester.showDebugLogs = true;
-		// Nothing here unsubscribes StartMentor, so every status update repeats the setup and the
-		// whole send sequence.
+		// StartMentor unsubscribes itself, so only the first status update runs the setup and the
+		// send sequence.
 		ConnectionTester.OnConnectionStatusUpdate += StartMentor;
 		ConnectionTester.StartConnectionPolling();
     }
@@ -24,6 +24,7 @@ public class MentorTest : MonoBehaviour
     /// </summary>
     void StartMentor(bool isConnected)
     {
+		ConnectionTester.OnConnectionStatusUpdate -= StartMentor;
 		// Called by its full name because the Debug alias above points to UnityEngine.
 		SoltaVex.Services.Debugging.Debug.Log("Connection = " + isConnected);
 				

@@ -21,9 +21,11 @@ public class AnalyticsTests : IDisposable
 	private const string Secret = "test-secret";
 	private readonly string url0 = MentorLogger.MENTOR_URL, check0 = ConnectionTester.connectionCheckUrl;
 	private readonly float poll0 = ConnectionTester.pollSeconds;
+	private readonly bool logs0 = ConnectionTester.showDebugLogs;
 	private HttpListener listener;
-	// The form fields of each batch the listener received.
+	// The form fields of each batch the listener took; the first failPosts batches get an HTTP 500.
 	private readonly ConcurrentQueue<Hashtable> batches = new ConcurrentQueue<Hashtable>();
+	private int failPosts;
 
 	public void Dispose()
 	{
@@ -32,6 +34,7 @@ public class AnalyticsTests : IDisposable
 		MentorLogger.MENTOR_URL = url0;
 		ConnectionTester.connectionCheckUrl = check0;
 		ConnectionTester.pollSeconds = poll0;
+		ConnectionTester.showDebugLogs = logs0;
 	}
 
 	private static int FreePort()
@@ -69,7 +72,12 @@ public class AnalyticsTests : IDisposable
 				{
 					HttpListenerContext ctx = listener.GetContext();
 					string reply = "<html itemtype=\"http://schema.org/WebPage\"></html>";
-					if (ctx.Request.HttpMethod == "POST")
+					if (ctx.Request.HttpMethod == "POST" && failPosts > 0)
+					{
+						failPosts--;
+						ctx.Response.StatusCode = 500;
+					}
+					else if (ctx.Request.HttpMethod == "POST")
 					{
 						var form = HttpUtility.ParseQueryString(new StreamReader(ctx.Request.InputStream).ReadToEnd());
 						var fields = new Hashtable();
@@ -115,10 +123,12 @@ public class AnalyticsTests : IDisposable
 		int port = FreePort();
 		Listen(port);
 		StartLogger(port, Path.Combine(dir, "eventCache.dat"));
+		// The first try gets a server error: the batch is kept and sent again.
+		failPosts = 1;
 		Mentor.Instance.SendBatchEvents(new List<MentorEvent> { new ActionEvent("Manager", "Flat Tyrell"), new ActionEvent("Upgrade", "x3") });
 
 		Hashtable batch = null;
-		Assert.True(TestSupport.StepUntil(() => batches.TryDequeue(out batch), 10), "no batch reached the server");
+		Assert.True(TestSupport.StepUntil(() => batches.TryDequeue(out batch), 10), "the batch was not sent again after a server error");
 		Assert.True(SignatureOk(batch), "the batch signature does not check");
 		List<Hashtable> events = Events(batch);
 		Assert.Equal(new[] { "Manager", "Upgrade" }, events.Select(e => (string)e["name"]));
@@ -130,17 +140,23 @@ public class AnalyticsTests : IDisposable
 	{
 		string dir = TestSupport.FreshEngine();
 		string cacheFile = Path.Combine(dir, "eventCache.dat");
+		// A corrupt cache file from an earlier run: the logger goes on and writes the file anew.
+		File.WriteAllText(cacheFile, "corrupt");
 		int port = FreePort();
 		bool polled = false;
 		ConnectionTester.ConnectionStatusUpdate heard = c => polled = true;
 		ConnectionTester.OnConnectionStatusUpdate += heard;
 		try
 		{
-			// Server down: the check fails, the event stays in the cache file.
+			// Server down: the check fails, the events stay in the cache file; a save that fails (the
+			// file locked) does not stop the next one.
 			StartLogger(port, cacheFile);
 			Assert.True(TestSupport.StepUntil(() => polled, 10), "the connection was never checked");
+			Predicate<string> saveFailed = l => l.StartsWith("Could not save cached events");
+			using (File.Open(cacheFile, FileMode.Open, FileAccess.Read, FileShare.None))
+				Assert.Contains(TestSupport.CaptureLog(() => Mentor.Instance.SendEvent(new ActionEvent("locked")), saveFailed), saveFailed);
 			Mentor.Instance.SendEvent(new ActionEvent("offline"));
-			Assert.True(TestSupport.StepUntil(() => File.Exists(cacheFile), 5), "the event was not cached on disk");
+			Assert.True(TestSupport.StepUntil(() => new FileInfo(cacheFile).Length > "corrupt".Length, 5), "the events were not cached on disk");
 			TestSupport.StepUntil(() => false, 0.5f);
 		}
 		finally { ConnectionTester.OnConnectionStatusUpdate -= heard; }
@@ -149,14 +165,36 @@ public class AnalyticsTests : IDisposable
 		Listen(port);
 		StartLogger(port, cacheFile);
 		Hashtable batch = null;
-		Assert.True(TestSupport.StepUntil(() => batches.TryDequeue(out batch), 10), "the cached event was not sent after the restart");
-		Assert.Equal("offline", (string)Events(batch).Single()["name"]);
+		Assert.True(TestSupport.StepUntil(() => batches.TryDequeue(out batch), 10), "the cached events were not sent after the restart");
+		Assert.Equal(new[] { "locked", "offline" }, Events(batch).Select(e => (string)e["name"]));
 
 		// Another restart: what was sent has left the cache and is not sent again.
 		TestSupport.StepUntil(() => false, 0.5f);
 		StartLogger(port, cacheFile);
 		TestSupport.StepUntil(() => false, 1.5f);
 		Assert.Empty(batches);
+	}
+
+	[Fact]
+	public void TheMentorTestSceneSetsUpAndSendsOnce()
+	{
+		TestSupport.FreshEngine();
+		ConnectionTester.StopConnectionPolling();
+		ConnectionTester.pollSeconds = 0.2f;
+		Program.SetServer("http://127.0.0.1:" + FreePort());
+		int polls = 0;
+		ConnectionTester.ConnectionStatusUpdate heard = c => polls++;
+		ConnectionTester.OnConnectionStatusUpdate += heard;
+		List<string> lines;
+		try
+		{
+			Scenes.Register();
+			Scenes.BuildTestScene("MentorTest");
+			lines = TestSupport.CaptureLog(() => { UnityEngine.SceneManagement.SceneManager.LoadScene(0); TestSupport.StepUntil(() => polls >= 3, 10); });
+		}
+		finally { ConnectionTester.OnConnectionStatusUpdate -= heard; }
+		Assert.True(polls >= 3, "the connection was not polled three times");
+		Assert.Single(lines, l => l == "Sending individual events...");
 	}
 
 	[Fact]

@@ -89,12 +89,23 @@ namespace SoltaVex.Mentor
 
             if (File.Exists(cachedEventsFilePath))
             {
-                var stream = File.Open(cachedEventsFilePath, FileMode.Open);
+                FileStream stream = null;
+                try
+                {
+                    stream = File.Open(cachedEventsFilePath, FileMode.Open);
 
-                var binaryFormatter = new BinaryFormatter();
-                binaryFormatter.Binder = new VersionDeserializationBinder();
-                _newlyLoadedEvents = (List<Hashtable>) binaryFormatter.Deserialize(stream);
-                stream.Close();
+                    var binaryFormatter = new BinaryFormatter();
+                    binaryFormatter.Binder = new VersionDeserializationBinder();
+                    _newlyLoadedEvents = (List<Hashtable>) binaryFormatter.Deserialize(stream);
+                }
+                catch (System.Exception e)
+                {
+                    Debug.Log("Could not load cached events: " + e.Message);
+                }
+                finally
+                {
+                    if (stream != null) stream.Close();
+                }
             }
 
             saveLocked = false;
@@ -102,16 +113,27 @@ namespace SoltaVex.Mentor
 
         private static void SaveProcess(object saveInfo)
         {
-            var stream = File.Open(Mentor.Instance.config.cachedEventsFilePath, FileMode.Create);
+            FileStream stream = null;
+            try
+            {
+                stream = File.Open(Mentor.Instance.config.cachedEventsFilePath, FileMode.Create);
 
-            var binaryFormatter = new BinaryFormatter();
-            binaryFormatter.Binder = new VersionDeserializationBinder();
-            binaryFormatter.Serialize(stream, _eventsCurrentlySaving);
-            stream.Close();
+                var binaryFormatter = new BinaryFormatter();
+                binaryFormatter.Binder = new VersionDeserializationBinder();
+                binaryFormatter.Serialize(stream, _eventsCurrentlySaving);
+            }
+            catch (System.Exception e)
+            {
+                Debug.Log("Could not save cached events: " + e.Message);
+            }
+            finally
+            {
+                if (stream != null) stream.Close();
 
-            _eventsCurrentlySaving.Clear();
+                _eventsCurrentlySaving.Clear();
 
-            saveLocked = false;
+                saveLocked = false;
+            }
         }
 
         private IEnumerator EndOfFrameLoop()
@@ -166,6 +188,10 @@ namespace SoltaVex.Mentor
                 LogInternal("Received Mentor Response with " + System.Environment.NewLine +
                             "error: " + request.error + System.Environment.NewLine +
                             "text: " + request.text);
+
+                // The batch was not taken: put its events back at the front of the cache.
+                _cachedEvents.InsertRange(0, _pendingEvents);
+                SaveCachedEventsToDisk();
             }
 
             _pendingEvents.Clear();
@@ -191,6 +217,14 @@ namespace SoltaVex.Mentor
         private void CacheEvent(Hashtable eventData)
         {
             _cachedEvents.Add(eventData);
+
+            var maxEvents = Mentor.Instance.config.maxSavedCachedEvents;
+            if (_cachedEvents.Count > maxEvents)
+            {
+                // Offline too: remove oldest to stay within the limit for cached events.
+                _cachedEvents.RemoveRange(0, _cachedEvents.Count - maxEvents);
+            }
+
             SaveCachedEventsToDisk();
         }
 

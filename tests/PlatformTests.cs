@@ -49,10 +49,7 @@ public class PlatformTests
 		SystemInfo.deviceUniqueIdentifier = "";
 		try
 		{
-			TestSupport.FreshEngine();
-			GameController.started = GameController.MODE_GOT = GameController.SPECIAL_EVENT = false;
-			Scenes.Register();
-			UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+			GameSupport.BeginStart();
 			Assert.True(TestSupport.StepUntil(() => UnityEngine.Object.FindObjectOfType<GameController>() != null, 10));
 			for (int i = 0; i < 15; i++) Engine.Step(1f);
 			Assert.Equal("Offline!", Program.Find("System/confirmSmall/Title").GetComponent<UnityEngine.UI.Text>().text);
@@ -63,19 +60,15 @@ public class PlatformTests
 	[Fact]
 	public void AUserDataFetchThatNeverAnswersStartsTheLocalGameAndSaysSo()
 	{
-		TestSupport.FreshEngine();
-		string dir = Application.persistentDataPath;
-		GameController.started = GameController.MODE_GOT = GameController.SPECIAL_EVENT = false;
-		Scenes.Register();
-		UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+		GameSupport.BeginStart();
 		GameController game = null;
 		Assert.True(TestSupport.StepUntil(() => (game = UnityEngine.Object.FindObjectOfType<GameController>()) != null && game.platformUtils != null && !string.IsNullOrEmpty(game.platformUtils.PlayFabId), 15), "no login");
 		// Logged in, then the service stops answering.
-		File.WriteAllText(Path.Combine(dir, "playfab-standin.json"), "down");
+		File.WriteAllText(Path.Combine(Application.persistentDataPath, "playfab-standin.json"), "down");
 		for (int i = 0; i < 120 && !game.loaded; i++) Engine.Step(1f);
 		Assert.True(game.loaded, "the game did not load");
 		Assert.NotNull(game.gameState);
-		Assert.Equal("Problem Connecting!", Program.Find("System/confirmSmall/Title").GetComponent<UnityEngine.UI.Text>().text);
+		Assert.Equal("Problem Connecting!", GameSupport.Screen("System/confirmSmall/Title"));
 	}
 
 	private static void SetResetStatistic(string dir)

@@ -11,7 +11,7 @@ using SoltaVex.Mentor;
 using UnityEngine;
 using Xunit;
 
-public class SdkTests
+public class SdkTests : InvariantCultureTests
 {
 	private static MentorConfig Config(bool debug)
 	{
@@ -61,16 +61,11 @@ public class SdkTests
 		MentorConfig config = Config(true);
 		config.platformRevenueCutPercent = 0.5f;
 		Mentor.Instance.Setup(config, new TestUser());
-		CultureInfo culture = CultureInfo.CurrentCulture;
 		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-		try
-		{
-			var purchase = new PurchaseEvent("EUR", 4.99f, "tx", "currency", "premium", "bucks", 100, 1, "Bucks");
-			JsonData json = JsonMapper.ToObject(TestSupport.CaptureLog(() => Mentor.Instance.SendEvent(purchase)).Single());
-			Assert.Equal("4.99", (string)json["cost"]);
-			Assert.Equal("2.495", (string)json["revenue"]);
-		}
-		finally { CultureInfo.CurrentCulture = culture; }
+		var purchase = new PurchaseEvent("EUR", 4.99f, "tx", "currency", "premium", "bucks", 100, 1, "Bucks");
+		JsonData json = JsonMapper.ToObject(TestSupport.CaptureLog(() => Mentor.Instance.SendEvent(purchase)).Single());
+		Assert.Equal("4.99", (string)json["cost"]);
+		Assert.Equal("2.495", (string)json["revenue"]);
 	}
 
 	[Fact]

@@ -84,15 +84,21 @@ public static class GameSupport
 	/// </summary>
 	public static GameController Start(string dataDir = null)
 	{
+		BeginStart(dataDir);
+		GameController game = null;
+		Assert.True(TestSupport.StepUntil(() => (game = UnityEngine.Object.FindObjectOfType<GameController>()) != null && game.loaded, 30, 0.02f), "the game did not load");
+		return game;
+	}
+
+	/// <summary>Starts the game as example/ does: scene 0, which then loads scene 1.</summary>
+	public static void BeginStart(string dataDir = null)
+	{
 		if (dataDir == null) TestSupport.FreshEngine();
 		else { Engine.Reset(); Application.persistentDataPath = dataDir; }
 		// A start is a new process: the game's static flags begin unset.
 		GameController.started = GameController.MODE_GOT = GameController.SPECIAL_EVENT = false;
 		Scenes.Register();
 		UnityEngine.SceneManagement.SceneManager.LoadScene(0);
-		GameController game = null;
-		Assert.True(TestSupport.StepUntil(() => (game = UnityEngine.Object.FindObjectOfType<GameController>()) != null && game.loaded, 30, 0.02f), "the game did not load");
-		return game;
 	}
 
 	/// <summary>The text shown at path, or null when it is not on screen.</summary>

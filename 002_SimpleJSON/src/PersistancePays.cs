@@ -58,7 +58,6 @@ public static class PersistancePays
 				long len = file.Length;
 				if(len.Equals(0))
 				{
-					file.Close();
 					return null;
 				}
 				GameState game = (GameState)bf.Deserialize(file);

@@ -217,15 +217,19 @@ namespace SoltaVex.Mentor
         private void CacheEvent(Hashtable eventData)
         {
             _cachedEvents.Add(eventData);
+            // Offline too, the cache stays within its limit.
+            TrimCachedEvents();
+            SaveCachedEventsToDisk();
+        }
 
+        private void TrimCachedEvents()
+        {
             var maxEvents = Mentor.Instance.config.maxSavedCachedEvents;
             if (_cachedEvents.Count > maxEvents)
             {
-                // Offline too: remove oldest to stay within the limit for cached events.
+                // Remove oldest to stay within the limit for cached events.
                 _cachedEvents.RemoveRange(0, _cachedEvents.Count - maxEvents);
             }
-
-            SaveCachedEventsToDisk();
         }
 
         private Hashtable CreateBatchDataFromEvents(List<Hashtable> mentorEventDatas)
@@ -311,12 +315,7 @@ namespace SoltaVex.Mentor
 
                     _cachedEvents.RemoveRange(0, eventCount);
 
-                    var maxEvents = Mentor.Instance.config.maxSavedCachedEvents;
-                    if (_cachedEvents.Count > maxEvents)
-                    {
-                        // Remove oldest to stay within the limit for cached events.
-                        _cachedEvents.RemoveRange(0, _cachedEvents.Count - maxEvents);
-                    }
+                    TrimCachedEvents();
 
                     yield return new Task(SendCachedEventsLoop(eventsToSend));
 

@@ -292,13 +292,13 @@ namespace SoltaVex.Mentor
                 if (ConnectionTester.isConnected && _cachedEvents != null && _cachedEvents.Count > 0 &&
                     _cachedEventsRequest.isDone)
                 {
-                    if (_cachedEvents.Count < 100)
+                    if (_cachedEvents.Count < MentorConfig.MAX_EVENTS_PER_BATCH)
                     {
                         LogInternal("Sending Loop - Events found, waiting " + Mentor.Instance.config.cacheSendAttemptSeconds + " seconds before sending request");
                         yield return waitTime;
                     }
 
-                    var eventCount = Mathf.Min(_cachedEvents.Count, 100);
+                    var eventCount = Mathf.Min(_cachedEvents.Count, MentorConfig.MAX_EVENTS_PER_BATCH);
                     var eventsToSend = _cachedEvents.GetRange(0, eventCount);
 
                     LogInternal("Sending Loop - Event group created: " + JsonMapper.ToJson(eventsToSend));

@@ -5,7 +5,7 @@ namespace SoltaVex.Mentor
 {
 	public class ABTestEvent : MentorEvent
 	{
-		protected string _testname;
+		protected string _testName;
 		protected string _groupName;
 		
 		/// <summary>
@@ -13,14 +13,14 @@ namespace SoltaVex.Mentor
 		/// </summary>
 		public ABTestEvent(string testName, string groupName) : base("abTest")
 		{
-			_testname = testName == null ? "" : testName;
+			_testName = testName == null ? "" : testName;
 			_groupName = groupName == null ? "" : groupName;
 		}
 
 		override public void AddEventData(Hashtable data)
 		{
 			base.AddEventData(data);
-			data["testName"] = _testname;
+			data["testName"] = _testName;
 			data["groupName"] = _groupName;
 		}
 	}

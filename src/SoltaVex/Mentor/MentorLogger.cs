@@ -317,7 +317,7 @@ namespace SoltaVex.Mentor
 
                     TrimCachedEvents();
 
-                    yield return new Task(SendCachedEventsLoop(eventsToSend));
+                    yield return new Task(SendCachedEvents(eventsToSend));
 
                     SaveCachedEventsToDisk();
                 }
@@ -338,7 +338,7 @@ namespace SoltaVex.Mentor
             }
         }
 
-        private IEnumerator SendCachedEventsLoop(List<Hashtable> mentorEventDatas)
+        private IEnumerator SendCachedEvents(List<Hashtable> mentorEventDatas)
         {
             var batchData = CreateBatchDataFromEvents(mentorEventDatas);
 
@@ -368,14 +368,10 @@ namespace SoltaVex.Mentor
             {
                 if (!string.IsNullOrEmpty(assemblyName) && !string.IsNullOrEmpty(typeName))
                 {
-                    System.Type typeToDeserialize = null;
-
                     assemblyName = Assembly.GetExecutingAssembly().FullName;
 
                     // The following line of code returns the type.
-                    typeToDeserialize = System.Type.GetType(string.Format("{0}, {1}", typeName, assemblyName));
-
-                    return typeToDeserialize;
+                    return System.Type.GetType(string.Format("{0}, {1}", typeName, assemblyName));
                 }
 
                 return null;

@@ -13,27 +13,27 @@ namespace SoltaVex.Mentor
         {
             var qs = "";
 
-            var rules = new SortedDictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+            var sortedParams = new SortedDictionary<string, object>(StringComparer.OrdinalIgnoreCase);
 
             foreach (string key in data.Keys)
             {
                 if (data[key] is IList || data[key] is IDictionary)
                 {
-                    rules[key] = EncodeForPHP(JsonMapper.ToJson(data[key]));
+                    sortedParams[key] = EncodeForPHP(JsonMapper.ToJson(data[key]));
                 }
                 else if (data[key] is bool)
                 {
-                    rules[key] = ((bool)data[key]) ? 1 : 0;
+                    sortedParams[key] = ((bool)data[key]) ? 1 : 0;
                 }
                 else
                 {
-                    rules[key] = EncodeForPHP(data[key].ToString());
+                    sortedParams[key] = EncodeForPHP(data[key].ToString());
                 }
             }
 
             var started = true;
 
-            foreach (string key in rules.Keys)
+            foreach (string key in sortedParams.Keys)
             {
                 if (started)
                 {
@@ -44,12 +44,12 @@ namespace SoltaVex.Mentor
                     qs += "&";
                 }
 
-                qs += key + "=" + rules[key];
+                qs += key + "=" + sortedParams[key];
             }
 
             if (Mentor.Instance.config.showInternalLogs)
             {
-                Debug.Log("[MentorInternal] Final query: " + JsonMapper.ToJson(rules));
+                Debug.Log("[MentorInternal] Final query: " + JsonMapper.ToJson(sortedParams));
             }
 
             return qs;

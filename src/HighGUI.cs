@@ -1157,7 +1157,7 @@ public class HighGUI : MonoBehaviour
     {
         maskConfirm.SetActive(true);
 
-        Text text = badgePopup.transform.Find("Container/Subtext").GetComponent<Text>();
+        Text subText = badgePopup.transform.Find("Container/Subtext").GetComponent<Text>();
 
         GameObject noTrophy = badgePopup.transform.Find("NoTrophyGOS").GetComponent<Transform>().gameObject;
         GameObject bronzeTrophy = badgePopup.transform.Find("BronzeImgGOS").GetComponent<Transform>().gameObject;
@@ -1215,24 +1215,24 @@ public class HighGUI : MonoBehaviour
         {
             if (gameController.gameState.badgeGOSLevel == 0)
             {
-                text.text = "Earn the exclusive bronze egg by achieving *"+BADGE_1_THRESHOLD_GOS+" of each strain in the Game of Stoned event!";
+                subText.text = "Earn the exclusive bronze egg by achieving *"+BADGE_1_THRESHOLD_GOS+" of each strain in the Game of Stoned event!";
                 noTrophy.SetActive(true);
             }
             else if (gameController.gameState.badgeGOSLevel == 1)
             {
-                text.text = "You secured a bronze egg!\nWin silver by unlocking:\n\nAll Strains *"+BADGE_2_THRESHOLD_GOS;
+                subText.text = "You secured a bronze egg!\nWin silver by unlocking:\n\nAll Strains *"+BADGE_2_THRESHOLD_GOS;
                 bronzeTrophy.SetActive(true);
                 UpdateTopUI();
             }
             else if (gameController.gameState.badgeGOSLevel == 2)
             {
-                text.text = "Silver dragon egg!\nWin gold by unlocking:\n\nAll Strains *"+BADGE_3_THRESHOLD_GOS;
+                subText.text = "Silver dragon egg!\nWin gold by unlocking:\n\nAll Strains *"+BADGE_3_THRESHOLD_GOS;
                 silverTrophy.SetActive(true);
                 UpdateTopUI();
             }
             else
             {
-                text.text = "The great golden dragon egg!\nYou're total royalty!";
+                subText.text = "The great golden dragon egg!\nYou're total royalty!";
                 goldTrophy.SetActive(true);
                 UpdateTopUI();
             }
@@ -1241,22 +1241,22 @@ public class HighGUI : MonoBehaviour
         {
             if (gameController.gameState.badgeHorrorLevel == 0)
             {
-                text.text = "The Oh the Horror event is dead. Stay tuned for more.";
+                subText.text = "The Oh the Horror event is dead. Stay tuned for more.";
                 noHorror.SetActive(true);
             }
             else if (gameController.gameState.badgeHorrorLevel == 1)
             {
-                text.text = "Boo! You've got bronze!";
+                subText.text = "Boo! You've got bronze!";
                 bronzeHorror.SetActive(true);
             }
             else if (gameController.gameState.badgeHorrorLevel == 2)
             {
-                text.text = "Silver bullet, killer!";
+                subText.text = "Silver bullet, killer!";
                 silverHorror.SetActive(true);
             }
             else
             {
-                text.text = "The great golden pumpkin!\nYou deserve some rest in peace!";
+                subText.text = "The great golden pumpkin!\nYou deserve some rest in peace!";
                 goldHorror.SetActive(true);
             }
         }
@@ -1264,22 +1264,22 @@ public class HighGUI : MonoBehaviour
         {
             if (gameController.gameState.badge420level == 0)
             {
-                text.text = "The four twenty event has smoked! Come back next year!";
+                subText.text = "The four twenty event has smoked! Come back next year!";
                 no420.SetActive(true);
             }
             else if (gameController.gameState.badge420level == 1)
             {
-                text.text = "You scored the bronze, man!";
+                subText.text = "You scored the bronze, man!";
                 bronze420.SetActive(true);
             }
             else if (gameController.gameState.badge420level == 2)
             {
-                text.text = "You've got silver, man!";
+                subText.text = "You've got silver, man!";
                 silver420.SetActive(true);
             }
             else
             {
-                text.text = "You're golden, man!";
+                subText.text = "You're golden, man!";
                 gold420.SetActive(true);
             }
 
@@ -1288,22 +1288,22 @@ public class HighGUI : MonoBehaviour
         {
             if (gameController.gameState.badgeJamaicaLevel == 0)
             {
-                text.text = "The Jamaica Me Hazy event is over. Next time, mon!";
+                subText.text = "The Jamaica Me Hazy event is over. Next time, mon!";
                 noJamaica.SetActive(true);
             }
             else if (gameController.gameState.badgeJamaicaLevel == 1)
             {
-                text.text = "You got bronze, mon!";
+                subText.text = "You got bronze, mon!";
                 bronzeJamaica.SetActive(true);
             }
             else if (gameController.gameState.badgeJamaicaLevel == 2)
             {
-                text.text = "You got silver, mon!";
+                subText.text = "You got silver, mon!";
                 silverJamaica.SetActive(true);
             }
             else
             {
-                text.text = "You're golden, my mon!";
+                subText.text = "You're golden, my mon!";
                 goldJamaica.SetActive(true);
             }
 
@@ -1312,22 +1312,22 @@ public class HighGUI : MonoBehaviour
         {
             if (gameController.gameState.badgeLoveLevel == 0)
             {
-                text.text = "Earn the exclusive bronze trophy by achieving *"+ BADGE_1_THRESHOLD +" of each strain in the "+ EVENT_NAME + " event!";
+                subText.text = "Earn the exclusive bronze trophy by achieving *"+ BADGE_1_THRESHOLD +" of each strain in the "+ EVENT_NAME + " event!";
                 noLove.SetActive(true);
             }
             else if (gameController.gameState.badgeLoveLevel == 1)
             {
-                text.text = "You got bronze, sweetness!\nSexy silver is only "+ BADGE_2_THRESHOLD +" strains away.";
+                subText.text = "You got bronze, sweetness!\nSexy silver is only "+ BADGE_2_THRESHOLD +" strains away.";
                 bronzeLove.SetActive(true);
             }
             else if (gameController.gameState.badgeLoveLevel == 2)
             {
-                text.text = "You got silver, honey pot pie!\nGroovy gold by hitting *" + BADGE_3_THRESHOLD + " of each strain.";
+                subText.text = "You got silver, honey pot pie!\nGroovy gold by hitting *" + BADGE_3_THRESHOLD + " of each strain.";
                 silverLove.SetActive(true);
             }
             else
             {
-                text.text = "You're golden, sugar lips!";
+                subText.text = "You're golden, sugar lips!";
                 goldLove.SetActive(true);
             }
 
@@ -1352,14 +1352,14 @@ public class HighGUI : MonoBehaviour
     {
         maskConfirm.SetActive(true);
 
-        Text text = badgeProgressPopup.transform.Find("Subtext").GetComponent<Text>();
+        Text subText = badgeProgressPopup.transform.Find("Subtext").GetComponent<Text>();
         if (gos)
         {
-            text.text = "Must time travel to the \"game of stoned\" world";
+            subText.text = "Must time travel to the \"game of stoned\" world";
         }
         else
         {
-            text.text = "Can only be earned in the "+ EVENT_NAME + " event";
+            subText.text = "Can only be earned in the "+ EVENT_NAME + " event";
         }
         badgeProgressPopup.SetActive(true);
 
@@ -1379,9 +1379,9 @@ public class HighGUI : MonoBehaviour
 
         Text goldSubText = badgeProgressPopup.transform.Find("ContainerG/Subtext").GetComponent<Text>();
         GameObject goldLineGOS = badgeProgressPopup.transform.Find("ContainerG/GOS").GetComponent<Transform>().gameObject;
-        GameObject golfLineEvent = badgeProgressPopup.transform.Find("ContainerG/Event").GetComponent<Transform>().gameObject;
+        GameObject goldLineEvent = badgeProgressPopup.transform.Find("ContainerG/Event").GetComponent<Transform>().gameObject;
         goldLineGOS.SetActive(gos);
-        golfLineEvent.SetActive(!gos);
+        goldLineEvent.SetActive(!gos);
         goldSubText.text = "Buy " + (gos ? BADGE_3_THRESHOLD_GOS : BADGE_3_THRESHOLD) + " of every strain";
 
         soundManager.PlayRelease();

@@ -1828,25 +1828,25 @@ public class HighGUI : MonoBehaviour
 
 
         gameController.platformUtils.SendTutorialEvent(gameController.gameState.tutorialStep.ToString(),(int) gameController.gameState.tutorialStep);
-        string text = string.Empty;
+        string message = string.Empty;
 
         switch (gameController.gameState.tutorialStep)
         {
             case GameController.TutorialStep.ClickHomeGrown:
                 tutorialPos = tutePos.localPosition;
-                text = "Tap the Home Grown strain to trim your plant and make cash.";
+                message = "Tap the Home Grown strain to trim your plant and make cash.";
 
                 StartCoroutine(AnimateArrow(tutorialArrow1.gameObject,true));
                 break;
             case GameController.TutorialStep.BuyAnotherHomeGrown:
-                text = "You now have enough money to buy another Home Grown plant! Tap here!";
+                message = "You now have enough money to buy another Home Grown plant! Tap here!";
                 StartCoroutine(AnimateArrow(tutorialArrow2.gameObject,true));
 
                 ShowAllButtons(true);
                 break;
             case GameController.TutorialStep.KeepClicking:
                 string click = "tapping!";
-                text = "Don’t forget to continue " + click;
+                message = "Don’t forget to continue " + click;
                 StartCoroutine(AnimateArrow(tutorialArrow1.gameObject,true));
                 break;
             case GameController.TutorialStep.KeepClicking2:
@@ -1855,7 +1855,7 @@ public class HighGUI : MonoBehaviour
             case GameController.TutorialStep.BuyNextStrain:
                 tutePos.gameObject.SetActive(true);
                 tutePos.localPosition = pos2.localPosition;
-                text = "Let's expand your business. Buy this Maui Waui strain!";
+                message = "Let's expand your business. Buy this Maui Waui strain!";
                 if (gameController.gameState.totalCash < 70)
                 {
                     gameController.UpdateCash(70);
@@ -1867,12 +1867,12 @@ public class HighGUI : MonoBehaviour
                 StartCoroutine(AnimateArrow(tutorialArrow3.gameObject,true));
                 break;
             case GameController.TutorialStep.WaitingForCash:
-                text = "Tap, buy, and earn!";
+                message = "Tap, buy, and earn!";
                 tutePos.gameObject.SetActive(false);
                 break;
             case GameController.TutorialStep.ShowTrimmers:
                 string trimm = "tapping";
-                text = "Getting sick of " + trimm + "? Hire a trimmer and they’ll do that!";
+                message = "Getting sick of " + trimm + "? Hire a trimmer and they’ll do that!";
                 StartCoroutine(AnimateArrow(tutePosArrow4.gameObject,false));
                 tutePos.gameObject.SetActive(true);
                 tutePos.localPosition = pos3.localPosition;
@@ -1885,7 +1885,7 @@ public class HighGUI : MonoBehaviour
                 tutePos.gameObject.SetActive(false);
                 break;
         }
-        tute_Txt.text = text;
+        tute_Txt.text = message;
         tutorial.transform.localScale = new Vector3(0, 0, 1);
         StartCoroutine(TutorialAnimation(tutorial));
     }
@@ -1941,57 +1941,57 @@ public class HighGUI : MonoBehaviour
         Text tute_Txt = tutorial2.transform.Find("Main/Title").GetComponent<Text>();
         Transform tutePos = tutorial2.transform.Find("Main").GetComponent<Transform>();
 
-        string text = string.Empty;
+        string message = string.Empty;
 
         gameController.platformUtils.SendTutorialEvent(gameController.gameState.tutorialStep.ToString(), (int)gameController.gameState.tutorialStep);
         switch (gameController.gameState.tutorialStep)
         {
             case GameController.TutorialStep.UnlockScreen:
-                text = "Hit these quotas to unlock special bonuses for all your strains!";
+                message = "Hit these quotas to unlock special bonuses for all your strains!";
                 if (!GameController.LANDSCAPE)
                 {
                     tutePos.localPosition = new Vector3(164, -415, 0);
                 }
                 break;
             case GameController.TutorialStep.UpInSmokeScreen:
-                text = "Puff Puff give you huge bonuses by multiplying your profits.";
+                message = "Puff Puff give you huge bonuses by multiplying your profits.";
                 if (!GameController.LANDSCAPE)
                 {
                     tutePos.localPosition = new Vector3(164, -415, 0);
                 }
                 break;
             case GameController.TutorialStep.UpInSmokeScreen2:
-                text = "To collect your Puff Puff you must reset all strains to 0, or spend some Gems.";
+                message = "To collect your Puff Puff you must reset all strains to 0, or spend some Gems.";
                 break;
             case GameController.TutorialStep.UpInSmokeScreen3:
-                text = "Should you do this? Yes! You will earn everything much faster than before.";
+                message = "Should you do this? Yes! You will earn everything much faster than before.";
                 break;
             case GameController.TutorialStep.CashToGold:
-                text = "Go for the Gold!! When piles of cash just won't do!";
+                message = "Go for the Gold!! When piles of cash just won't do!";
                 if (!GameController.LANDSCAPE)
                 {
                     tutePos.localPosition = new Vector3(164, -415, 0);
                 }
                 break;
             case GameController.TutorialStep.CashToGold2:
-                text = "Exchange tons of your cash for these awesome Gold Bars!";
+                message = "Exchange tons of your cash for these awesome Gold Bars!";
                 break;
             case GameController.TutorialStep.CashToGold3:
-                text = "Gold can be used to purchase Guano for major profit boosts!";
+                message = "Gold can be used to purchase Guano for major profit boosts!";
                 break;
             case GameController.TutorialStep.Guano:
-                text = "This is where you buy Guano! Trust me you want Guano!!";
+                message = "This is where you buy Guano! Trust me you want Guano!!";
                 if (!GameController.LANDSCAPE)
                 {
                     tutePos.localPosition = new Vector3(164, -415, 0);
                 }
                 break;
             case GameController.TutorialStep.Guano2:
-                text = "One Guano boosts any strain by 777% permanently!";
+                message = "One Guano boosts any strain by 777% permanently!";
                 break;
         }
 
-        tute_Txt.text = text;
+        tute_Txt.text = message;
 
         if(tuteAnimation!=null){ StopCoroutine(tuteAnimation); }
         tutorial2.transform.localScale = new Vector3(0, 0, 1);

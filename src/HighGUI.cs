@@ -734,25 +734,25 @@ public class HighGUI : MonoBehaviour
             GameObject statsGOS_Throne = stats.transform.Find("GOS/Throne").GetComponent<Transform>().gameObject;
             statsGOS_Throne.SetActive(gameController.gameState.businesses[9].baseAmount >= 555);
 
-            bool allgold = true;
-            bool allgold2 = true;
+            bool crownEarned = true;
+            bool handEarned = true;
             for (int i = 0; i < gameController.gameState.businesses.Length; i++)
             {
                 if (gameController.gameState.businesses[i].baseAmount < 250)
                 {
-                    allgold = false;
+                    crownEarned = false;
                 }
                 if (gameController.gameState.businesses[i].baseAmount < 10)
                 {
-                    allgold2 = false;
+                    handEarned = false;
                 }
             }
 
             GameObject statsGOS_Hand = stats.transform.Find("GOS/Hand").GetComponent<Transform>().gameObject;
-            statsGOS_Hand.SetActive(allgold2);
+            statsGOS_Hand.SetActive(handEarned);
 
             GameObject statsGOS_Crown = stats.transform.Find("GOS/Crown").GetComponent<Transform>().gameObject;
-            statsGOS_Crown.SetActive(allgold);
+            statsGOS_Crown.SetActive(crownEarned);
 
         }
         else if (GameController.SPECIAL_EVENT)
@@ -786,29 +786,29 @@ public class HighGUI : MonoBehaviour
             GameObject statsE_Balloon = stats.transform.Find("Event/Balloon").GetComponent<Transform>().gameObject;
             statsE_Balloon.SetActive(gameController.gameState.businesses[8].baseAmount >= 50);
 
-            bool allgold = true;
-            bool allgold2 = true;
+            bool glassesEarned = true;
+            bool suitEarned = true;
             for (int i = 0; i < gameController.gameState.businesses.Length; i++)
             {
                 if (gameController.gameState.businesses[i].baseAmount < 10)
                 {
-                    allgold = false;
+                    glassesEarned = false;
                 }
                 if (gameController.gameState.businesses[i].baseAmount < 35)
                 {
-                    allgold2 = false;
+                    suitEarned = false;
                 }
             }
 
             GameObject statsE_Dave = stats.transform.Find("Event/Dave").GetComponent<Transform>().gameObject;
-            statsE_Dave.SetActive(!allgold2);
+            statsE_Dave.SetActive(!suitEarned);
 
-            GameObject statsE_Dave2 = stats.transform.Find("Event/DaveSuit").GetComponent<Transform>().gameObject;
-            statsE_Dave2.SetActive(allgold2);
+            GameObject statsE_DaveSuit = stats.transform.Find("Event/DaveSuit").GetComponent<Transform>().gameObject;
+            statsE_DaveSuit.SetActive(suitEarned);
 
 
             GameObject statsE_Glasses = stats.transform.Find("Event/Glasses420").GetComponent<Transform>().gameObject;
-            statsE_Glasses.SetActive(allgold);
+            statsE_Glasses.SetActive(glassesEarned);
 
             GameObject statsE_Medallion = stats.transform.Find("Event/Medallion420").GetComponent<Transform>().gameObject;
             statsE_Medallion.SetActive(gameController.gameState.weedSuit);
@@ -868,8 +868,8 @@ public class HighGUI : MonoBehaviour
             GameObject statsM_Dave = stats.transform.Find("Main/Dave").GetComponent<Transform>().gameObject;
             statsM_Dave.SetActive(gameController.gameState.businesses[1].baseAmount < 600);
 
-            GameObject statsM_Dave2 = stats.transform.Find("Main/DaveSuit").GetComponent<Transform>().gameObject;
-            statsM_Dave2.SetActive(gameController.gameState.businesses[1].baseAmount >= 600);
+            GameObject statsM_DaveSuit = stats.transform.Find("Main/DaveSuit").GetComponent<Transform>().gameObject;
+            statsM_DaveSuit.SetActive(gameController.gameState.businesses[1].baseAmount >= 600);
 
         }
 

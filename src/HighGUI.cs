@@ -1456,10 +1456,10 @@ public class HighGUI : MonoBehaviour
     {
         if (!upgrades.activeSelf) { return; }
 
-        Text tab1 = upgrades.transform.Find("UpgradesPuff/Tab/ActiveTab/PuffAmtUpgrades").GetComponent<Text>();
-        tab1.text = "*"+NumberUtils.StripDecimal( NumberUtils.GetNumberString(gameController.gameState.ppp, false, false, NumberUtils.MIL) , gameController.gameState.ppp);
-        Text tab2 = upgrades.transform.Find("UpgradeGems/Tab/ActiveTab/GemAmtUpgrades").GetComponent<Text>();
-        tab2.text = "*" + gameController.gameState.gems;
+        Text puffAmountText = upgrades.transform.Find("UpgradesPuff/Tab/ActiveTab/PuffAmtUpgrades").GetComponent<Text>();
+        puffAmountText.text = "*"+NumberUtils.StripDecimal( NumberUtils.GetNumberString(gameController.gameState.ppp, false, false, NumberUtils.MIL) , gameController.gameState.ppp);
+        Text gemAmountText = upgrades.transform.Find("UpgradeGems/Tab/ActiveTab/GemAmtUpgrades").GetComponent<Text>();
+        gemAmountText.text = "*" + gameController.gameState.gems;
 
         multiplierUpgradeItem.SetActive(!(GameController.MODE_GOT || GameController.SPECIAL_EVENT));
         multiplierUpgradeItemGOS.SetActive(GameController.MODE_GOT);
@@ -1595,13 +1595,13 @@ public class HighGUI : MonoBehaviour
         Text welcome_back_total = GameObject.Find("Canvas/Panels/WelcomeBack/BigPuff/AmtPanel/TotalWelcome").GetComponent<Text>();
         Text welcome_back_suffix = GameObject.Find("Canvas/Panels/WelcomeBack/BigPuff/TotalWelcomeSuffix").GetComponent<Text>();
         Text welcome_back_time = GameObject.Find("Canvas/Panels/WelcomeBack/TimeAway").GetComponent<Text>();
-        GameObject logo = welcomeback.transform.Find("HighLogo").GetComponent<Transform>().gameObject;
-        GameObject logo2 = welcomeback.transform.Find("Logo").GetComponent<Transform>().gameObject;
-        GameObject logo3 = welcomeback.transform.Find("GOTLogo").GetComponent<Transform>().gameObject;
+        GameObject highLogo = welcomeback.transform.Find("HighLogo").GetComponent<Transform>().gameObject;
+        GameObject mainLogo = welcomeback.transform.Find("Logo").GetComponent<Transform>().gameObject;
+        GameObject gotLogo = welcomeback.transform.Find("GOTLogo").GetComponent<Transform>().gameObject;
 
-        logo.SetActive(false);
-        logo2.SetActive(true);
-        logo3.SetActive(GameController.MODE_GOT);
+        highLogo.SetActive(false);
+        mainLogo.SetActive(true);
+        gotLogo.SetActive(GameController.MODE_GOT);
 
         welcome_back_total.text = NumberUtils.GetNumberString(earnedWhileOffline, false, true, NumberUtils.MIL);
         welcome_back_suffix.text = NumberUtils.GetNumberString(earnedWhileOffline, true, false, NumberUtils.MIL);
@@ -3488,36 +3488,36 @@ public class HighGUI : MonoBehaviour
         {
             if (gameController.gameState.badgeGOSLevel >= 1)
             {
-                Image b1 = badgeBarGOS.transform.Find("Badge1").GetComponent<Image>();
-                b1.color = new Color(1, 1, 1, 1);
+                Image badge1 = badgeBarGOS.transform.Find("Badge1").GetComponent<Image>();
+                badge1.color = new Color(1, 1, 1, 1);
             }
             if (gameController.gameState.badgeGOSLevel >= 2)
             {
-                Image b2 = badgeBarGOS.transform.Find("Badge2").GetComponent<Image>();
-                b2.color = new Color(1, 1, 1, 1);
+                Image badge2 = badgeBarGOS.transform.Find("Badge2").GetComponent<Image>();
+                badge2.color = new Color(1, 1, 1, 1);
             }
             if (gameController.gameState.badgeGOSLevel >= 3)
             {
-                Image b3 = badgeBarGOS.transform.Find("Badge3").GetComponent<Image>();
-                b3.color = new Color(1, 1, 1, 1);
+                Image badge3 = badgeBarGOS.transform.Find("Badge3").GetComponent<Image>();
+                badge3.color = new Color(1, 1, 1, 1);
             }
         }
         else if (GameController.SPECIAL_EVENT)
         {
             if (gameController.gameState.badgeLoveLevel >= 1)
             {
-                Image b1 = badgeBarEvent.transform.Find("Badge1").GetComponent<Image>();
-                b1.color = new Color(1, 1, 1, 1);
+                Image badge1 = badgeBarEvent.transform.Find("Badge1").GetComponent<Image>();
+                badge1.color = new Color(1, 1, 1, 1);
             }
             if (gameController.gameState.badgeLoveLevel >= 2)
             {
-                Image b2 = badgeBarEvent.transform.Find("Badge2").GetComponent<Image>();
-                b2.color = new Color(1, 1, 1, 1);
+                Image badge2 = badgeBarEvent.transform.Find("Badge2").GetComponent<Image>();
+                badge2.color = new Color(1, 1, 1, 1);
             }
             if (gameController.gameState.badgeLoveLevel >= 3)
             {
-                Image b3 = badgeBarEvent.transform.Find("Badge3").GetComponent<Image>();
-                b3.color = new Color(1, 1, 1, 1);
+                Image badge3 = badgeBarEvent.transform.Find("Badge3").GetComponent<Image>();
+                badge3.color = new Color(1, 1, 1, 1);
             }
         }
         saleBadge.SetActive(!gameController.gameState.purchasedBefore);

@@ -2207,8 +2207,8 @@ public class HighGUI : MonoBehaviour
             OpenStuff(shopGold,false,true);
 
             UpdateGoldDisplay();
-            Button buyBtn = shopGold.transform.Find("GoldArea/MinusBtn").GetComponent<Button>();
-            buyBtn.enabled = false;
+            Button minusBtn = shopGold.transform.Find("GoldArea/MinusBtn").GetComponent<Button>();
+            minusBtn.enabled = false;
 
             if (!gameController.gameState.goldTutorialShown && gameController.gameState.tutorialStep == GameController.TutorialStep.Done && !GameController.MODE_GOT)
             {
@@ -2286,14 +2286,14 @@ public class HighGUI : MonoBehaviour
     {
         if (TotalCashToTrade() > System.Math.Pow(10, 303) || (cashToTradeIndex >= cashToTrade.Length))
         {
-            Button buyBtn2 = shopGold.transform.Find("GoldArea/PlusBtn").GetComponent<Button>();
-            buyBtn2.enabled = false;
+            Button plusBtn = shopGold.transform.Find("GoldArea/PlusBtn").GetComponent<Button>();
+            plusBtn.enabled = false;
             return;
         }
         cashToTradeIndex++;
         goldForCash++;
-        Button buyBtn = shopGold.transform.Find("GoldArea/MinusBtn").GetComponent<Button>();
-        buyBtn.enabled = true;
+        Button minusBtn = shopGold.transform.Find("GoldArea/MinusBtn").GetComponent<Button>();
+        minusBtn.enabled = true;
         UpdateGoldDisplay();
 
 
@@ -2302,32 +2302,32 @@ public class HighGUI : MonoBehaviour
     {
         if (cashToTradeIndex <= 0)
         {
-            Button buyBtn2 = shopGold.transform.Find("GoldArea/MinusBtn").GetComponent<Button>();
-            buyBtn2.enabled = false;
+            Button minusBtn = shopGold.transform.Find("GoldArea/MinusBtn").GetComponent<Button>();
+            minusBtn.enabled = false;
             return;
         }
         cashToTradeIndex--;
         goldForCash--;
-        Button buyBtn = shopGold.transform.Find("GoldArea/PlusBtn").GetComponent<Button>();
-        buyBtn.enabled = true;
+        Button plusBtn = shopGold.transform.Find("GoldArea/PlusBtn").GetComponent<Button>();
+        plusBtn.enabled = true;
         UpdateGoldDisplay();
     }
     private void UpdateGoldDisplay()
     {
         
-        Text goldCashText = shopGold.transform.Find("CashArea/TotalCash").GetComponent<Text>();
-        Text tradeCashText = shopGold.transform.Find("GoldArea/TotalGold").GetComponent<Text>();
-        goldCashText.text = NumberUtils.GetNumberString(TotalCashToTrade(), false, false, NumberUtils.MIL);
-        tradeCashText.text = string.Empty + goldForCash;
+        Text cashAmountText = shopGold.transform.Find("CashArea/TotalCash").GetComponent<Text>();
+        Text goldAmountText = shopGold.transform.Find("GoldArea/TotalGold").GetComponent<Text>();
+        cashAmountText.text = NumberUtils.GetNumberString(TotalCashToTrade(), false, false, NumberUtils.MIL);
+        goldAmountText.text = string.Empty + goldForCash;
 
         bool canAfford = (TotalCashToTrade() <= gameController.gameState.totalCash);
         if (canAfford)
         {
-            goldCashText.color = new Color(193f / 255, 1, 119f / 255);
+            cashAmountText.color = new Color(193f / 255, 1, 119f / 255);
         }
         else
         {
-            goldCashText.color = new Color(255f / 255, 119f / 255, 119f / 255);
+            cashAmountText.color = new Color(255f / 255, 119f / 255, 119f / 255);
         }
 
         Button buyTrade = shopGold.transform.Find("TradeBtn").GetComponent<Button>();

@@ -468,9 +468,7 @@ public class HighGUI : MonoBehaviour
 
         UpdateUpgradesUI();
 
-        EventSystem eventSystem = EventSystem.current;
-        BaseEventData data = new BaseEventData(eventSystem);
-        ExecuteEvents.Execute(cashTabButton, data, ExecuteEvents.submitHandler);
+        ExecuteEvents.Execute(cashTabButton, new BaseEventData(EventSystem.current), ExecuteEvents.submitHandler);
 
     }
     public void CloseUpgrades()

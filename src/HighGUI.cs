@@ -1209,7 +1209,7 @@ public class HighGUI : MonoBehaviour
         bronze420.SetActive(false);
         silver420.SetActive(false);
         gold420.SetActive(false);
-        if (events == 4)
+        if (events == (int)GameController.SpecialEvents.GOS)
         {
             if (gameController.gameState.badgeGOSLevel == 0)
             {
@@ -1235,7 +1235,7 @@ public class HighGUI : MonoBehaviour
                 UpdateTopUI();
             }
         }
-        else if (events==3)
+        else if (events==(int)GameController.SpecialEvents.HORROR)
         {
             if (gameController.gameState.badgeHorrorLevel == 0)
             {
@@ -1258,7 +1258,7 @@ public class HighGUI : MonoBehaviour
                 goldHorror.SetActive(true);
             }
         }
-        else if (events == 0)
+        else if (events == (int)GameController.SpecialEvents.FOUR_TWENTY)
         {
             if (gameController.gameState.badge420level == 0)
             {
@@ -1282,7 +1282,7 @@ public class HighGUI : MonoBehaviour
             }
 
         }
-        else if (events == 1)
+        else if (events == (int)GameController.SpecialEvents.JAMAICA)
         {
             if (gameController.gameState.badgeJamaicaLevel == 0)
             {

@@ -1677,7 +1677,7 @@ public class HighGUI : MonoBehaviour
 
     public void OpenNewEventNotification()
     {
-        if ((int)gameController.gameState.tutorialStep <= 5 || GameController.MODE_GOT || GameController.SPECIAL_EVENT) { return; }
+        if ((int)gameController.gameState.tutorialStep <= (int)GameController.TutorialStep.WaitingForCash || GameController.MODE_GOT || GameController.SPECIAL_EVENT) { return; }
 
         DateTime startTime = GetEventStartTime();
         DateTime endTime = GetEventEndTime();

@@ -468,9 +468,7 @@ public class HighGUI : MonoBehaviour
 
         UpdateUpgradesUI();
 
-        EventSystem eventSystem = EventSystem.current;
-        BaseEventData data = new BaseEventData(eventSystem);
-        ExecuteEvents.Execute(cashTabButton, data, ExecuteEvents.submitHandler);
+        ExecuteEvents.Execute(cashTabButton, new BaseEventData(EventSystem.current), ExecuteEvents.submitHandler);
 
     }
     public void CloseUpgrades()
@@ -734,25 +732,25 @@ public class HighGUI : MonoBehaviour
             GameObject statsGOS_Throne = stats.transform.Find("GOS/Throne").GetComponent<Transform>().gameObject;
             statsGOS_Throne.SetActive(gameController.gameState.businesses[9].baseAmount >= 555);
 
-            bool allgold = true;
-            bool allgold2 = true;
+            bool crownEarned = true;
+            bool handEarned = true;
             for (int i = 0; i < gameController.gameState.businesses.Length; i++)
             {
                 if (gameController.gameState.businesses[i].baseAmount < 250)
                 {
-                    allgold = false;
+                    crownEarned = false;
                 }
                 if (gameController.gameState.businesses[i].baseAmount < 10)
                 {
-                    allgold2 = false;
+                    handEarned = false;
                 }
             }
 
             GameObject statsGOS_Hand = stats.transform.Find("GOS/Hand").GetComponent<Transform>().gameObject;
-            statsGOS_Hand.SetActive(allgold2);
+            statsGOS_Hand.SetActive(handEarned);
 
             GameObject statsGOS_Crown = stats.transform.Find("GOS/Crown").GetComponent<Transform>().gameObject;
-            statsGOS_Crown.SetActive(allgold);
+            statsGOS_Crown.SetActive(crownEarned);
 
         }
         else if (GameController.SPECIAL_EVENT)
@@ -786,29 +784,29 @@ public class HighGUI : MonoBehaviour
             GameObject statsE_Balloon = stats.transform.Find("Event/Balloon").GetComponent<Transform>().gameObject;
             statsE_Balloon.SetActive(gameController.gameState.businesses[8].baseAmount >= 50);
 
-            bool allgold = true;
-            bool allgold2 = true;
+            bool glassesEarned = true;
+            bool suitEarned = true;
             for (int i = 0; i < gameController.gameState.businesses.Length; i++)
             {
                 if (gameController.gameState.businesses[i].baseAmount < 10)
                 {
-                    allgold = false;
+                    glassesEarned = false;
                 }
                 if (gameController.gameState.businesses[i].baseAmount < 35)
                 {
-                    allgold2 = false;
+                    suitEarned = false;
                 }
             }
 
             GameObject statsE_Dave = stats.transform.Find("Event/Dave").GetComponent<Transform>().gameObject;
-            statsE_Dave.SetActive(!allgold2);
+            statsE_Dave.SetActive(!suitEarned);
 
-            GameObject statsE_Dave2 = stats.transform.Find("Event/DaveSuit").GetComponent<Transform>().gameObject;
-            statsE_Dave2.SetActive(allgold2);
+            GameObject statsE_DaveSuit = stats.transform.Find("Event/DaveSuit").GetComponent<Transform>().gameObject;
+            statsE_DaveSuit.SetActive(suitEarned);
 
 
             GameObject statsE_Glasses = stats.transform.Find("Event/Glasses420").GetComponent<Transform>().gameObject;
-            statsE_Glasses.SetActive(allgold);
+            statsE_Glasses.SetActive(glassesEarned);
 
             GameObject statsE_Medallion = stats.transform.Find("Event/Medallion420").GetComponent<Transform>().gameObject;
             statsE_Medallion.SetActive(gameController.gameState.weedSuit);
@@ -868,8 +866,8 @@ public class HighGUI : MonoBehaviour
             GameObject statsM_Dave = stats.transform.Find("Main/Dave").GetComponent<Transform>().gameObject;
             statsM_Dave.SetActive(gameController.gameState.businesses[1].baseAmount < 600);
 
-            GameObject statsM_Dave2 = stats.transform.Find("Main/DaveSuit").GetComponent<Transform>().gameObject;
-            statsM_Dave2.SetActive(gameController.gameState.businesses[1].baseAmount >= 600);
+            GameObject statsM_DaveSuit = stats.transform.Find("Main/DaveSuit").GetComponent<Transform>().gameObject;
+            statsM_DaveSuit.SetActive(gameController.gameState.businesses[1].baseAmount >= 600);
 
         }
 
@@ -1157,7 +1155,7 @@ public class HighGUI : MonoBehaviour
     {
         maskConfirm.SetActive(true);
 
-        Text text = badgePopup.transform.Find("Container/Subtext").GetComponent<Text>();
+        Text subText = badgePopup.transform.Find("Container/Subtext").GetComponent<Text>();
 
         GameObject noTrophy = badgePopup.transform.Find("NoTrophyGOS").GetComponent<Transform>().gameObject;
         GameObject bronzeTrophy = badgePopup.transform.Find("BronzeImgGOS").GetComponent<Transform>().gameObject;
@@ -1211,99 +1209,99 @@ public class HighGUI : MonoBehaviour
         bronze420.SetActive(false);
         silver420.SetActive(false);
         gold420.SetActive(false);
-        if (events == 4)
+        if (events == (int)GameController.SpecialEvents.GOS)
         {
             if (gameController.gameState.badgeGOSLevel == 0)
             {
-                text.text = "Earn the exclusive bronze egg by achieving *"+BADGE_1_THRESHOLD_GOS+" of each strain in the Game of Stoned event!";
+                subText.text = "Earn the exclusive bronze egg by achieving *"+BADGE_1_THRESHOLD_GOS+" of each strain in the Game of Stoned event!";
                 noTrophy.SetActive(true);
             }
             else if (gameController.gameState.badgeGOSLevel == 1)
             {
-                text.text = "You secured a bronze egg!\nWin silver by unlocking:\n\nAll Strains *"+BADGE_2_THRESHOLD_GOS;
+                subText.text = "You secured a bronze egg!\nWin silver by unlocking:\n\nAll Strains *"+BADGE_2_THRESHOLD_GOS;
                 bronzeTrophy.SetActive(true);
                 UpdateTopUI();
             }
             else if (gameController.gameState.badgeGOSLevel == 2)
             {
-                text.text = "Silver dragon egg!\nWin gold by unlocking:\n\nAll Strains *"+BADGE_3_THRESHOLD_GOS;
+                subText.text = "Silver dragon egg!\nWin gold by unlocking:\n\nAll Strains *"+BADGE_3_THRESHOLD_GOS;
                 silverTrophy.SetActive(true);
                 UpdateTopUI();
             }
             else
             {
-                text.text = "The great golden dragon egg!\nYou're total royalty!";
+                subText.text = "The great golden dragon egg!\nYou're total royalty!";
                 goldTrophy.SetActive(true);
                 UpdateTopUI();
             }
         }
-        else if (events==3)
+        else if (events==(int)GameController.SpecialEvents.HORROR)
         {
             if (gameController.gameState.badgeHorrorLevel == 0)
             {
-                text.text = "The Oh the Horror event is dead. Stay tuned for more.";
+                subText.text = "The Oh the Horror event is dead. Stay tuned for more.";
                 noHorror.SetActive(true);
             }
             else if (gameController.gameState.badgeHorrorLevel == 1)
             {
-                text.text = "Boo! You've got bronze!";
+                subText.text = "Boo! You've got bronze!";
                 bronzeHorror.SetActive(true);
             }
             else if (gameController.gameState.badgeHorrorLevel == 2)
             {
-                text.text = "Silver bullet, killer!";
+                subText.text = "Silver bullet, killer!";
                 silverHorror.SetActive(true);
             }
             else
             {
-                text.text = "The great golden pumpkin!\nYou deserve some rest in peace!";
+                subText.text = "The great golden pumpkin!\nYou deserve some rest in peace!";
                 goldHorror.SetActive(true);
             }
         }
-        else if (events == 0)
+        else if (events == (int)GameController.SpecialEvents.FOUR_TWENTY)
         {
             if (gameController.gameState.badge420level == 0)
             {
-                text.text = "The four twenty event has smoked! Come back next year!";
+                subText.text = "The four twenty event has smoked! Come back next year!";
                 no420.SetActive(true);
             }
             else if (gameController.gameState.badge420level == 1)
             {
-                text.text = "You scored the bronze, man!";
+                subText.text = "You scored the bronze, man!";
                 bronze420.SetActive(true);
             }
             else if (gameController.gameState.badge420level == 2)
             {
-                text.text = "You've got silver, man!";
+                subText.text = "You've got silver, man!";
                 silver420.SetActive(true);
             }
             else
             {
-                text.text = "You're golden, man!";
+                subText.text = "You're golden, man!";
                 gold420.SetActive(true);
             }
 
         }
-        else if (events == 1)
+        else if (events == (int)GameController.SpecialEvents.JAMAICA)
         {
             if (gameController.gameState.badgeJamaicaLevel == 0)
             {
-                text.text = "The Jamaica Me Hazy event is over. Next time, mon!";
+                subText.text = "The Jamaica Me Hazy event is over. Next time, mon!";
                 noJamaica.SetActive(true);
             }
             else if (gameController.gameState.badgeJamaicaLevel == 1)
             {
-                text.text = "You got bronze, mon!";
+                subText.text = "You got bronze, mon!";
                 bronzeJamaica.SetActive(true);
             }
             else if (gameController.gameState.badgeJamaicaLevel == 2)
             {
-                text.text = "You got silver, mon!";
+                subText.text = "You got silver, mon!";
                 silverJamaica.SetActive(true);
             }
             else
             {
-                text.text = "You're golden, my mon!";
+                subText.text = "You're golden, my mon!";
                 goldJamaica.SetActive(true);
             }
 
@@ -1312,22 +1310,22 @@ public class HighGUI : MonoBehaviour
         {
             if (gameController.gameState.badgeLoveLevel == 0)
             {
-                text.text = "Earn the exclusive bronze trophy by achieving *"+ BADGE_1_THRESHOLD +" of each strain in the "+ EVENT_NAME + " event!";
+                subText.text = "Earn the exclusive bronze trophy by achieving *"+ BADGE_1_THRESHOLD +" of each strain in the "+ EVENT_NAME + " event!";
                 noLove.SetActive(true);
             }
             else if (gameController.gameState.badgeLoveLevel == 1)
             {
-                text.text = "You got bronze, sweetness!\nSexy silver is only "+ BADGE_2_THRESHOLD +" strains away.";
+                subText.text = "You got bronze, sweetness!\nSexy silver is only "+ BADGE_2_THRESHOLD +" strains away.";
                 bronzeLove.SetActive(true);
             }
             else if (gameController.gameState.badgeLoveLevel == 2)
             {
-                text.text = "You got silver, honey pot pie!\nGroovy gold by hitting *" + BADGE_3_THRESHOLD + " of each strain.";
+                subText.text = "You got silver, honey pot pie!\nGroovy gold by hitting *" + BADGE_3_THRESHOLD + " of each strain.";
                 silverLove.SetActive(true);
             }
             else
             {
-                text.text = "You're golden, sugar lips!";
+                subText.text = "You're golden, sugar lips!";
                 goldLove.SetActive(true);
             }
 
@@ -1352,14 +1350,14 @@ public class HighGUI : MonoBehaviour
     {
         maskConfirm.SetActive(true);
 
-        Text text = badgeProgressPopup.transform.Find("Subtext").GetComponent<Text>();
+        Text subText = badgeProgressPopup.transform.Find("Subtext").GetComponent<Text>();
         if (gos)
         {
-            text.text = "Must time travel to the \"game of stoned\" world";
+            subText.text = "Must time travel to the \"game of stoned\" world";
         }
         else
         {
-            text.text = "Can only be earned in the "+ EVENT_NAME + " event";
+            subText.text = "Can only be earned in the "+ EVENT_NAME + " event";
         }
         badgeProgressPopup.SetActive(true);
 
@@ -1379,9 +1377,9 @@ public class HighGUI : MonoBehaviour
 
         Text goldSubText = badgeProgressPopup.transform.Find("ContainerG/Subtext").GetComponent<Text>();
         GameObject goldLineGOS = badgeProgressPopup.transform.Find("ContainerG/GOS").GetComponent<Transform>().gameObject;
-        GameObject golfLineEvent = badgeProgressPopup.transform.Find("ContainerG/Event").GetComponent<Transform>().gameObject;
+        GameObject goldLineEvent = badgeProgressPopup.transform.Find("ContainerG/Event").GetComponent<Transform>().gameObject;
         goldLineGOS.SetActive(gos);
-        golfLineEvent.SetActive(!gos);
+        goldLineEvent.SetActive(!gos);
         goldSubText.text = "Buy " + (gos ? BADGE_3_THRESHOLD_GOS : BADGE_3_THRESHOLD) + " of every strain";
 
         soundManager.PlayRelease();
@@ -1456,10 +1454,10 @@ public class HighGUI : MonoBehaviour
     {
         if (!upgrades.activeSelf) { return; }
 
-        Text tab1 = upgrades.transform.Find("UpgradesPuff/Tab/ActiveTab/PuffAmtUpgrades").GetComponent<Text>();
-        tab1.text = "*"+NumberUtils.StripDecimal( NumberUtils.GetNumberString(gameController.gameState.ppp, false, false, NumberUtils.MIL) , gameController.gameState.ppp);
-        Text tab2 = upgrades.transform.Find("UpgradeGems/Tab/ActiveTab/GemAmtUpgrades").GetComponent<Text>();
-        tab2.text = "*" + gameController.gameState.gems;
+        Text puffAmountText = upgrades.transform.Find("UpgradesPuff/Tab/ActiveTab/PuffAmtUpgrades").GetComponent<Text>();
+        puffAmountText.text = "*"+NumberUtils.StripDecimal( NumberUtils.GetNumberString(gameController.gameState.ppp, false, false, NumberUtils.MIL) , gameController.gameState.ppp);
+        Text gemAmountText = upgrades.transform.Find("UpgradeGems/Tab/ActiveTab/GemAmtUpgrades").GetComponent<Text>();
+        gemAmountText.text = "*" + gameController.gameState.gems;
 
         multiplierUpgradeItem.SetActive(!(GameController.MODE_GOT || GameController.SPECIAL_EVENT));
         multiplierUpgradeItemGOS.SetActive(GameController.MODE_GOT);
@@ -1595,13 +1593,13 @@ public class HighGUI : MonoBehaviour
         Text welcome_back_total = GameObject.Find("Canvas/Panels/WelcomeBack/BigPuff/AmtPanel/TotalWelcome").GetComponent<Text>();
         Text welcome_back_suffix = GameObject.Find("Canvas/Panels/WelcomeBack/BigPuff/TotalWelcomeSuffix").GetComponent<Text>();
         Text welcome_back_time = GameObject.Find("Canvas/Panels/WelcomeBack/TimeAway").GetComponent<Text>();
-        GameObject logo = welcomeback.transform.Find("HighLogo").GetComponent<Transform>().gameObject;
-        GameObject logo2 = welcomeback.transform.Find("Logo").GetComponent<Transform>().gameObject;
-        GameObject logo3 = welcomeback.transform.Find("GOTLogo").GetComponent<Transform>().gameObject;
+        GameObject highLogo = welcomeback.transform.Find("HighLogo").GetComponent<Transform>().gameObject;
+        GameObject mainLogo = welcomeback.transform.Find("Logo").GetComponent<Transform>().gameObject;
+        GameObject gotLogo = welcomeback.transform.Find("GOTLogo").GetComponent<Transform>().gameObject;
 
-        logo.SetActive(false);
-        logo2.SetActive(true);
-        logo3.SetActive(GameController.MODE_GOT);
+        highLogo.SetActive(false);
+        mainLogo.SetActive(true);
+        gotLogo.SetActive(GameController.MODE_GOT);
 
         welcome_back_total.text = NumberUtils.GetNumberString(earnedWhileOffline, false, true, NumberUtils.MIL);
         welcome_back_suffix.text = NumberUtils.GetNumberString(earnedWhileOffline, true, false, NumberUtils.MIL);
@@ -1679,7 +1677,7 @@ public class HighGUI : MonoBehaviour
 
     public void OpenNewEventNotification()
     {
-        if ((int)gameController.gameState.tutorialStep <= 5 || GameController.MODE_GOT || GameController.SPECIAL_EVENT) { return; }
+        if ((int)gameController.gameState.tutorialStep <= (int)GameController.TutorialStep.WaitingForCash || GameController.MODE_GOT || GameController.SPECIAL_EVENT) { return; }
 
         DateTime startTime = GetEventStartTime();
         DateTime endTime = GetEventEndTime();
@@ -1828,25 +1826,25 @@ public class HighGUI : MonoBehaviour
 
 
         gameController.platformUtils.SendTutorialEvent(gameController.gameState.tutorialStep.ToString(),(int) gameController.gameState.tutorialStep);
-        string text = string.Empty;
+        string message = string.Empty;
 
         switch (gameController.gameState.tutorialStep)
         {
             case GameController.TutorialStep.ClickHomeGrown:
                 tutorialPos = tutePos.localPosition;
-                text = "Tap the Home Grown strain to trim your plant and make cash.";
+                message = "Tap the Home Grown strain to trim your plant and make cash.";
 
                 StartCoroutine(AnimateArrow(tutorialArrow1.gameObject,true));
                 break;
             case GameController.TutorialStep.BuyAnotherHomeGrown:
-                text = "You now have enough money to buy another Home Grown plant! Tap here!";
+                message = "You now have enough money to buy another Home Grown plant! Tap here!";
                 StartCoroutine(AnimateArrow(tutorialArrow2.gameObject,true));
 
                 ShowAllButtons(true);
                 break;
             case GameController.TutorialStep.KeepClicking:
                 string click = "tapping!";
-                text = "Don’t forget to continue " + click;
+                message = "Don’t forget to continue " + click;
                 StartCoroutine(AnimateArrow(tutorialArrow1.gameObject,true));
                 break;
             case GameController.TutorialStep.KeepClicking2:
@@ -1855,7 +1853,7 @@ public class HighGUI : MonoBehaviour
             case GameController.TutorialStep.BuyNextStrain:
                 tutePos.gameObject.SetActive(true);
                 tutePos.localPosition = pos2.localPosition;
-                text = "Let's expand your business. Buy this Maui Waui strain!";
+                message = "Let's expand your business. Buy this Maui Waui strain!";
                 if (gameController.gameState.totalCash < 70)
                 {
                     gameController.UpdateCash(70);
@@ -1867,12 +1865,12 @@ public class HighGUI : MonoBehaviour
                 StartCoroutine(AnimateArrow(tutorialArrow3.gameObject,true));
                 break;
             case GameController.TutorialStep.WaitingForCash:
-                text = "Tap, buy, and earn!";
+                message = "Tap, buy, and earn!";
                 tutePos.gameObject.SetActive(false);
                 break;
             case GameController.TutorialStep.ShowTrimmers:
                 string trimm = "tapping";
-                text = "Getting sick of " + trimm + "? Hire a trimmer and they’ll do that!";
+                message = "Getting sick of " + trimm + "? Hire a trimmer and they’ll do that!";
                 StartCoroutine(AnimateArrow(tutePosArrow4.gameObject,false));
                 tutePos.gameObject.SetActive(true);
                 tutePos.localPosition = pos3.localPosition;
@@ -1885,7 +1883,7 @@ public class HighGUI : MonoBehaviour
                 tutePos.gameObject.SetActive(false);
                 break;
         }
-        tute_Txt.text = text;
+        tute_Txt.text = message;
         tutorial.transform.localScale = new Vector3(0, 0, 1);
         StartCoroutine(TutorialAnimation(tutorial));
     }
@@ -1941,57 +1939,57 @@ public class HighGUI : MonoBehaviour
         Text tute_Txt = tutorial2.transform.Find("Main/Title").GetComponent<Text>();
         Transform tutePos = tutorial2.transform.Find("Main").GetComponent<Transform>();
 
-        string text = string.Empty;
+        string message = string.Empty;
 
         gameController.platformUtils.SendTutorialEvent(gameController.gameState.tutorialStep.ToString(), (int)gameController.gameState.tutorialStep);
         switch (gameController.gameState.tutorialStep)
         {
             case GameController.TutorialStep.UnlockScreen:
-                text = "Hit these quotas to unlock special bonuses for all your strains!";
+                message = "Hit these quotas to unlock special bonuses for all your strains!";
                 if (!GameController.LANDSCAPE)
                 {
                     tutePos.localPosition = new Vector3(164, -415, 0);
                 }
                 break;
             case GameController.TutorialStep.UpInSmokeScreen:
-                text = "Puff Puff give you huge bonuses by multiplying your profits.";
+                message = "Puff Puff give you huge bonuses by multiplying your profits.";
                 if (!GameController.LANDSCAPE)
                 {
                     tutePos.localPosition = new Vector3(164, -415, 0);
                 }
                 break;
             case GameController.TutorialStep.UpInSmokeScreen2:
-                text = "To collect your Puff Puff you must reset all strains to 0, or spend some Gems.";
+                message = "To collect your Puff Puff you must reset all strains to 0, or spend some Gems.";
                 break;
             case GameController.TutorialStep.UpInSmokeScreen3:
-                text = "Should you do this? Yes! You will earn everything much faster than before.";
+                message = "Should you do this? Yes! You will earn everything much faster than before.";
                 break;
             case GameController.TutorialStep.CashToGold:
-                text = "Go for the Gold!! When piles of cash just won't do!";
+                message = "Go for the Gold!! When piles of cash just won't do!";
                 if (!GameController.LANDSCAPE)
                 {
                     tutePos.localPosition = new Vector3(164, -415, 0);
                 }
                 break;
             case GameController.TutorialStep.CashToGold2:
-                text = "Exchange tons of your cash for these awesome Gold Bars!";
+                message = "Exchange tons of your cash for these awesome Gold Bars!";
                 break;
             case GameController.TutorialStep.CashToGold3:
-                text = "Gold can be used to purchase Guano for major profit boosts!";
+                message = "Gold can be used to purchase Guano for major profit boosts!";
                 break;
             case GameController.TutorialStep.Guano:
-                text = "This is where you buy Guano! Trust me you want Guano!!";
+                message = "This is where you buy Guano! Trust me you want Guano!!";
                 if (!GameController.LANDSCAPE)
                 {
                     tutePos.localPosition = new Vector3(164, -415, 0);
                 }
                 break;
             case GameController.TutorialStep.Guano2:
-                text = "One Guano boosts any strain by 777% permanently!";
+                message = "One Guano boosts any strain by 777% permanently!";
                 break;
         }
 
-        tute_Txt.text = text;
+        tute_Txt.text = message;
 
         if(tuteAnimation!=null){ StopCoroutine(tuteAnimation); }
         tutorial2.transform.localScale = new Vector3(0, 0, 1);
@@ -2207,8 +2205,8 @@ public class HighGUI : MonoBehaviour
             OpenStuff(shopGold,false,true);
 
             UpdateGoldDisplay();
-            Button buyBtn = shopGold.transform.Find("GoldArea/MinusBtn").GetComponent<Button>();
-            buyBtn.enabled = false;
+            Button minusBtn = shopGold.transform.Find("GoldArea/MinusBtn").GetComponent<Button>();
+            minusBtn.enabled = false;
 
             if (!gameController.gameState.goldTutorialShown && gameController.gameState.tutorialStep == GameController.TutorialStep.Done && !GameController.MODE_GOT)
             {
@@ -2286,14 +2284,14 @@ public class HighGUI : MonoBehaviour
     {
         if (TotalCashToTrade() > System.Math.Pow(10, 303) || (cashToTradeIndex >= cashToTrade.Length))
         {
-            Button buyBtn2 = shopGold.transform.Find("GoldArea/PlusBtn").GetComponent<Button>();
-            buyBtn2.enabled = false;
+            Button plusBtn = shopGold.transform.Find("GoldArea/PlusBtn").GetComponent<Button>();
+            plusBtn.enabled = false;
             return;
         }
         cashToTradeIndex++;
         goldForCash++;
-        Button buyBtn = shopGold.transform.Find("GoldArea/MinusBtn").GetComponent<Button>();
-        buyBtn.enabled = true;
+        Button minusBtn = shopGold.transform.Find("GoldArea/MinusBtn").GetComponent<Button>();
+        minusBtn.enabled = true;
         UpdateGoldDisplay();
 
 
@@ -2302,32 +2300,32 @@ public class HighGUI : MonoBehaviour
     {
         if (cashToTradeIndex <= 0)
         {
-            Button buyBtn2 = shopGold.transform.Find("GoldArea/MinusBtn").GetComponent<Button>();
-            buyBtn2.enabled = false;
+            Button minusBtn = shopGold.transform.Find("GoldArea/MinusBtn").GetComponent<Button>();
+            minusBtn.enabled = false;
             return;
         }
         cashToTradeIndex--;
         goldForCash--;
-        Button buyBtn = shopGold.transform.Find("GoldArea/PlusBtn").GetComponent<Button>();
-        buyBtn.enabled = true;
+        Button plusBtn = shopGold.transform.Find("GoldArea/PlusBtn").GetComponent<Button>();
+        plusBtn.enabled = true;
         UpdateGoldDisplay();
     }
     private void UpdateGoldDisplay()
     {
         
-        Text goldCashText = shopGold.transform.Find("CashArea/TotalCash").GetComponent<Text>();
-        Text tradeCashText = shopGold.transform.Find("GoldArea/TotalGold").GetComponent<Text>();
-        goldCashText.text = NumberUtils.GetNumberString(TotalCashToTrade(), false, false, NumberUtils.MIL);
-        tradeCashText.text = string.Empty + goldForCash;
+        Text cashAmountText = shopGold.transform.Find("CashArea/TotalCash").GetComponent<Text>();
+        Text goldAmountText = shopGold.transform.Find("GoldArea/TotalGold").GetComponent<Text>();
+        cashAmountText.text = NumberUtils.GetNumberString(TotalCashToTrade(), false, false, NumberUtils.MIL);
+        goldAmountText.text = string.Empty + goldForCash;
 
         bool canAfford = (TotalCashToTrade() <= gameController.gameState.totalCash);
         if (canAfford)
         {
-            goldCashText.color = new Color(193f / 255, 1, 119f / 255);
+            cashAmountText.color = new Color(193f / 255, 1, 119f / 255);
         }
         else
         {
-            goldCashText.color = new Color(255f / 255, 119f / 255, 119f / 255);
+            cashAmountText.color = new Color(255f / 255, 119f / 255, 119f / 255);
         }
 
         Button buyTrade = shopGold.transform.Find("TradeBtn").GetComponent<Button>();
@@ -3488,36 +3486,36 @@ public class HighGUI : MonoBehaviour
         {
             if (gameController.gameState.badgeGOSLevel >= 1)
             {
-                Image b1 = badgeBarGOS.transform.Find("Badge1").GetComponent<Image>();
-                b1.color = new Color(1, 1, 1, 1);
+                Image badge1 = badgeBarGOS.transform.Find("Badge1").GetComponent<Image>();
+                badge1.color = new Color(1, 1, 1, 1);
             }
             if (gameController.gameState.badgeGOSLevel >= 2)
             {
-                Image b2 = badgeBarGOS.transform.Find("Badge2").GetComponent<Image>();
-                b2.color = new Color(1, 1, 1, 1);
+                Image badge2 = badgeBarGOS.transform.Find("Badge2").GetComponent<Image>();
+                badge2.color = new Color(1, 1, 1, 1);
             }
             if (gameController.gameState.badgeGOSLevel >= 3)
             {
-                Image b3 = badgeBarGOS.transform.Find("Badge3").GetComponent<Image>();
-                b3.color = new Color(1, 1, 1, 1);
+                Image badge3 = badgeBarGOS.transform.Find("Badge3").GetComponent<Image>();
+                badge3.color = new Color(1, 1, 1, 1);
             }
         }
         else if (GameController.SPECIAL_EVENT)
         {
             if (gameController.gameState.badgeLoveLevel >= 1)
             {
-                Image b1 = badgeBarEvent.transform.Find("Badge1").GetComponent<Image>();
-                b1.color = new Color(1, 1, 1, 1);
+                Image badge1 = badgeBarEvent.transform.Find("Badge1").GetComponent<Image>();
+                badge1.color = new Color(1, 1, 1, 1);
             }
             if (gameController.gameState.badgeLoveLevel >= 2)
             {
-                Image b2 = badgeBarEvent.transform.Find("Badge2").GetComponent<Image>();
-                b2.color = new Color(1, 1, 1, 1);
+                Image badge2 = badgeBarEvent.transform.Find("Badge2").GetComponent<Image>();
+                badge2.color = new Color(1, 1, 1, 1);
             }
             if (gameController.gameState.badgeLoveLevel >= 3)
             {
-                Image b3 = badgeBarEvent.transform.Find("Badge3").GetComponent<Image>();
-                b3.color = new Color(1, 1, 1, 1);
+                Image badge3 = badgeBarEvent.transform.Find("Badge3").GetComponent<Image>();
+                badge3.color = new Color(1, 1, 1, 1);
             }
         }
         saleBadge.SetActive(!gameController.gameState.purchasedBefore);

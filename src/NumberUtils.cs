@@ -127,75 +127,75 @@ public class NumberUtils
 		
 		if(num >= showSuffixAt)
 		{
-			string num2 = string.Empty;
-			double dbTemp = System.Math.Round(num);
+			string numberText = string.Empty;
+			double rounded = System.Math.Round(num);
 			
-			num2 = System.Numerics.BigInteger.Parse(dbTemp.ToString("G15"), System.Globalization.NumberStyles.Float).ToString();
+			numberText = System.Numerics.BigInteger.Parse(rounded.ToString("G15"), System.Globalization.NumberStyles.Float).ToString();
 			
-			int trail = num2.Length % 3;
-			if (trail == 0)
-				trail = 3;
-			int nZeroes = num2.Length - trail;
+			int leadingDigits = numberText.Length % 3;
+			if (leadingDigits == 0)
+				leadingDigits = 3;
+			int nZeroes = numberText.Length - leadingDigits;
 			if ((nZeroes <= 306) && (nZeroes >= 3))
 			{
 				string suffix = suffixes[nZeroes];
 				if(suffixOnly){	return suffix;	}
 				
-				string exactA = num2.Substring(trail, 3);
-				if (exactA != "000")
+				string nextThreeDigits = numberText.Substring(leadingDigits, 3);
+				if (nextThreeDigits != "000")
 				{
-					num2 = num2.Insert(trail, ".");
+					numberText = numberText.Insert(leadingDigits, ".");
 					
 					
 					if (nZeroes > 3)
-						num2 = num2.Remove(num2.Length - (nZeroes - 3));
+						numberText = numberText.Remove(numberText.Length - (nZeroes - 3));
 					
 				}
 				else
 				{
-					num2 = num2.Remove(num2.Length - nZeroes);
+					numberText = numberText.Remove(numberText.Length - nZeroes);
 					
 				}
 				
 				if(!prefixOnly)
 				{
-					num2 = num2 + " "+suffix;
+					numberText = numberText + " "+suffix;
 				}
 				
 				if(prefixOnly)
 				{
-					double num3 = double.Parse(num2, System.Globalization.CultureInfo.InvariantCulture);
-					num2 = (System.Math.Truncate(num3*100)/100.0f).ToString("0.##");
+					double prefixValue = double.Parse(numberText, System.Globalization.CultureInfo.InvariantCulture);
+					numberText = (System.Math.Truncate(prefixValue*100)/100.0f).ToString("0.##");
 				}
-				return num2;
+				return numberText;
 			}
 		}
 		if(suffixOnly){	return string.Empty;	}
 		return num.ToString("N");
 	}
 	
-	static public string StripZeroDecimal( string num )
+	static public string StripZeroDecimal( string numberText )
 	{
-		if(num.EndsWith(".00"))
+		if(numberText.EndsWith(".00"))
 		{
-			num = num.Substring(0,num.Length-3);
+			numberText = numberText.Substring(0,numberText.Length-3);
 		}
-		return num;
+		return numberText;
 	}
 	
-	static public string StripDecimal( string num, double dubnum )
+	static public string StripDecimal( string numberText, double value )
 	{
-		if (dubnum >= 1.0E+06)
+		if (value >= 1.0E+06)
 		{
-			return num;
+			return numberText;
 		}
-		int decimalC = num.IndexOf('.', 0);
+		int decimalIndex = numberText.IndexOf('.', 0);
 		
-		if(decimalC >= 1)
+		if(decimalIndex >= 1)
 		{
-			return num.Substring(0, decimalC);
+			return numberText.Substring(0, decimalIndex);
 		}
-		return num;
+		return numberText;
 	}
 	
 	static public string TimeFormat ( double time, bool showDays=false ) {

@@ -121,7 +121,7 @@ public class NumberUtils
 	
 	
 	/****Given a number (e.g. 1,000), builds the string it would be as a truncated number with prefixes, suffixes, and if desired a truncated length (e.g. 1k)****/
-	static public string GetNumberString( double num, bool suffixOnly = false, bool prefixOnly = false, double showSuffixAt = 1000000){
+	static public string GetNumberString( double num, bool suffixOnly = false, bool prefixOnly = false, double showSuffixAt = MIL){
 
 		if(num > double.MaxValue)num = double.MaxValue;
 		
@@ -185,7 +185,7 @@ public class NumberUtils
 	
 	static public string StripDecimal( string numberText, double value )
 	{
-		if (value >= 1.0E+06)
+		if (value >= MIL)
 		{
 			return numberText;
 		}

@@ -45,7 +45,7 @@ public class PlatformUtils : MonoBehaviour
 
 	public	string					PlayFabId = "";
 
-	static OneSignal.NotificationOpened pn = null;
+	static OneSignal.NotificationOpened notificationOpenedHandler = null;
 
 
 	public PlatformUtilItems ppi;
@@ -140,11 +140,11 @@ public class PlatformUtils : MonoBehaviour
 			ppi.id5 = ScheduleLocalNotification(CreateNotification("You're stinkin' rich man...", 25*60*60*24, eNotificationRepeatInterval.NONE));
 			PersistancePays.SavePlatformUtils(ppi);
 
-			var ex = OneSignal.StartInit ("YOUR_ONESIGNAL_APP_ID", "YOUR_GOOGLE_PROJECT_NUMBER");
-			if (pn == null) {
-				pn = new OneSignal.NotificationOpened (HandleNotificationOpened);
+			var oneSignalBuilder = OneSignal.StartInit ("YOUR_ONESIGNAL_APP_ID", "YOUR_GOOGLE_PROJECT_NUMBER");
+			if (notificationOpenedHandler == null) {
+				notificationOpenedHandler = new OneSignal.NotificationOpened (HandleNotificationOpened);
 			}
-			ex.HandleNotificationOpened (pn).EndInit ();
+			oneSignalBuilder.HandleNotificationOpened (notificationOpenedHandler).EndInit ();
 
 		}
 
@@ -489,20 +489,20 @@ public class PlatformUtils : MonoBehaviour
 			}
 
 			if (type == GameController.LeaderBoardType.PUFF) {
-				var actualscore = specialDecFormat(gameController.gameState.totalPuffPuffUsed + gameController.gameState.ppp);
-				if (actualscore > 0) {
+				var puffScore = specialDecFormat(gameController.gameState.totalPuffPuffUsed + gameController.gameState.ppp);
+				if (puffScore > 0) {
 					var leaderboardWithGID = "YOUR_LEADERBOARD_ID_PUFF";
-					ReportScoreWithGlobalID(leaderboardWithGID, System.Convert.ToInt64(actualscore));
+					ReportScoreWithGlobalID(leaderboardWithGID, System.Convert.ToInt64(puffScore));
 				}
 
 			}
 
 			if (type == GameController.LeaderBoardType.CASH) {
 
-				var actualscore2 = specialDecFormat(gameController.gameState.lifetimeEarnings);
-				if (actualscore2 > 0) {
+				var cashScore = specialDecFormat(gameController.gameState.lifetimeEarnings);
+				if (cashScore > 0) {
 					var leaderboardWithGID = "YOUR_LEADERBOARD_ID_CASH";
-					ReportScoreWithGlobalID(leaderboardWithGID, System.Convert.ToInt64(actualscore2));
+					ReportScoreWithGlobalID(leaderboardWithGID, System.Convert.ToInt64(cashScore));
 				}
 			}
 		}
@@ -515,11 +515,11 @@ public class PlatformUtils : MonoBehaviour
 		}
 
 		if (num > 1000000) {
-			double pre = System.Math.Floor(System.Math.Log10(System.Math.Floor(num)) + 1);
-			string current = System.Numerics.BigInteger.Parse(System.Math.Round(num).ToString("G15"), System.Globalization.NumberStyles.Float).ToString();
-			string newString = (current as string).Substring (0, 3);
-			string total = pre.ToString () + newString;
-			Debug.Log ("pre: " + pre + " post: " + newString + " .. " + "total: " + total );
+			double digitCount = System.Math.Floor(System.Math.Log10(System.Math.Floor(num)) + 1);
+			string digits = System.Numerics.BigInteger.Parse(System.Math.Round(num).ToString("G15"), System.Globalization.NumberStyles.Float).ToString();
+			string firstThreeDigits = (digits as string).Substring (0, 3);
+			string total = digitCount.ToString () + firstThreeDigits;
+			Debug.Log ("pre: " + digitCount + " post: " + firstThreeDigits + " .. " + "total: " + total );
 			return System.Convert.ToInt64 (total);
 		}
 		return 0;
@@ -1119,15 +1119,15 @@ public void SetMentorUserLevel()
 		Mentor.Instance.SendEvent(new AchievmentEvent(name, points));
 	}
 
-	public void SendTutorialEvent(string name, int num)
+	public void SendTutorialEvent(string name, int step)
 	{
-		List< MentorEvent > myList = new List< MentorEvent >();
+		List< MentorEvent > events = new List< MentorEvent >();
 
-		int num2 = Enum.GetNames(typeof(GameController.TutorialStep)).Length;
-		myList.Add (new QuestBeginEvent(name, "tutorial", num, num2));
-		myList.Add (new QuestEndEvent(name, "tutorial", num, num2, true));
+		int stepCount = Enum.GetNames(typeof(GameController.TutorialStep)).Length;
+		events.Add (new QuestBeginEvent(name, "tutorial", step, stepCount));
+		events.Add (new QuestEndEvent(name, "tutorial", step, stepCount, true));
 
-		Mentor.Instance.SendBatchEvents(myList);
+		Mentor.Instance.SendBatchEvents(events);
 	}
 
 	public void SendSessionStartEvent()
@@ -1144,19 +1144,19 @@ public void SetMentorUserLevel()
 
 	public void SendCurrencyEvent(string type, int amount, string source, string subSource, string name, bool curOut, bool prefixtag = false)
 	{
-		var eventt					= new CurrencyEvent ();
+		var currencyEvent					= new CurrencyEvent ();
 		if (GameController.MODE_GOT) {
 			if (prefixtag) {
 				subSource = "Four Twenty";
 			}
 		}
 		if (curOut) {
-			eventt.AddCurrencyOut (type, amount, source, subSource, type, null, name);
+			currencyEvent.AddCurrencyOut (type, amount, source, subSource, type, null, name);
 		}
 		else {
-			eventt.AddCurrencyIn (type, amount, source, subSource, type, null, name);
+			currencyEvent.AddCurrencyIn (type, amount, source, subSource, type, null, name);
 		}
-		Mentor.Instance.SendEvent (eventt);
+		Mentor.Instance.SendEvent (currencyEvent);
 	}
 
 	public void SendPurchaseEvent(string currency, float amount, string transactionid, int gemAmt, string currencyType)
@@ -1303,24 +1303,24 @@ public void SetMentorUserLevel()
 
 				Debug.Log("Set user data - paused " + gameController.paused);
 				Dictionary<string, string> data = null;
-				string dup = JsonUtility.ToJson(gameController.gameState);
-				string keeper = "Maingame";
+				string gameStateJson = JsonUtility.ToJson(gameController.gameState);
+				string dataKey = "Maingame";
 
 				if (spevent == GameController.SpecialEvents.LOVE && GameController.SPECIAL_EVENT) {
-					keeper = "Love";
+					dataKey = "Love";
 
 					if (gameController.gameState.businesses [0].name != "Smoothie") {
 						Debug.LogError ("Whoah HOSS! Saving Love but not home grown!");
 						return;
 					}
-					pfEventGameState = dup;
+					pfEventGameState = gameStateJson;
 				} else if (spevent == GameController.SpecialEvents.GOS && GameController.MODE_GOT) {
 					if (gameController.gameState.businesses [0].name != "Dragonbreath") {
 						Debug.LogError ("Whoah HOSS! Saving GOT but not home grown!");
 						return;
 					}
-					keeper = "GOS";
-					pfGOSGameState = dup;
+					dataKey = "GOS";
+					pfGOSGameState = gameStateJson;
 				} else {
 					if (spevent != GameController.SpecialEvents.NONE || GameController.MODE_GOT || GameController.SPECIAL_EVENT) {
 						Debug.LogError ("Saved event Not NONE");
@@ -1334,7 +1334,7 @@ public void SetMentorUserLevel()
 
 				data = new Dictionary<string, string>
 				{
-					{ keeper, dup },
+					{ dataKey, gameStateJson },
 				};
 				Debug.Log ("Forced local save PF UpdateUserDataR");
 
@@ -1343,7 +1343,7 @@ public void SetMentorUserLevel()
 					Data = data
 				};
 
-				PlayFabClientAPI.UpdateUserData(request, result2 =>
+				PlayFabClientAPI.UpdateUserData(request, updateResult =>
 					{
 						Debug.Log("Successfully updated user data - paused " + gameController.paused);
 						gameController.syncError = false;
@@ -1439,42 +1439,42 @@ public void SetMentorUserLevel()
 						Statistics = new List<StatisticUpdate>()
 					};
 					request.Statistics.Add(thestat);
-					PlayFabClientAPI.UpdatePlayerStatistics(request, result2 => {
+					PlayFabClientAPI.UpdatePlayerStatistics(request, updateStatsResult => {
 
 						Debug.Log("Successfully updated user stats");
 						if (fullReset) {
-							Dictionary<string, string> datae3 = new Dictionary<string, string>
+							Dictionary<string, string> loveData = new Dictionary<string, string>
 							{
 								{ "Love", null },
 							};
-							var request2 = new UpdateUserDataRequest()
+							var loveResetRequest = new UpdateUserDataRequest()
 							{
-								Data = datae3
+								Data = loveData
 							};
 							if (fullReset) {
-								PlayFabClientAPI.UpdateUserData(request2, result4 => {
+								PlayFabClientAPI.UpdateUserData(loveResetRequest, loveResetResult => {
 									Debug.Log ("Successfully reset user data summer love");
-									Dictionary<string, string> datae3a = new Dictionary<string, string>
+									Dictionary<string, string> gosData = new Dictionary<string, string>
 									{
 										{ "GOS", null },
 									};
-									var request2a = new UpdateUserDataRequest()
+									var gosResetRequest = new UpdateUserDataRequest()
 									{
-										Data = datae3a
+										Data = gosData
 									};
 									if (fullReset) {
-										PlayFabClientAPI.UpdateUserData(request2a, result5 => {
+										PlayFabClientAPI.UpdateUserData(gosResetRequest, gosResetResult => {
 											Debug.Log ("Successfully reset user data GOS");
-											Dictionary<string, string> datae3ab = new Dictionary<string, string>
+											Dictionary<string, string> fourTwentyData = new Dictionary<string, string>
 											{
 												{ "420", null },
 											};
-											var request2ab = new UpdateUserDataRequest()
+											var fourTwentyResetRequest = new UpdateUserDataRequest()
 											{
-												Data = datae3ab
+												Data = fourTwentyData
 											};
 											if (fullReset) {
-												PlayFabClientAPI.UpdateUserData(request2ab, result6 => {
+												PlayFabClientAPI.UpdateUserData(fourTwentyResetRequest, fourTwentyResetResult => {
 													Debug.Log ("Successfully reset user data 420");
 													ResetGame ();
 												},
@@ -1565,19 +1565,19 @@ public void SetMentorUserLevel()
 						{
 							try
 							{
-								double savedstop = gameController.gameState.stopTime;
-								Debug.Log("Old Stop Time " + savedstop);
-								GameState ksss = JsonUtility.FromJson<GameState>(item.Value.Value);
-								if (ksss.businesses [0].name != "Home Grown") {
+								double savedStopTime = gameController.gameState.stopTime;
+								Debug.Log("Old Stop Time " + savedStopTime);
+								GameState savedState = JsonUtility.FromJson<GameState>(item.Value.Value);
+								if (savedState.businesses [0].name != "Home Grown") {
 									Debug.LogError ("Whoah HOSS! We got us a live one here! Main Game reset");
 									if (!GameController.MODE_GOT && ! GameController.SPECIAL_EVENT) {
 										gameController.UpInSmoke(false);
 									}
 								} else {
-									gameController.gameState = ksss;
+									gameController.gameState = savedState;
 									Debug.Log("New Stop Time " + gameController.gameState.stopTime);
 									if (gameController.gameState.stopTime == 0) {
-										gameController.gameState.stopTime = savedstop;
+										gameController.gameState.stopTime = savedStopTime;
 									}
 								}
 								gameController.newGameGlobal = false;
@@ -1595,8 +1595,8 @@ public void SetMentorUserLevel()
 						}
 						if (item.Key == "Love")
 						{
-							GameState ksss = JsonUtility.FromJson<GameState>(item.Value.Value);
-							if (ksss.businesses [0].name != "Smoothie") {
+							GameState savedState = JsonUtility.FromJson<GameState>(item.Value.Value);
+							if (savedState.businesses [0].name != "Smoothie") {
 								Debug.LogError ("Whoah HOSS! We got us a live one here! Summer of love reset");
 								if (GameController.SPECIAL_EVENT ) {
 									gameController.UpInSmoke(false);
@@ -1609,8 +1609,8 @@ public void SetMentorUserLevel()
 						}
 						if (item.Key == "GOS")
 						{
-							GameState ksss = JsonUtility.FromJson<GameState>(item.Value.Value);
-							if (ksss.businesses [0].name != "Dragonbreath") {
+							GameState savedState = JsonUtility.FromJson<GameState>(item.Value.Value);
+							if (savedState.businesses [0].name != "Dragonbreath") {
 								Debug.LogError ("Whoah HOSS! We got us a live one here! GOS reset");
 								if (GameController.MODE_GOT ) {
 									gameController.UpInSmoke(false);
@@ -1645,28 +1645,28 @@ public void SetMentorUserLevel()
 		GUANO
 	}
 
-	public void UpdateCurrency (double amount, CurrencyTypes ctype)
+	public void UpdateCurrency (double amount, CurrencyTypes currencyType)
 	{
-		var _type = "";
-		switch (ctype) {
+		var currencyCode = "";
+		switch (currencyType) {
 		case CurrencyTypes.GEM:
-			_type = "GE";
+			currencyCode = "GE";
 			break;
 		case CurrencyTypes.GOLD:
-			_type = "GO";
+			currencyCode = "GO";
 			break;
 		case CurrencyTypes.GUANO:
-			_type = "GU";
+			currencyCode = "GU";
 			break;
 		default:
 			break;
 		}
 
-		Debug.Log ("Deal with currency " + _type + " = " + amount);
+		Debug.Log ("Deal with currency " + currencyCode + " = " + amount);
 		if (amount < 0) {
 			var request = new SubtractUserVirtualCurrencyRequest
 			{
-				VirtualCurrency = _type,
+				VirtualCurrency = currencyCode,
 				Amount = (int)Math.Abs(amount)
 			};
 			PlayFabClientAPI.SubtractUserVirtualCurrency(request, subresult => {
@@ -1680,7 +1680,7 @@ public void SetMentorUserLevel()
 		} else {
 			var request = new AddUserVirtualCurrencyRequest
 			{
-				VirtualCurrency = _type,
+				VirtualCurrency = currencyCode,
 				Amount = (int)Math.Floor(amount)
 			};
 			PlayFabClientAPI.AddUserVirtualCurrency(request, result => {

@@ -517,7 +517,7 @@ public class PlatformUtils : MonoBehaviour
 		if (num > 1000000) {
 			double digitCount = System.Math.Floor(System.Math.Log10(System.Math.Floor(num)) + 1);
 			string digits = System.Numerics.BigInteger.Parse(System.Math.Round(num).ToString("G15"), System.Globalization.NumberStyles.Float).ToString();
-			string firstThreeDigits = (digits as string).Substring (0, 3);
+			string firstThreeDigits = digits.Substring (0, 3);
 			string total = digitCount.ToString () + firstThreeDigits;
 			Debug.Log ("pre: " + digitCount + " post: " + firstThreeDigits + " .. " + "total: " + total );
 			return System.Convert.ToInt64 (total);

@@ -484,15 +484,13 @@ public class PlatformUtils : MonoBehaviour
 		if(NPBinding.GameServices.IsAvailable())
 		{
 			if (type == GameController.LeaderBoardType.GOLD) {
-				var leaderboardWithGID = "YOUR_LEADERBOARD_ID_GOLD";
-				ReportScoreWithGlobalID (leaderboardWithGID, System.Convert.ToInt64(gameController.gameState.goldPurchased));
+				ReportScoreWithGlobalID ("YOUR_LEADERBOARD_ID_GOLD", System.Convert.ToInt64(gameController.gameState.goldPurchased));
 			}
 
 			if (type == GameController.LeaderBoardType.PUFF) {
 				var puffScore = specialDecFormat(gameController.gameState.totalPuffPuffUsed + gameController.gameState.ppp);
 				if (puffScore > 0) {
-					var leaderboardWithGID = "YOUR_LEADERBOARD_ID_PUFF";
-					ReportScoreWithGlobalID(leaderboardWithGID, System.Convert.ToInt64(puffScore));
+					ReportScoreWithGlobalID("YOUR_LEADERBOARD_ID_PUFF", System.Convert.ToInt64(puffScore));
 				}
 
 			}
@@ -501,8 +499,7 @@ public class PlatformUtils : MonoBehaviour
 
 				var cashScore = specialDecFormat(gameController.gameState.lifetimeEarnings);
 				if (cashScore > 0) {
-					var leaderboardWithGID = "YOUR_LEADERBOARD_ID_CASH";
-					ReportScoreWithGlobalID(leaderboardWithGID, System.Convert.ToInt64(cashScore));
+					ReportScoreWithGlobalID("YOUR_LEADERBOARD_ID_CASH", System.Convert.ToInt64(cashScore));
 				}
 			}
 		}
@@ -823,33 +820,28 @@ public class PlatformUtils : MonoBehaviour
 			if (gameController.gameState.lifetimeEarnings >= Math.Pow (10, 27) && lastLifetimeEarnings < Math.Pow (10, 27)) {
 				SendAchievementEvent ("achievement_1", 1);
 
-				var lastlifetimeAchievement = "YOUR_ACHIEVEMENT_ID_EARNINGS_1";
-				ReportProgressWithGlobalID (lastlifetimeAchievement);
+				ReportProgressWithGlobalID ("YOUR_ACHIEVEMENT_ID_EARNINGS_1");
 
 			}
 			if (gameController.gameState.lifetimeEarnings >= Math.Pow (10, 48) && lastLifetimeEarnings < Math.Pow (10, 48)) {
 				SendAchievementEvent ("achievement_2", 1);
 
-				var lastlifetimeAchievement = "YOUR_ACHIEVEMENT_ID_EARNINGS_2";
-				ReportProgressWithGlobalID (lastlifetimeAchievement);
+				ReportProgressWithGlobalID ("YOUR_ACHIEVEMENT_ID_EARNINGS_2");
 			}
 			if (gameController.gameState.lifetimeEarnings >= Math.Pow (10, 69) && lastLifetimeEarnings < Math.Pow (10, 69)) {
 				SendAchievementEvent ("achievement_3", 1);
 
-				var lastlifetimeAchievement = "YOUR_ACHIEVEMENT_ID_EARNINGS_3";
-				ReportProgressWithGlobalID (lastlifetimeAchievement);
+				ReportProgressWithGlobalID ("YOUR_ACHIEVEMENT_ID_EARNINGS_3");
 			}
 			if (gameController.gameState.lifetimeEarnings >= Math.Pow (10, 84) && lastLifetimeEarnings < Math.Pow (10, 84)) {
 				SendAchievementEvent ("achievement_4", 1);
 
-				var lastlifetimeAchievement = "YOUR_ACHIEVEMENT_ID_EARNINGS_4";
-				ReportProgressWithGlobalID (lastlifetimeAchievement);
+				ReportProgressWithGlobalID ("YOUR_ACHIEVEMENT_ID_EARNINGS_4");
 			}
 			if (gameController.gameState.lifetimeEarnings >= Math.Pow (10, 102) && lastLifetimeEarnings < Math.Pow (10, 102)) {
 				SendAchievementEvent ("achievement_5", 1);
 
-				var lastlifetimeAchievement = "YOUR_ACHIEVEMENT_ID_EARNINGS_5";
-				ReportProgressWithGlobalID (lastlifetimeAchievement);
+				ReportProgressWithGlobalID ("YOUR_ACHIEVEMENT_ID_EARNINGS_5");
 			}
 
 			lastLifetimeEarnings = this.gameController.gameState.lifetimeEarnings;

@@ -327,9 +327,9 @@ public class BusinessUI : MonoBehaviour
 		}
 
 		int businessAmount = gameController.gameState.businesses[myIndex].baseAmount;
-		double[] costObj = this.totalCost();
-		double totalCost = costObj[0];
-		int bulkAmount = (int) costObj[1];
+		double[] costAndAmount = this.totalCost();
+		double totalCost = costAndAmount[0];
+		int bulkAmount = (int) costAndAmount[1];
 		// With none owned, the locked panel shows the price of the first one, colored by
 		// affordability.
 		if(businessAmount == 0){
@@ -402,9 +402,9 @@ public class BusinessUI : MonoBehaviour
 			// Example: 500 per cycle with a 2 s cycle shows 250/sec.
 			if(gameController.gameState.businesses[myIndex].analyst){
 				double pPerPer = gameController.getProfitPerPeriod(myIndex);
-				double pSec = gameController.getProfitPerPeriod(myIndex) / gameController.gameState.businesses[myIndex].cooldownTime;
+				double profitPerSecond = gameController.getProfitPerPeriod(myIndex) / gameController.gameState.businesses[myIndex].cooldownTime;
 
-				profitLabel.text = NumberUtils.GetNumberString(pSec, false, false, 1000000) + "/sec";
+				profitLabel.text = NumberUtils.GetNumberString(profitPerSecond, false, false, 1000000) + "/sec";
 				profitLabel.fontSize = 70;
 			}else{
 				profitLabel.text = NumberUtils.GetNumberString(gameController.getProfitPerPeriod(myIndex), false, false, 1000000);

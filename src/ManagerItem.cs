@@ -70,7 +70,7 @@ public class ManagerItem : MonoBehaviour
     public Sprite GetImageSprite(bool isLocked)
     {
         
-        StringBuilder url = new StringBuilder();
+        StringBuilder spriteName = new StringBuilder();
 		var lower = title.ToLower();
 		
 		for(var i =0; i < lower.Length;i++)
@@ -78,40 +78,40 @@ public class ManagerItem : MonoBehaviour
 			if (lower[i] == '.') {continue;}
 			if (lower[i] == ' ')
 			{
-				url.Append('_');
+				spriteName.Append('_');
 			}
 			else
 			{
-				url.Append(lower[i]);
+				spriteName.Append(lower[i]);
 			}
 		}
 
-		string lockSymb = string.Empty;
-		if (isLocked) {lockSymb = "_locked"; }
+		string lockedSuffix = string.Empty;
+		if (isLocked) {lockedSuffix = "_locked"; }
 
         string imageDir = "Trimmers";
-        string extra = string.Empty;
+        string modeSuffix = string.Empty;
         if (GameController.MODE_GOT && type != TrimmerType.UpgradeSimple && type != TrimmerType.UpgradeFastPurchase)
         {
             imageDir = "Trimmers420";
-            extra = "_gos";
+            modeSuffix = "_gos";
         }
         if (GameController.SPECIAL_EVENT && type != TrimmerType.UpgradeSimple && type != TrimmerType.UpgradeFastPurchase)
         {
             imageDir = "TrimmersEvent";
         }
 
-        Sprite spr_tmp = Resources.Load<Sprite>(imageDir+"/hp_trimmer_" + url + extra + lockSymb);
+        Sprite spr_tmp = Resources.Load<Sprite>(imageDir+"/hp_trimmer_" + spriteName + modeSuffix + lockedSuffix);
 		return spr_tmp;
     }
 
 	void SetImage(bool isLocked)
 	{
-		Sprite spr_tmp = GetImageSprite(isLocked);
+		Sprite sprite = GetImageSprite(isLocked);
 
-		if (spr_tmp != null)
+		if (sprite != null)
 		{
-			dudeImg.sprite = spr_tmp;
+			dudeImg.sprite = sprite;
 		}
 
 	}
@@ -181,7 +181,7 @@ public class ManagerItem : MonoBehaviour
         this.gameObject.SetActive(false);
         gameController.SaveState();
     }
-    private void DoSpendPuff(int amt, double price, HighGUI.ConfirmGemType gems)
+    private void DoSpendPuff(int amt, double price, HighGUI.ConfirmGemType confirmType)
     {
         gameController.UpdatePuff(-cost);
         gameController.platformUtils.SendCurrencyEvent("puffpuff", (int)cost, "Trimmer", null, title, true);

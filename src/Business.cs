@@ -25,14 +25,12 @@ public class Business
 	/**** Serialization ****/
 	public string Serialize()
 	{
-		string s = id+";"+name+";"+
+		return id+";"+name+";"+
 			baseAmount+";"+upgradeAmount+";"+
 			profitPerCycle+";"+costPerCycle+";"+
 			automatic+";"+discount+";"+analyst+";"+guano+";"+
 			running+";"+cooldownTime+";"+currentTime+";"+coeffecient+";"+
 			lastBonusAmount+";"+nextBonusIndex+";"+numCanAfford+";"+costForNext;
-		
-		return s;
 	}
 
 	/**** Deserialization ****/

@@ -101,8 +101,7 @@ public class ManagerItem : MonoBehaviour
             imageDir = "TrimmersEvent";
         }
 
-        Sprite spr_tmp = Resources.Load<Sprite>(imageDir+"/hp_trimmer_" + spriteName + modeSuffix + lockedSuffix);
-		return spr_tmp;
+        return Resources.Load<Sprite>(imageDir+"/hp_trimmer_" + spriteName + modeSuffix + lockedSuffix);
     }
 
 	void SetImage(bool isLocked)
@@ -243,8 +242,7 @@ public class ManagerItem : MonoBehaviour
 			puffImg.enabled = true;
 			cashImg.enabled = false;
 		}
-		string tmpAmt = NumberUtils.GetNumberString(cost, false, true, 1000000000);
-		costTxt.text = ""+NumberUtils.StripZeroDecimal(tmpAmt);
+		costTxt.text = ""+NumberUtils.StripZeroDecimal(NumberUtils.GetNumberString(cost, false, true, 1000000000));
 		costSuffixTxt.text = ""+NumberUtils.GetNumberString(cost,true,false,1000000000);
 		
 		if (this.type == TrimmerType.Normal)

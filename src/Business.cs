@@ -36,31 +36,31 @@ public class Business
 	/**** Deserialization ****/
 	public void Deserialize( string s)
 	{
-		string[] temp = s.Split(';');
+		string[] fields = s.Split(';');
 		int i = 0;
 		
-			id = temp[i++];
-			name = temp[i++];
-			baseAmount = int.Parse(temp[i++]);
-			upgradeAmount = int.Parse(temp[i++]);
-			profitPerCycle = double.Parse(temp[i++]);
-			costPerCycle = double.Parse(temp[i++]);
-			automatic = bool.Parse(temp[i++]);
-			discount = bool.Parse(temp[i++]);
-			analyst = bool.Parse(temp[i++]);
-			guano = bool.Parse(temp[i++]);
+			id = fields[i++];
+			name = fields[i++];
+			baseAmount = int.Parse(fields[i++]);
+			upgradeAmount = int.Parse(fields[i++]);
+			profitPerCycle = double.Parse(fields[i++]);
+			costPerCycle = double.Parse(fields[i++]);
+			automatic = bool.Parse(fields[i++]);
+			discount = bool.Parse(fields[i++]);
+			analyst = bool.Parse(fields[i++]);
+			guano = bool.Parse(fields[i++]);
 			
 			
-			running = bool.Parse(temp[i++]);
-			cooldownTime = double.Parse(temp[i++]);
-			currentTime = double.Parse(temp[i++]);
-			coeffecient = double.Parse(temp[i++]);
+			running = bool.Parse(fields[i++]);
+			cooldownTime = double.Parse(fields[i++]);
+			currentTime = double.Parse(fields[i++]);
+			coeffecient = double.Parse(fields[i++]);
 			
-			lastBonusAmount = int.Parse(temp[i++]);
-			nextBonusIndex = int.Parse(temp[i++]);
+			lastBonusAmount = int.Parse(fields[i++]);
+			nextBonusIndex = int.Parse(fields[i++]);
 			
-			numCanAfford = int.Parse(temp[i++]);
-			costForNext = double.Parse(temp[i++]);
+			numCanAfford = int.Parse(fields[i++]);
+			costForNext = double.Parse(fields[i++]);
 		
 	}
 }

@@ -335,7 +335,7 @@ public class BusinessUI : MonoBehaviour
 		if(businessAmount == 0){
 			nameLabel.text = gameController.gameState.businesses[myIndex].name;
 			//cost of first 
-			buyTextLocked.text = NumberUtils.GetNumberString(totalCost, false, false, 1000000);
+			buyTextLocked.text = NumberUtils.GetNumberString(totalCost, false, false, NumberUtils.MIL);
 			//Can we buy a business?  Paint it green or gray
 			Button lockedBtn = locked.transform.Find("LockedBtn").GetComponent<Button>();
 			if(totalCost <= gameController.gameState.totalCash){
@@ -404,10 +404,10 @@ public class BusinessUI : MonoBehaviour
 				double pPerPer = gameController.getProfitPerPeriod(myIndex);
 				double profitPerSecond = gameController.getProfitPerPeriod(myIndex) / gameController.gameState.businesses[myIndex].cooldownTime;
 
-				profitLabel.text = NumberUtils.GetNumberString(profitPerSecond, false, false, 1000000) + "/sec";
+				profitLabel.text = NumberUtils.GetNumberString(profitPerSecond, false, false, NumberUtils.MIL) + "/sec";
 				profitLabel.fontSize = 70;
 			}else{
-				profitLabel.text = NumberUtils.GetNumberString(gameController.getProfitPerPeriod(myIndex), false, false, 1000000);
+				profitLabel.text = NumberUtils.GetNumberString(gameController.getProfitPerPeriod(myIndex), false, false, NumberUtils.MIL);
 			}
 			// glintActive keeps this to one activation until Reset clears it.
 			if(gameController.gameState.businesses[myIndex].cooldownTime <= SHOW_GLINT && gameController.gameState.businesses[myIndex].running && !glintActive){

@@ -8,13 +8,13 @@ public class MentorUser : IMentorUserData
 
 	public Hashtable GetUserStats()
 	{
-		Hashtable ht = new Hashtable();
-		ht.Add ("id", SystemInfo.deviceUniqueIdentifier);
-		ht.Add ("level", level);
-		ht.Add ("experience", 0);
-		ht.Add ("device_model", SystemInfo.deviceModel);
-		ht.Add ("device_os", SystemInfo.operatingSystem);
+		Hashtable stats = new Hashtable();
+		stats.Add ("id", SystemInfo.deviceUniqueIdentifier);
+		stats.Add ("level", level);
+		stats.Add ("experience", 0);
+		stats.Add ("device_model", SystemInfo.deviceModel);
+		stats.Add ("device_os", SystemInfo.operatingSystem);
 		
-		return ht;
+		return stats;
 	}
 }

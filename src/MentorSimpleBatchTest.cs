@@ -113,15 +113,12 @@ public class MentorSimpleBatchTest : MonoBehaviour
 
     public void SendSessionStartEvent()
     {
-        SessionBeginEvent e = new SessionBeginEvent();
-        Mentor.Instance.SendEvent(e);
+        Mentor.Instance.SendEvent(new SessionBeginEvent());
     }
 
     public void SendSessionEndEvent(string stackTrace = "", string exception = "", string reason = "")
     {
-        SessionEndEvent e = new SessionEndEvent(stackTrace, exception, reason);
-
-        Mentor.Instance.SendEvent(e);
+        Mentor.Instance.SendEvent(new SessionEndEvent(stackTrace, exception, reason));
     }
 
 }

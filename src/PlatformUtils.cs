@@ -848,9 +848,9 @@ public class PlatformUtils : MonoBehaviour
 		}
 	}
 
-	public void SendGOSAchievement(int num)
+	public void SendGOSAchievement(int badgeLevel)
 	{
-		switch (num) {
+		switch (badgeLevel) {
 		case 1:
 			SendAchievementEvent ("achievement_6", 1);
 			ReportProgressWithGlobalID ("gos_bronze");
@@ -866,9 +866,9 @@ public class PlatformUtils : MonoBehaviour
 		}
 	}
 
-	public void SendEventAchievement(int num)
+	public void SendEventAchievement(int badgeLevel)
 	{
-		switch (num) {
+		switch (badgeLevel) {
 		case 1:
 			SendAchievementEvent ("achievement_9", 1);
 			ReportProgressWithGlobalID ("420_bronze");

@@ -327,15 +327,15 @@ public class BusinessUI : MonoBehaviour
 		}
 
 		int businessAmount = gameController.gameState.businesses[myIndex].baseAmount;
-		double[] costObj = this.totalCost();
-		double totalCost = costObj[0];
-		int bulkAmount = (int) costObj[1];
+		double[] costAndAmount = this.totalCost();
+		double totalCost = costAndAmount[0];
+		int bulkAmount = (int) costAndAmount[1];
 		// With none owned, the locked panel shows the price of the first one, colored by
 		// affordability.
 		if(businessAmount == 0){
 			nameLabel.text = gameController.gameState.businesses[myIndex].name;
 			//cost of first 
-			buyTextLocked.text = NumberUtils.GetNumberString(totalCost, false, false, 1000000);
+			buyTextLocked.text = NumberUtils.GetNumberString(totalCost, false, false, NumberUtils.MIL);
 			//Can we buy a business?  Paint it green or gray
 			Button lockedBtn = locked.transform.Find("LockedBtn").GetComponent<Button>();
 			if(totalCost <= gameController.gameState.totalCash){
@@ -402,12 +402,12 @@ public class BusinessUI : MonoBehaviour
 			// Example: 500 per cycle with a 2 s cycle shows 250/sec.
 			if(gameController.gameState.businesses[myIndex].analyst){
 				double pPerPer = gameController.getProfitPerPeriod(myIndex);
-				double pSec = gameController.getProfitPerPeriod(myIndex) / gameController.gameState.businesses[myIndex].cooldownTime;
+				double profitPerSecond = gameController.getProfitPerPeriod(myIndex) / gameController.gameState.businesses[myIndex].cooldownTime;
 
-				profitLabel.text = NumberUtils.GetNumberString(pSec, false, false, 1000000) + "/sec";
+				profitLabel.text = NumberUtils.GetNumberString(profitPerSecond, false, false, NumberUtils.MIL) + "/sec";
 				profitLabel.fontSize = 70;
 			}else{
-				profitLabel.text = NumberUtils.GetNumberString(gameController.getProfitPerPeriod(myIndex), false, false, 1000000);
+				profitLabel.text = NumberUtils.GetNumberString(gameController.getProfitPerPeriod(myIndex), false, false, NumberUtils.MIL);
 			}
 			// glintActive keeps this to one activation until Reset clears it.
 			if(gameController.gameState.businesses[myIndex].cooldownTime <= SHOW_GLINT && gameController.gameState.businesses[myIndex].running && !glintActive){

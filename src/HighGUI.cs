@@ -2644,8 +2644,8 @@ public class HighGUI : MonoBehaviour
 
         if (amt <= gameController.gameState.gems)
         {
-            string voice = GetGemPackageName(package);
-            ShowConfirmGem("Confirm", voice+"\n"+descrip, package, amt, ConfirmGemType.GEM, DoBuyGemUpgrade);
+            string packageName = GetGemPackageName(package);
+            ShowConfirmGem("Confirm", packageName+"\n"+descrip, package, amt, ConfirmGemType.GEM, DoBuyGemUpgrade);
         }
         else
         {
@@ -2659,8 +2659,7 @@ public class HighGUI : MonoBehaviour
 
         if (amt <= gameController.gameState.gems)
         {
-            string voice = GetGemPackageName(6);
-            ShowConfirmGem("Confirm", voice, 6, amt, ConfirmGemType.GEM, DoBuyGemUpgrade);
+            ShowConfirmGem("Confirm", GetGemPackageName(6), 6, amt, ConfirmGemType.GEM, DoBuyGemUpgrade);
         }
         else
         {
@@ -2723,53 +2722,53 @@ public class HighGUI : MonoBehaviour
         }
         return name;
     }
-    void DoBuyGemUpgrade(int amt,double price,ConfirmGemType type)
+    void DoBuyGemUpgrade(int package,double price,ConfirmGemType type)
     {
         gameController.gameState.gems -= price;
         soundManager.PlayPurchase();
         UpdateText();
         UpdateUpgradesUI();
-        string bundle = GetGemPackageName(amt);
+        string bundle = GetGemPackageName(package);
 
-        if (amt == 0)
+        if (package == 0)
         {
             BuyMultiplier();
             UpdateGemPrices();
         }
-        else if (amt == 1)
+        else if (package == 1)
         {
             gameController.UpInSmoke(true);
         }
-        else if (amt == 2)
+        else if (package == 2)
         {
             double t = 1 * 24 * 60 * 60;
             gameController.earnedWhileAway(t);
             ShowConfirmSmall("Woah man, whata trip!", "You travelled 1 day into the future!",OpenGemShop,false);
         }
-        else if (amt == 3)
+        else if (package == 3)
         {
             double t = 7 * 24 * 60 * 60;
             gameController.earnedWhileAway(t);
 
             ShowConfirmSmall("Woah man, whata trip!", "You travelled 7 days into the future!", OpenGemShop, false);
         }
-        else if (amt == 4)
+        else if (package == 4)
         {
             double t = 14 * 24 * 60 * 60;
             gameController.earnedWhileAway(t);
             ShowConfirmSmall("Woah man, whata trip!", "You travelled 14 days into the future!", OpenGemShop, false);
         }
-        else if (amt == 5)//bling
+        else if (package == 5)//bling
         {
             gameController.gameState.weedSuit = true;
             UpdateAvatar();
         }
-        else if (amt == 6)
+        else if (package == 6)
         {
             gameController.gameState.bongTimerCurrentTime = 0;
             gameController.gameState.bongTimerCooldown = false;
             gameController.updateBongTimer();
-        }else if(amt == 10)
+        }else if(package == 10)
         {
             gameController.gameState.GOSUnlockTimeLeft -= 86400;
         }
@@ -2960,46 +2959,46 @@ public class HighGUI : MonoBehaviour
     }
     public void BuyGuano(int package)
     {
-        int amt = 0;
-        int amt2 =  0;
+        int price = 0;
+        int guanoAmount =  0;
 
         if (package == 0)
         {
-            amt2 = 1;
-            amt =  10;
+            guanoAmount = 1;
+            price =  10;
         }else if(package == 1)
         {
-            amt2 = 1;
-            amt =  55;
+            guanoAmount = 1;
+            price =  55;
         }
         else if (package == 2)
         {
-            amt2 = 10;
-            amt =  90;
+            guanoAmount = 10;
+            price =  90;
         }else if(package == 3)
         {
-            amt2 = 10;
-            amt =  400;
+            guanoAmount = 10;
+            price =  400;
         }
         bool gold = false;
         if (package == 0 || package == 2)
         {
             gold = true;
-            if (amt > gameController.gameState.gold)
+            if (price > gameController.gameState.gold)
             {
                 ShowConfirmSmall("Not Enough Gold", "Wanna go get some?", OpenGoldShop, true);
                 return;
             }
         }else
         {
-            if (amt > gameController.gameState.gems)
+            if (price > gameController.gameState.gems)
             {
                 ShowConfirmSmall("Not Enough Gems", "Wanna go get some?", OpenGemShop, true);
                 return;
             }
         }
 
-        ShowConfirmGem("Confirm", "Want to buy "+amt2+" guano?", amt2, amt, gold?(amt2!=10? ConfirmGemType.GUANO_GOLD: ConfirmGemType.GUANO_BIG_GOLD) :(amt2!=10? ConfirmGemType.GUANO_GEMS : ConfirmGemType.GUANO_BIG_GEMS), DoBuyGuano);
+        ShowConfirmGem("Confirm", "Want to buy "+guanoAmount+" guano?", guanoAmount, price, gold?(guanoAmount!=10? ConfirmGemType.GUANO_GOLD: ConfirmGemType.GUANO_BIG_GOLD) :(guanoAmount!=10? ConfirmGemType.GUANO_GEMS : ConfirmGemType.GUANO_BIG_GEMS), DoBuyGuano);
     }
     void DoBuyGuano(int amt,double price,ConfirmGemType type)
     {
@@ -3124,8 +3123,8 @@ public class HighGUI : MonoBehaviour
             GameObject mainGraphic = eventsPanel.transform.Find("NextModule/MainGraphic").GetComponent<Transform>().gameObject;        
             GameObject mainGraphicMain = eventsPanel.transform.Find("Panel/Panel/EventModule/MainGraphic").GetComponent<Transform>().gameObject;
 
-            GameObject http = eventsPanel.transform.Find("NextModule/BuySection").GetComponent<Transform>().gameObject;
-            GameObject minosGO = eventsPanel.transform.Find("NextModule/TimerSection").GetComponent<Transform>().gameObject;
+            GameObject buySection = eventsPanel.transform.Find("NextModule/BuySection").GetComponent<Transform>().gameObject;
+            GameObject timerSection = eventsPanel.transform.Find("NextModule/TimerSection").GetComponent<Transform>().gameObject;
 
 
             mainGraphic.SetActive(GameController.MODE_GOT);
@@ -3142,8 +3141,8 @@ public class HighGUI : MonoBehaviour
                 if (GameController.MODE_GOT)
                 {
                     title.text = "Back to Your Shack";
-                    minosGO.SetActive(false);
-                    http.SetActive(false);
+                    timerSection.SetActive(false);
+                    buySection.SetActive(false);
                 }
                 else
                 {
@@ -3156,9 +3155,9 @@ public class HighGUI : MonoBehaviour
                 titleMain.text = EVENT_NAME;
                 if (gameController.gameState.GOSUnlockTimeLeft == -1)
                 {
-                    minosGO.SetActive(false);
+                    timerSection.SetActive(false);
 
-                    http.SetActive(false);
+                    buySection.SetActive(false);
                 }
                 else
                 {
@@ -3168,21 +3167,21 @@ public class HighGUI : MonoBehaviour
                         if (seconds <= 0)
                         {
                             gameController.gameState.GOSUnlockTimeLeft = -1;
-                            minosGO.SetActive(false);
-                            http.SetActive(false);
+                            timerSection.SetActive(false);
+                            buySection.SetActive(false);
                         }
                         else
                         {
-                            minosGO.SetActive(true);
+                            timerSection.SetActive(true);
 
-                            http.SetActive(false);
+                            buySection.SetActive(false);
                         }
                         UpdateText();
                     }
                     else
                     {
-                        minosGO.SetActive(false);
-                        http.SetActive(true);
+                        timerSection.SetActive(false);
+                        buySection.SetActive(true);
                     }
                 }
             }
@@ -3256,10 +3255,10 @@ public class HighGUI : MonoBehaviour
             {
                 if (gameController.gameState.GOSUnlockTimeLeft == 0)
                 {
-                    double minoPrice = Math.Pow(10, 33);
-                    if (gameController.gameState.totalCash >= minoPrice)
+                    double unlockPrice = Math.Pow(10, 33);
+                    if (gameController.gameState.totalCash >= unlockPrice)
                     {
-                        gameController.UpdateCash(-minoPrice);
+                        gameController.UpdateCash(-unlockPrice);
                         gameController.gameState.GOSUnlockTimeLeft = GameController.UnixTimeNow() + (3 * 24 * 60 * 60);
                         OpenEvents();
                         soundManager.PlayPurchase();

@@ -1213,7 +1213,7 @@ public class GameController : Singleton<GameController>
 			}
 		}
 
-		double timeLeft = (double) gameState.videoBonusTimeLeft - UnixTimeNow();
+		double timeLeft = gameState.videoBonusTimeLeft - UnixTimeNow();
 		gui.ShowVideoTimer(timeLeft > 0);
 		
 		switchEvents = false;
@@ -2054,7 +2054,7 @@ public class GameController : Singleton<GameController>
 			unlocksList[i - 1] = unlock;
 			
 			// instantiate new gameobject
-			GameObject go = (GameObject) Instantiate(unlocksPrefab) ;
+			GameObject go = Instantiate(unlocksPrefab) ;
 			UnlockItemDetail thing = go.GetComponent<UnlockItemDetail>();
 			thing.achievement = unlock;
 			thing.index = i-1;
@@ -2605,7 +2605,7 @@ public class GameController : Singleton<GameController>
 
 	private void addUpgradeItem(CashUpgrade ach, int idx)
 	{
-		GameObject go = (GameObject) Instantiate(upgradePrefab);
+		GameObject go = Instantiate(upgradePrefab);
 		UpgradeItem item = go.GetComponent<UpgradeItem>(); 
 		item.upgrade = ach;
 		item.index = idx;
@@ -2652,7 +2652,7 @@ public class GameController : Singleton<GameController>
 	
 	private void addUpgradePuffItem(PuffPuffUpgrade ppu, int idx)
 	{
-		GameObject go = (GameObject) Instantiate(upgradePuffPrefab);
+		GameObject go = Instantiate(upgradePuffPrefab);
 		UpgradePuffItem item = go.GetComponent<UpgradePuffItem>(); 
 		item.upgrade = ppu;
 		item.index = idx;
@@ -3296,7 +3296,7 @@ public class GameController : Singleton<GameController>
 		}
 		
 		
-		GameObject go = (GameObject) Instantiate(trimmerPrefab);
+		GameObject go = Instantiate(trimmerPrefab);
 		ManagerItem item = go.GetComponent<ManagerItem>(); ;
 		
 		item.type = type;
@@ -3936,7 +3936,7 @@ public class GameController : Singleton<GameController>
 			}
 			
 			PersistancePays.Save(gameState);
-			lastSaveTime = (float) Time.realtimeSinceStartup; 
+			lastSaveTime = Time.realtimeSinceStartup; 
 		}
 	}
 

@@ -1586,10 +1586,7 @@ public class GameController : Singleton<GameController>
 		
 		// Path example: "Strains/hp_plant_og_kush_locked". Resources.Load returns null if the
 		// asset is missing.
-		Sprite homegrownImg =
-			Resources.Load<Sprite>(dir + "/hp_plant_" + name + lock4);
-
-		return homegrownImg;
+		return Resources.Load<Sprite>(dir + "/hp_plant_" + name + lock4);
 	}
 
 	public void NextTutorial(bool newGame = false, bool backOne = false)
@@ -2506,8 +2503,7 @@ public class GameController : Singleton<GameController>
 				addTrimmer(label, price, bizIndex, ManagerItem.TrimmerType.Discount);
 			}
 
-			double budRossPrice = double.Parse("9E+126", System.Globalization.NumberStyles.Float);
-			addTrimmer("Bud Ross", budRossPrice, 0, ManagerItem.TrimmerType.Discount);
+			addTrimmer("Bud Ross", double.Parse("9E+126", System.Globalization.NumberStyles.Float), 0, ManagerItem.TrimmerType.Discount);
 		}
 
 		updatePanels();
@@ -4059,8 +4055,7 @@ public class GameController : Singleton<GameController>
 
 			if (firstTime)
 			{
-				bool guanoState = gameState.businesses[b.myIndex].guano;
-				b.GuanoUIUpdate(guanoState);
+				b.GuanoUIUpdate(gameState.businesses[b.myIndex].guano);
 				
 				b.RefreshUINewAmount();
 			}
@@ -4526,9 +4521,7 @@ public class GameController : Singleton<GameController>
 
 		if (gameState.businesses[idx].baseAmount >= unlock.goal)
 		{
-			int cUn = gameState.businesses[idx].nextBonusIndex;
-			
-			awardBonus( cUn );
+			awardBonus( gameState.businesses[idx].nextBonusIndex );
 				
 			gameState.businesses[idx].nextBonusIndex = -1;
 			// This relies on each strain's rows being in ascending goal order. Every goal already
@@ -4869,8 +4862,7 @@ public class GameController : Singleton<GameController>
 		float posX;
 		// Random.Range with ints excludes the maximum, so the offset is -20 to 19.
 		posX = Input.mousePosition.x + UnityEngine.Random.Range(-20, 20);
-		Vector3 pos = new Vector3(posX, Input.mousePosition.y, Input.mousePosition.z);
-                GameObject go = ( GameObject ) Instantiate ( Resources.Load ( "GeneratedText" , typeof( GameObject ) ) , pos , Quaternion.identity ) ; 
+                GameObject go = ( GameObject ) Instantiate ( Resources.Load ( "GeneratedText" , typeof( GameObject ) ) , new Vector3(posX, Input.mousePosition.y, Input.mousePosition.z) , Quaternion.identity ) ; 
                 go.GetComponent<Text>().text = str;
 	}
 	

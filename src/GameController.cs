@@ -4633,7 +4633,7 @@ public class GameController : Singleton<GameController>
 										if (gameState.badgeGOSLevel < 1)
 										{
 											gameState.badgeGOSLevel = 1;
-											gui.ShowBadgePopup(4);
+											gui.ShowBadgePopup((int) SpecialEvents.GOS);
 											platformUtils.SendEvent("Trophy", "Bronze", true);
 											platformUtils.SavePPI();
 											platformUtils.SendGOSAchievement(1);
@@ -4651,7 +4651,7 @@ public class GameController : Singleton<GameController>
 										if (gameState.badgeGOSLevel < 2)
 										{
 											gameState.badgeGOSLevel = 2;
-											gui.ShowBadgePopup(4);
+											gui.ShowBadgePopup((int) SpecialEvents.GOS);
 											platformUtils.SendEvent("Trophy", "Silver", true);
 											platformUtils.SavePPI();
 											platformUtils.SendGOSAchievement(2);
@@ -4669,7 +4669,7 @@ public class GameController : Singleton<GameController>
 										if (gameState.badgeGOSLevel < 3)
 										{
 											gameState.badgeGOSLevel = 3;
-											gui.ShowBadgePopup(4);
+											gui.ShowBadgePopup((int) SpecialEvents.GOS);
 											platformUtils.SendEvent("Trophy", "Gold", true);
 											platformUtils.SavePPI();
 											platformUtils.SendGOSAchievement(3);
@@ -4690,7 +4690,7 @@ public class GameController : Singleton<GameController>
 										if (gameState.badgeLoveLevel < 1)
 										{
 											gameState.badgeLoveLevel = 1;
-											gui.ShowBadgePopup(2);
+											gui.ShowBadgePopup((int) SpecialEvents.LOVE);
 											platformUtils.SendEvent("Trophy", "Bronze", true);
 											platformUtils.SavePPI();
 											platformUtils.SendEventAchievement(1);
@@ -4708,7 +4708,7 @@ public class GameController : Singleton<GameController>
 										if (gameState.badgeLoveLevel < 2)
 										{
 											gameState.badgeLoveLevel = 2;
-											gui.ShowBadgePopup(2);
+											gui.ShowBadgePopup((int) SpecialEvents.LOVE);
 											platformUtils.SendEvent("Trophy", "Silver", true);
 											platformUtils.SavePPI();
 											platformUtils.SendEventAchievement(2);
@@ -4726,7 +4726,7 @@ public class GameController : Singleton<GameController>
 										if (gameState.badgeLoveLevel < 3)
 										{
 											gameState.badgeLoveLevel = 3;
-											gui.ShowBadgePopup(2);
+											gui.ShowBadgePopup((int) SpecialEvents.LOVE);
 											platformUtils.SendEvent("Trophy", "Gold", true);
 											platformUtils.SavePPI();
 											platformUtils.SendEventAchievement(3);

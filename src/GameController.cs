@@ -1041,7 +1041,7 @@ public class GameController : Singleton<GameController>
 		int badgeHorrorLevel = gameState.badgeHorrorLevel;
 		int badgeGOSLevel = gameState.badgeGOSLevel;
 		int gotBonusGems = gameState.gotBonusGems;
-		double goldTimeLeft = gameState.videoBonusTimeLeft420;
+		double videoBonusTimeLeft420 = gameState.videoBonusTimeLeft420;
 		
 		double nextBongTime = gameState.bongTimerCurrentTime;
 		bool onBongCD = gameState.bongTimerCooldown;
@@ -1094,7 +1094,7 @@ public class GameController : Singleton<GameController>
 		gameState.badgeHorrorLevel = badgeHorrorLevel;
 		gameState.badgeGOSLevel = badgeGOSLevel;
 		gameState.gotBonusGems = gotBonusGems;
-		gameState.videoBonusTimeLeft420 = goldTimeLeft;
+		gameState.videoBonusTimeLeft420 = videoBonusTimeLeft420;
 		gameState.bongTimerCurrentTime = nextBongTime;
 		gameState.bongTimerCooldown = onBongCD;
 		gameState.purchasedBefore = purchasedBeforeConfirm;
@@ -3342,7 +3342,7 @@ public class GameController : Singleton<GameController>
 		bool guanoTutorialShown = false;
 
 		int amountMultiplier = 1;
-		double goldTimeLeft = 0;
+		double videoBonusTimeLeft = 0;
 		
 		double bongTime = 0;
 		bool bongCD = false;
@@ -3372,7 +3372,7 @@ public class GameController : Singleton<GameController>
 			videoWatched = gameState.videoWatched;
 			gotGold = gameState.goldPurchased;
 			gotGold420 = gameState.goldPurchased420;
-			goldTimeLeft = gameState.videoBonusTimeLeft;
+			videoBonusTimeLeft = gameState.videoBonusTimeLeft;
 			playerGOSUnlockTimeLeft = gameState.GOSUnlockTimeLeft;
 
 			gems = gameState.gems;
@@ -3528,7 +3528,7 @@ public class GameController : Singleton<GameController>
 		gameState.upInSmokeTutorialShown = upInSmokeTutorialShown;
 		gameState.goldTutorialShown = goldTutorialShown;
 		gameState.guanoTutorialShown = guanoTutorialShown;
-		gameState.videoBonusTimeLeft = goldTimeLeft;
+		gameState.videoBonusTimeLeft = videoBonusTimeLeft;
 		gameState.GOSUnlockTimeLeft = playerGOSUnlockTimeLeft;
 
 		gameState.goldPurchased = gotGold;

@@ -1577,16 +1577,16 @@ public class GameController : Singleton<GameController>
 
 	private Sprite LoadStrainName(string dir, string name, bool locked = false)
 	{
-		string lock4 = string.Empty;
+		string lockedSuffix = string.Empty;
 
 		if (locked)
 		{
-			lock4 = "_locked";
+			lockedSuffix = "_locked";
 		}
 		
 		// Path example: "Strains/hp_plant_og_kush_locked". Resources.Load returns null if the
 		// asset is missing.
-		return Resources.Load<Sprite>(dir + "/hp_plant_" + name + lock4);
+		return Resources.Load<Sprite>(dir + "/hp_plant_" + name + lockedSuffix);
 	}
 
 	public void NextTutorial(bool newGame = false, bool backOne = false)
@@ -1681,21 +1681,21 @@ public class GameController : Singleton<GameController>
 
 		for (int i = 0; i < unlocksList.Length; i++)
 		{
-			Unlocks a = unlocksList[i];
+			Unlocks unlock = unlocksList[i];
 
 			// A positive businessIndex is a 1-based strain. 0 is an all-strains row, counted only
 			// when every strain reaches its goal.
-			if (a.businessIndex > 0 && gameState.businesses[a.businessIndex -1].baseAmount >= a.goal  )
+			if (unlock.businessIndex > 0 && gameState.businesses[unlock.businessIndex -1].baseAmount >= unlock.goal  )
 			{
 				numUnlocked++;
 			}
-			else if (a.businessIndex == 0)
+			else if (unlock.businessIndex == 0)
 			{
 				bool unlocked = true;
 
 				for (int j = 0; j < gameState.businesses.Length; j ++ )
 				{
-					if (gameState.businesses[j].baseAmount < a.goal)
+					if (gameState.businesses[j].baseAmount < unlock.goal)
 					{
 						unlocked = false;
 						break;
@@ -1727,19 +1727,19 @@ public class GameController : Singleton<GameController>
 		{
 			for (i = 0; i < unlocksList.Length; i++)
 			{
-				Unlocks a = unlocksList[i];
+				Unlocks unlock = unlocksList[i];
 
-				if (a == null)
+				if (unlock == null)
 				{
 					continue;
 				}
 
-				if (a.businessIndex < 1)
+				if (unlock.businessIndex < 1)
 				{
 					continue;
 				}
 
-				int bizIndex = a.businessIndex - 1;
+				int bizIndex = unlock.businessIndex - 1;
 
 				// -1 means no candidate has been picked yet. Otherwise the lower goal wins, so
 				// each strain ends with its lowest goal not yet reached.
@@ -1750,12 +1750,12 @@ public class GameController : Singleton<GameController>
 					continue;
 				}
 
-				if (currentMin != -1 && (a.goal >= unlocksList[currentMin].goal))
+				if (currentMin != -1 && (unlock.goal >= unlocksList[currentMin].goal))
 				{
 					continue;
 				}
 
-				if (a.goal <= gameState.businesses[bizIndex].baseAmount)
+				if (unlock.goal <= gameState.businesses[bizIndex].baseAmount)
 				{
 					// This bonus is before we got the business
 					continue;
@@ -1770,9 +1770,9 @@ public class GameController : Singleton<GameController>
 			{
 				UnlockItemDetail[] bonuses = unlocksPanel[p].GetComponentsInChildren<UnlockItemDetail>(true);
 
-				foreach (UnlockItemDetail thing in bonuses)
+				foreach (UnlockItemDetail detail in bonuses)
 				{
-					thing.SetTexts();
+					detail.SetTexts();
 				}
 			}
 			
@@ -1781,9 +1781,9 @@ public class GameController : Singleton<GameController>
 			// This block runs for both values of newGame.
 			UnlockItem[] bonuses = unlocksMainPanel.GetComponentsInChildren<UnlockItem>(true);
 
-			foreach (UnlockItem thing in bonuses)
+			foreach (UnlockItem unlockItem in bonuses)
 			{
-				int idx = thing.index;
+				int idx = unlockItem.index;
 				Unlocks unlock = null;
 				
 				// Item 10 is the all-strains entry. It shows the row whose goal equals
@@ -1791,9 +1791,9 @@ public class GameController : Singleton<GameController>
 				if (idx == 10)
 				{
 					
-					int enU = gameState.nextEntrepreneurUnlock;
+					int entrepreneurGoal = gameState.nextEntrepreneurUnlock;
 					
-					if (enU == -1)
+					if (entrepreneurGoal == -1)
 					{
 						continue;
 					}
@@ -1803,10 +1803,10 @@ public class GameController : Singleton<GameController>
 
 						for (int k = 0; k < unlocksList.Length ; k++)
 						{
-							Unlocks unDash = unlocksList[k];
-							if (unDash.businessIndex == 0 && unDash.goal == enU)
+							Unlocks allStrainsUnlock = unlocksList[k];
+							if (allStrainsUnlock.businessIndex == 0 && allStrainsUnlock.goal == entrepreneurGoal)
 							{
-								unlock = unDash;
+								unlock = allStrainsUnlock;
 							}
 						}
 					}
@@ -1826,8 +1826,8 @@ public class GameController : Singleton<GameController>
 
 				if (unlock != null)
 				{
-					thing.achievement = unlock;
-					thing.SetTexts();
+					unlockItem.achievement = unlock;
+					unlockItem.SetTexts();
 				}
 			}
 		}
@@ -2052,10 +2052,10 @@ public class GameController : Singleton<GameController>
 			
 			// instantiate new gameobject
 			GameObject go = Instantiate(unlocksPrefab) ;
-			UnlockItemDetail thing = go.GetComponent<UnlockItemDetail>();
-			thing.achievement = unlock;
-			thing.index = i-1;
-			thing.SetTexts();
+			UnlockItemDetail detail = go.GetComponent<UnlockItemDetail>();
+			detail.achievement = unlock;
+			detail.index = i-1;
+			detail.SetTexts();
 				
 			// unlocksPanel is indexed by businessIndex directly, with 0 as the all-strains panel.
 			// It needs an entry for every businessIndex value used in the table.
@@ -4558,24 +4558,24 @@ public class GameController : Singleton<GameController>
 			{
 				UnlockItem[] bonuses = unlocksMainPanel.GetComponentsInChildren<UnlockItem>(true);
 
-				foreach (UnlockItem thing in bonuses)
+				foreach (UnlockItem unlockItem in bonuses)
 				{
-					if (thing.index == 10 && gameState.nextEntrepreneurUnlock != -1)
+					if (unlockItem.index == 10 && gameState.nextEntrepreneurUnlock != -1)
 					{
 						for (int k = 0; k < unlocksList.Length; k++)
 						{
-							Unlocks unDash = unlocksList[k];
-							if (unDash.businessIndex == 0 && unDash.goal == gameState.nextEntrepreneurUnlock)
+							Unlocks allStrainsUnlock = unlocksList[k];
+							if (allStrainsUnlock.businessIndex == 0 && allStrainsUnlock.goal == gameState.nextEntrepreneurUnlock)
 							{
-								thing.achievement = unDash;
-								thing.SetTexts();
+								unlockItem.achievement = allStrainsUnlock;
+								unlockItem.SetTexts();
 							}
 						}
 					}
-					else if (thing.achievement != null && thing.achievement.businessIndex - 1 == idx)
+					else if (unlockItem.achievement != null && unlockItem.achievement.businessIndex - 1 == idx)
 					{
-						thing.achievement = unlocksList[gameState.businesses[idx].nextBonusIndex];
-						thing.SetTexts();
+						unlockItem.achievement = unlocksList[gameState.businesses[idx].nextBonusIndex];
+						unlockItem.SetTexts();
 					}
 				}
 			}
@@ -4602,21 +4602,21 @@ public class GameController : Singleton<GameController>
 				
 				if (unlocked)
 				{
-					int current = gameState.nextEntrepreneurUnlock;
-					bool testForNextMatch = false;
+					int currentGoal = gameState.nextEntrepreneurUnlock;
+					bool foundNextGoal = false;
 					
-					bool badgeAward = false;
+					bool currentGoalAwarded = false;
 					
 					// This assumes all-strains rows (businessIndex 0) are in ascending goal order.
 					// The row equal to the current target is awarded once, and the first larger
 					// goal becomes the next target.
 					for (int i = 0; i < unlocksList.Length ; i++)
 					{
-						Unlocks a = unlocksList[i];
+						Unlocks unlock = unlocksList[i];
 					
-						if (a.businessIndex == 0)
+						if (unlock.businessIndex == 0)
 						{
-							if (a.goal == current && !badgeAward)
+							if (unlock.goal == currentGoal && !currentGoalAwarded)
 							{
 								bool puffInSmokePopup = true;
 								
@@ -4626,7 +4626,7 @@ public class GameController : Singleton<GameController>
 									// a trophy level: -1 bronze, -2 silver, -3 gold. Levels only
 									// rise, and these rows show the badge popup instead of the
 									// bonus notice.
-									if (a.targetBusinessIndex == -1)
+									if (unlock.targetBusinessIndex == -1)
 									{
 										// At least Bronze Level  - Stash $10Q
 
@@ -4644,7 +4644,7 @@ public class GameController : Singleton<GameController>
 
 										puffInSmokePopup = false;
 		                             }
-									else if (a.targetBusinessIndex == -2)
+									else if (unlock.targetBusinessIndex == -2)
 									{
 										// At least Silver Level  - Stash $1000Q
 
@@ -4662,7 +4662,7 @@ public class GameController : Singleton<GameController>
 
 										puffInSmokePopup = false;
 									}
-									else if (a.targetBusinessIndex == -3)
+									else if (unlock.targetBusinessIndex == -3)
 									{
 										// At least Gold Level  - Stash $1Qt
 
@@ -4683,7 +4683,7 @@ public class GameController : Singleton<GameController>
 								}
 								else if (SPECIAL_EVENT)
 								{
-									if (a.targetBusinessIndex == -1)
+									if (unlock.targetBusinessIndex == -1)
 									{
 										// At least Bronze Level  - Stash $10Q
 
@@ -4701,7 +4701,7 @@ public class GameController : Singleton<GameController>
 
 										puffInSmokePopup = false;
 		                             }
-									else if (a.targetBusinessIndex == -2)
+									else if (unlock.targetBusinessIndex == -2)
 									{
 										// At least Silver Level  - Stash $1000Q
 
@@ -4719,7 +4719,7 @@ public class GameController : Singleton<GameController>
 
 										puffInSmokePopup = false;
 									}
-									else if (a.targetBusinessIndex == -3)
+									else if (unlock.targetBusinessIndex == -3)
 									{
 										// At least Gold Level  - Stash $1Qt
 
@@ -4741,7 +4741,7 @@ public class GameController : Singleton<GameController>
 								
 								// The review prompt comes at the 25-unit all-strains milestone,
 								// and only while numResets is at most 3.
-								if (!MODE_GOT && !SPECIAL_EVENT && a.goal == 25 && gameState.numResets <= 3)
+								if (!MODE_GOT && !SPECIAL_EVENT && unlock.goal == 25 && gameState.numResets <= 3)
 								{
 									// ask for review after first puffpuff
 									platformUtils.AskForReviewNow();
@@ -4749,21 +4749,21 @@ public class GameController : Singleton<GameController>
 								
 								awardBonus(i, puffInSmokePopup);
 								
-								badgeAward = true;
+								currentGoalAwarded = true;
 								
-								if (!MODE_GOT && !SPECIAL_EVENT && a.goal == 5000)
+								if (!MODE_GOT && !SPECIAL_EVENT && unlock.goal == 5000)
 								{
 									platformUtils.SendEvent("End Game", null, true);
 								}
 							}
 
-							if (a.goal > current)
+							if (unlock.goal > currentGoal)
 							{
-								gameState.nextEntrepreneurUnlock = a.goal;
+								gameState.nextEntrepreneurUnlock = unlock.goal;
 
 								Debug.Log("Next Entrepreneur Bonus: " + gameState.nextEntrepreneurUnlock);
 								
-								testForNextMatch = true;
+								foundNextGoal = true;
 								// Returning true makes the caller check again at once, in case the
 								// new target is also already met.
 								return true;
@@ -4771,7 +4771,7 @@ public class GameController : Singleton<GameController>
 						}
 					}
 					
-					if (!testForNextMatch)
+					if (!foundNextGoal)
 					{
 						// With no larger goal, -1 records that no all-strains milestones remain.
 						gameState.nextEntrepreneurUnlock = -1;
@@ -4789,7 +4789,7 @@ public class GameController : Singleton<GameController>
 		
 		// Business Unlocks
 		string title = award.name;
-		string des = string.Empty;
+		string description = string.Empty;
 		
 		// lastBonusAmount stores the goal just reached for that strain. businessIndex is 1-based.
 		if (award.businessIndex > 0)
@@ -4807,7 +4807,7 @@ public class GameController : Singleton<GameController>
 			{
 				multiplyProfits(0, award.profitMultiplier);
 				Debug.Log("Awarded profit ALL *" + award.profitMultiplier);
-				des = "*" + award.profitMultiplier + " Profit\nTo All Strains!";
+				description = "*" + award.profitMultiplier + " Profit\nTo All Strains!";
 			}
 			else if (award.speedMultiplier > 0)
 			{
@@ -4818,7 +4818,7 @@ public class GameController : Singleton<GameController>
 				}
 				
 				Debug.Log("Awarded speed ALL *" + award.speedMultiplier);
-				des = "*" + award.speedMultiplier + " Speed\nTo All Strains!";
+				description = "*" + award.speedMultiplier + " Speed\nTo All Strains!";
 			}
 		}
 		else if (award.targetBusinessIndex >= 0)
@@ -4829,31 +4829,31 @@ public class GameController : Singleton<GameController>
 			{
 				multiplyProfits(award.targetBusinessIndex, award.profitMultiplier);
 				Debug.Log("Awarded profit *" + award.profitMultiplier);
-				des = "*" + award.profitMultiplier + " Profit\nTo " + gameState.businesses[award.targetBusinessIndex - 1].name;
+				description = "*" + award.profitMultiplier + " Profit\nTo " + gameState.businesses[award.targetBusinessIndex - 1].name;
 			}
 			else if (award.speedMultiplier > 0)
 			{
 				gameState.businesses[award.targetBusinessIndex - 1].cooldownTime = gameState.businesses[award.targetBusinessIndex - 1].cooldownTime / award.speedMultiplier;
 				Debug.Log("Awarded speed *" + award.speedMultiplier);
-				des = "*" + award.speedMultiplier + " Speed\nTo " + gameState.businesses[award.targetBusinessIndex - 1].name;
+				description = "*" + award.speedMultiplier + " Speed\nTo " + gameState.businesses[award.targetBusinessIndex - 1].name;
 			}
 		}
 		
 		// Only the detail row matching both business and goal is refreshed.
 		UnlockItemDetail[] bonuses = unlocksPanel[award.businessIndex].GetComponentsInChildren<UnlockItemDetail>(true);
 
-		foreach (UnlockItemDetail thing in bonuses)
+		foreach (UnlockItemDetail detail in bonuses)
 		{
-			if (thing.achievement.businessIndex == award.businessIndex && thing.achievement.goal == award.goal)
+			if (detail.achievement.businessIndex == award.businessIndex && detail.achievement.goal == award.goal)
 			{
-				thing.SetTexts();
+				detail.SetTexts();
 				break;
 			}
 		}
 
 		if (showNotif)
 		{
-			gui.OpenNotification(title, des, award.businessIndex - 1);
+			gui.OpenNotification(title, description, award.businessIndex - 1);
 		}
 	}
 	

@@ -2599,11 +2599,11 @@ public class GameController : Singleton<GameController>
 		}
 	}
 
-	private void addUpgradeItem(CashUpgrade ach, int idx)
+	private void addUpgradeItem(CashUpgrade upgrade, int idx)
 	{
 		GameObject go = Instantiate(upgradePrefab);
 		UpgradeItem item = go.GetComponent<UpgradeItem>(); 
-		item.upgrade = ach;
+		item.upgrade = upgrade;
 		item.index = idx;
 
 		item.transform.SetParent(upgradesPanel.transform, false);
@@ -2722,11 +2722,11 @@ public class GameController : Singleton<GameController>
 
 	public double FastPurchaseUpgradeCost()
 	{
-		double returnVal = 0;
+		double totalCost = 0;
 		
 		// This simulates the purchase loop in the same panel order with a running balance.
 		// Example: cash 100 and prices 60, 50, 30 take 60 and 30, skip 50, and return 90.
-		double tmpTotal = gameState.totalCash;
+		double remainingCash = gameState.totalCash;
 
 		UpgradeItem[] upgrades = upgradesPanel.GetComponentsInChildren<UpgradeItem>(true);
 
@@ -2742,15 +2742,15 @@ public class GameController : Singleton<GameController>
 				continue;
 			}
 
-			if (upg.upgrade.price <= tmpTotal)
+			if (upg.upgrade.price <= remainingCash)
 			{
 				//buy it
-				tmpTotal -= upg.upgrade.price;
-				returnVal += upg.upgrade.price;
+				remainingCash -= upg.upgrade.price;
+				totalCost += upg.upgrade.price;
 			}
 		}
 
-		return returnVal;
+		return totalCost;
 	}
 	
 	public void ActivateFastPurchaseUpgrade()
@@ -2804,9 +2804,9 @@ public class GameController : Singleton<GameController>
 
 	public double FastPurchaseUpgradePuffCost()
 	{
-		double returnVal = 0;
+		double totalCost = 0;
 		
-		double tmpTotal = gameState.ppp * .01;
+		double remainingPuffs = gameState.ppp * .01;
 
 		UpgradePuffItem[] upgrades = upgradesPuffPanel.GetComponentsInChildren<UpgradePuffItem>(true);
 
@@ -2822,15 +2822,15 @@ public class GameController : Singleton<GameController>
 				continue;
 			}
 
-			if (upg.upgrade.price <= tmpTotal)
+			if (upg.upgrade.price <= remainingPuffs)
 			{
 				//buy it
-				tmpTotal -= upg.upgrade.price;
-				returnVal += upg.upgrade.price;
+				remainingPuffs -= upg.upgrade.price;
+				totalCost += upg.upgrade.price;
 			}
 		}
 		
-		return returnVal;
+		return totalCost;
 	}
 	
 	public void ActivateFastPurchaseUpgradePuff()
@@ -3121,16 +3121,16 @@ public class GameController : Singleton<GameController>
 		
 	}
 
-	public void updateSimpleUpgrader(CashUpgrade na = null)
+	public void updateSimpleUpgrader(CashUpgrade nextAffordUpgrade = null)
 	{
 		simpleUpgrader.SetActive(gameState.simpleUpgrader);
 
 		Button simpleBuyBtn = simpleUpgrader.GetComponent<Button>();
 
 		// null keeps the previous target, so a call without an argument just refreshes the button.
-		if (na != null)
+		if (nextAffordUpgrade != null)
 		{
-			nextAfford = na;
+			nextAfford = nextAffordUpgrade;
 		}
 
 		if (nextAfford != null)
@@ -3138,16 +3138,16 @@ public class GameController : Singleton<GameController>
 			Image bg = simpleUpgrader.GetComponent<Image>();
 			
 			
-			Text num = simpleUpgrader.transform.Find("AmtTxt").GetComponent<Text>();
+			Text amountText = simpleUpgrader.transform.Find("AmtTxt").GetComponent<Text>();
 
 			Image icon = simpleUpgrader.transform.Find("ItemImg").GetComponent<Image>();
 
-			string txt = string.Empty;
+			string amountLabel = string.Empty;
 			
 			// Rows without a profit multiplier are shown as their puff effectiveness in percent.
 			if (nextAfford.profitMultiplier > 0)
 			{
-				txt = "*" + Math.Floor(nextAfford.profitMultiplier);
+				amountLabel = "*" + Math.Floor(nextAfford.profitMultiplier);
 
 				// businessIndex 0 (all strains) uses the multiplier icon. Otherwise the 1-based
 				// index picks the strain sprite.
@@ -3162,22 +3162,22 @@ public class GameController : Singleton<GameController>
 			}
 			else
 			{
-				txt = Math.Floor(nextAfford.pppEffectiveness) + "%";
+				amountLabel = Math.Floor(nextAfford.pppEffectiveness) + "%";
 				icon.sprite = pppEffectivenessImg;
 			}
 			
-			if (txt.Length > 4)
+			if (amountLabel.Length > 4)
 			{
-				txt = txt.Substring(0, 4);
+				amountLabel = amountLabel.Substring(0, 4);
 			}
 
-			num.text = txt;
+			amountText.text = amountLabel;
 
 			if (nextAfford.price <= gameState.totalCash)
 			{
 				bg.color = Color.white;
 				simpleBuyBtn.enabled = true;
-				num.color = new Color(193f / 255f, 1f, (119f / 255f));
+				amountText.color = new Color(193f / 255f, 1f, (119f / 255f));
 				icon.color = Color.white;
 				
 				// Clearing first stops repeated refreshes from stacking click handlers.
@@ -3214,7 +3214,7 @@ public class GameController : Singleton<GameController>
 				bg.color = new Color ( .5f, .5f, .5f, .9f);
 				icon.color =  new Color ( .5f, .5f, .5f, .9f);
 				simpleBuyBtn.enabled = false;
-				num.color = new Color(200f / 255f, 200f / 255f, 200f / 255f);
+				amountText.color = new Color(200f / 255f, 200f / 255f, 200f / 255f);
 			}
 		}
 		else
@@ -3253,40 +3253,40 @@ public class GameController : Singleton<GameController>
 	{
 		
 		
-		// bypass is true while the item is still for sale. Only those rows are shown and counted
+		// forSale is true while the item is still for sale. Only those rows are shown and counted
 		// in numTrimmers, which sizes the trimmer panel.
-		bool bypass = false;
+		bool forSale = false;
 		
 		switch (type)
 		{
 			case ManagerItem.TrimmerType.Normal:
 				if (!gameState.businesses[index].automatic)
 				{
-					bypass = true;
+					forSale = true;
 				}
 				break;
 			case ManagerItem.TrimmerType.Analyst:
 				if (!gameState.businesses[index].analyst)
 				{
-					bypass = true;
+					forSale = true;
 				}
 				break;
 			case ManagerItem.TrimmerType.Discount:
 				if (!gameState.businesses[index].discount)
 				{
-					bypass = true;
+					forSale = true;
 				}
 				break;
 			case ManagerItem.TrimmerType.UpgradeSimple:
 				if (!gameState.simpleUpgrader)
 				{
-					bypass = true;
+					forSale = true;
 				}
 				break;
 			default:
 				if (!gameState.fastPurchaseUpgrader)
 				{
-					bypass = true;
+					forSale = true;
 				}
 				break;
 		}
@@ -3302,7 +3302,7 @@ public class GameController : Singleton<GameController>
 
 		item.transform.SetParent(trimmerPanel.transform, false);
 		item.transform.localScale = new Vector3(1,1,1);
-		if (bypass)
+		if (forSale)
 		{
 			numTrimmers++;
 		}

@@ -4133,34 +4133,34 @@ public class GameController : Singleton<GameController>
 		// bonus, then * (1 + effectiveness * puffs), then the video doubling. Example: 10 units at
 		// 1 with multiplier 1, effectiveness 0.02 and 50 puffs gives 10 * 2 = 20, or 40 with the
 		// video bonus.
-		double ppe = gameState.pppEffectiveness;
+		double effectiveness = gameState.pppEffectiveness;
 
 		if (gameState.facebookBonus)
 		{
 			// This adds 5 points to per-puff effectiveness. At 0.02 and 50 puffs the bonus rises
 			// from *2 to *4.5.
-			ppe += .05d; // 5% Increase
+			effectiveness += .05d; // 5% Increase
 		}
 		
-		double pctBonus = ppe * gameState.ppp;
+		double pctBonus = effectiveness * gameState.ppp;
 
-		double retProfit = gameState.businesses[idx].baseAmount * gameState.businesses[idx].profitPerCycle * gameState.profitMultiplier;
+		double profit = gameState.businesses[idx].baseAmount * gameState.businesses[idx].profitPerCycle * gameState.profitMultiplier;
 
-		BongTimerUI bct;
+		BongTimerUI bongTimer;
 		// In the special event with the tap bar, an active toke outside its cooldown makes cycles
 		// pay nine times.
 		if (SPECIAL_EVENT && !gameState.bongTimerCooldown && USES_BONG_TAP_BAR)
 		{
-			bct = bongTapBar.GetComponent<BongTimerUI>();
+			bongTimer = bongTapBar.GetComponent<BongTimerUI>();
 
-			if (bct.tokeTime > 0)
+			if (bongTimer.tokeTime > 0)
 			{
-				retProfit *= 9;
+				profit *= 9;
 			}
 
 		}
 
-		retProfit += (retProfit * pctBonus);
+		profit += (profit * pctBonus);
 
 		// videoBonusTimeLeft holds an absolute Unix time, and the bonus is live while that time
 		// lies in the future.
@@ -4169,10 +4169,10 @@ public class GameController : Singleton<GameController>
 		// Add in GOLD BONUS if it's alive
 		if (videoBonusTimeLeft > 0)
 		{
-			retProfit *= 2;
+			profit *= 2;
 		}
 		
-		return retProfit;
+		return profit;
 	}
 
 	public void updateBongTimer()
@@ -4239,13 +4239,13 @@ public class GameController : Singleton<GameController>
 		
 		double costPerCycle = gameState.businesses[idx].costPerCycle;
 		double coeffecient = gameState.businesses[idx].coeffecient;
-		double basAmount = gameState.businesses[idx].baseAmount;
+		double baseAmount = gameState.businesses[idx].baseAmount;
 		
 		double total = 0;
 		
 		for (int i = 0; i < amount; i++)
 		{
-			total += costPerCycle * System.Math.Pow(coeffecient, (basAmount + i));
+			total += costPerCycle * System.Math.Pow(coeffecient, (baseAmount + i));
 		}
 
 		return total;
@@ -4260,12 +4260,12 @@ public class GameController : Singleton<GameController>
 		double coeffecient = gameState.businesses[idx].coeffecient;
 		int baseAmount = gameState.businesses[idx].baseAmount;
 		
-		double gp = costPerCycle * (1 - System.Math.Pow(coeffecient, baseAmount));
-		double sm = (1 - coeffecient);
+		double amountSpent = costPerCycle * (1 - System.Math.Pow(coeffecient, baseAmount));
+		double divisor = (1 - coeffecient);
 
-		gp = gp / sm;
+		amountSpent = amountSpent / divisor;
 		
-		return gp;
+		return amountSpent;
 	}
 
 	public double getNumPuffPuff()
@@ -4275,23 +4275,23 @@ public class GameController : Singleton<GameController>
 		
 		// Below the earnings worth one puff, nothing is awarded. In the main game that threshold
 		// is ceil(1e15 / 22500) = 44,444,444,445.
-		double minPuff = getCashFromPuffPuff(1);
+		double cashForOnePuff = getCashFromPuffPuff(1);
 		
-		if (gameState.lifetimeEarnings < minPuff)
+		if (gameState.lifetimeEarnings < cashForOnePuff)
 		{
 			// Have to get at least one
 			return 0;
 		}
 		
-		double needed = 150;
+		double puffScale = 150;
 		if (MODE_GOT)
 		{
-			needed = 165;
+			puffScale = 165;
 		}
 		
 		// Example in the main game: lifetime earnings of 4e15 give 150 * sqrt(4) = 300. With 100
 		// puffs held or spent, 200 are awarded.
-		double total = needed * System.Math.Sqrt((earns)/System.Math.Pow(10,15));
+		double total = puffScale * System.Math.Sqrt((earns)/System.Math.Pow(10,15));
 		
 		
 		total -= usedPuffs;
@@ -4426,14 +4426,14 @@ public class GameController : Singleton<GameController>
 		int i = 0;
 		while (total < gameState.totalCash)
 		{
-			double tmp = total + costPerCycle * System.Math.Pow(coefficient, baseAmount + i);
+			double totalWithNext = total + costPerCycle * System.Math.Pow(coefficient, baseAmount + i);
 			
 			// The comparison is strict, so a unit costing exactly the remaining cash is not
 			// counted. With zero cash the loop never runs and the count is 0.
-			if (tmp < gameState.totalCash)
+			if (totalWithNext < gameState.totalCash)
 			{
 				i++;
-				total = tmp;
+				total = totalWithNext;
 			}
 			else
 			{

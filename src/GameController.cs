@@ -1915,8 +1915,8 @@ public class GameController : Singleton<GameController>
 		if (MODE_GOT && !gameState.bongTimerCooldown)
 		{
 			// FIRST TIME
-			BongTimerUI bongC = bongTapBar.GetComponent<BongTimerUI>();
-			if (bongC.tokeTime > 0)
+			BongTimerUI bongTimer = bongTapBar.GetComponent<BongTimerUI>();
+			if (bongTimer.tokeTime > 0)
 			{
 				gameState.bongTimerCurrentTime = gameState.stopTime;
 				gameState.bongTimerCooldown = true;
@@ -3629,8 +3629,8 @@ public class GameController : Singleton<GameController>
 			// No matter what set the bonus if in jamaica mode
 			if (SPECIAL_EVENT && USES_BONG_TAP_BAR)
 			{
-				BongTimerUI bongC = bongTapBar.GetComponent<BongTimerUI>();
-				if (bongC.tokeTime > 0)
+				BongTimerUI bongTimer = bongTapBar.GetComponent<BongTimerUI>();
+				if (bongTimer.tokeTime > 0)
 				{
 					gameState.bongTimerCurrentTime = UnixTimeNow();
 					gameState.bongTimerCooldown = true;
@@ -4019,28 +4019,28 @@ public class GameController : Singleton<GameController>
 				// Three bars visible move below  - 700
 				
 				
-				RectTransform par = businessPanelHolder.transform.GetComponent<RectTransform>();
-				par.offsetMax = new Vector2(par.offsetMax.x, -700);
+				RectTransform holderRect = businessPanelHolder.transform.GetComponent<RectTransform>();
+				holderRect.offsetMax = new Vector2(holderRect.offsetMax.x, -700);
 
 				
 				//main
-				RectTransform tr = businessPanelMain.transform.GetComponent<RectTransform>();
-				tr.offsetMax = new Vector2(par.offsetMax.x, 0);
+				RectTransform mainRect = businessPanelMain.transform.GetComponent<RectTransform>();
+				mainRect.offsetMax = new Vector2(holderRect.offsetMax.x, 0);
 
-				tr.offsetMin = new Vector2(par.offsetMin.x, -2640);
+				mainRect.offsetMin = new Vector2(holderRect.offsetMin.x, -2640);
 				
 			}
 			else
 			{
 				// Normal three bars
-				RectTransform par = businessPanelHolder.transform.GetComponent<RectTransform>();
-				par.offsetMax = new Vector2(par.offsetMax.x, 0);
+				RectTransform holderRect = businessPanelHolder.transform.GetComponent<RectTransform>();
+				holderRect.offsetMax = new Vector2(holderRect.offsetMax.x, 0);
 				
 				
-				RectTransform tr = businessPanelMain.transform.GetComponent<RectTransform>();
-				tr.offsetMax = new Vector2(par.offsetMax.x, 0);
+				RectTransform mainRect = businessPanelMain.transform.GetComponent<RectTransform>();
+				mainRect.offsetMax = new Vector2(holderRect.offsetMax.x, 0);
 
-				tr.offsetMin = new Vector2(par.offsetMin.x, -2140);
+				mainRect.offsetMin = new Vector2(holderRect.offsetMin.x, -2140);
 			}
 
 			updateBongTimer();
@@ -5055,35 +5055,35 @@ public class GameController : Singleton<GameController>
 	
 	private IEnumerator LoadUpInSmokeAnim()
 	{
-		TestAnimator anim = upInSmokeAnimation.GetComponent<TestAnimator>();
+		TestAnimator upInSmokeAnim = upInSmokeAnimation.GetComponent<TestAnimator>();
 
 		Sprite[] upSmokeSprites = Resources.LoadAll<Sprite>("UpInSmoke");
 
-		anim.sprites = new Sprite[upSmokeSprites.Length];
+		upInSmokeAnim.sprites = new Sprite[upSmokeSprites.Length];
 		for (var i = 0; i < upSmokeSprites.Length; i++)
 		{
-			anim.sprites[i] = upSmokeSprites[i];
+			upInSmokeAnim.sprites[i] = upSmokeSprites[i];
 		}
 		
 		Sprite[] celebSprites = Resources.LoadAll<Sprite>("PuffPuffCeleb");
 
-		TestAnimator anim2 = puffPuffCelebAnimation1.GetComponent<TestAnimator>();
-		TestAnimator anim3 = puffPuffCelebAnimation2.GetComponent<TestAnimator>();
-		TestAnimator anim4 = puffPuffCelebAnimation3.GetComponent<TestAnimator>();
-		TestAnimator anim5 = puffPuffCelebAnimation4.GetComponent<TestAnimator>();
+		TestAnimator celebAnim1 = puffPuffCelebAnimation1.GetComponent<TestAnimator>();
+		TestAnimator celebAnim2 = puffPuffCelebAnimation2.GetComponent<TestAnimator>();
+		TestAnimator celebAnim3 = puffPuffCelebAnimation3.GetComponent<TestAnimator>();
+		TestAnimator celebAnim4 = puffPuffCelebAnimation4.GetComponent<TestAnimator>();
 		
     	// The four celebration animators share the same frames, each in its own array.
-    	anim2.sprites = new Sprite[celebSprites.Length];
-    	anim3.sprites = new Sprite[celebSprites.Length];
-    	anim4.sprites = new Sprite[celebSprites.Length];
-    	anim5.sprites = new Sprite[celebSprites.Length];
+    	celebAnim1.sprites = new Sprite[celebSprites.Length];
+    	celebAnim2.sprites = new Sprite[celebSprites.Length];
+    	celebAnim3.sprites = new Sprite[celebSprites.Length];
+    	celebAnim4.sprites = new Sprite[celebSprites.Length];
 		
 		for (var i = 0; i < celebSprites.Length; i++)
 		{
-			anim2.sprites[i] = celebSprites[i];
-			anim3.sprites[i] = celebSprites[i];
-			anim4.sprites[i] = celebSprites[i];
-			anim5.sprites[i] = celebSprites[i];
+			celebAnim1.sprites[i] = celebSprites[i];
+			celebAnim2.sprites[i] = celebSprites[i];
+			celebAnim3.sprites[i] = celebSprites[i];
+			celebAnim4.sprites[i] = celebSprites[i];
 		}
 		
 		yield return null;

@@ -1041,7 +1041,7 @@ public class GameController : Singleton<GameController>
 		int badgeHorrorLevel = gameState.badgeHorrorLevel;
 		int badgeGOSLevel = gameState.badgeGOSLevel;
 		int gotBonusGems = gameState.gotBonusGems;
-		double goldTimeLeft = gameState.videoBonusTimeLeft420;
+		double videoBonusTimeLeft420 = gameState.videoBonusTimeLeft420;
 		
 		double nextBongTime = gameState.bongTimerCurrentTime;
 		bool onBongCD = gameState.bongTimerCooldown;
@@ -1094,7 +1094,7 @@ public class GameController : Singleton<GameController>
 		gameState.badgeHorrorLevel = badgeHorrorLevel;
 		gameState.badgeGOSLevel = badgeGOSLevel;
 		gameState.gotBonusGems = gotBonusGems;
-		gameState.videoBonusTimeLeft420 = goldTimeLeft;
+		gameState.videoBonusTimeLeft420 = videoBonusTimeLeft420;
 		gameState.bongTimerCurrentTime = nextBongTime;
 		gameState.bongTimerCooldown = onBongCD;
 		gameState.purchasedBefore = purchasedBeforeConfirm;
@@ -1213,7 +1213,7 @@ public class GameController : Singleton<GameController>
 			}
 		}
 
-		double timeLeft = (double) gameState.videoBonusTimeLeft - UnixTimeNow();
+		double timeLeft = gameState.videoBonusTimeLeft - UnixTimeNow();
 		gui.ShowVideoTimer(timeLeft > 0);
 		
 		switchEvents = false;
@@ -1577,19 +1577,16 @@ public class GameController : Singleton<GameController>
 
 	private Sprite LoadStrainName(string dir, string name, bool locked = false)
 	{
-		string lock4 = string.Empty;
+		string lockedSuffix = string.Empty;
 
 		if (locked)
 		{
-			lock4 = "_locked";
+			lockedSuffix = "_locked";
 		}
 		
 		// Path example: "Strains/hp_plant_og_kush_locked". Resources.Load returns null if the
 		// asset is missing.
-		Sprite homegrownImg =
-			Resources.Load<Sprite>(dir + "/hp_plant_" + name + lock4);
-
-		return homegrownImg;
+		return Resources.Load<Sprite>(dir + "/hp_plant_" + name + lockedSuffix);
 	}
 
 	public void NextTutorial(bool newGame = false, bool backOne = false)
@@ -1684,21 +1681,21 @@ public class GameController : Singleton<GameController>
 
 		for (int i = 0; i < unlocksList.Length; i++)
 		{
-			Unlocks a = unlocksList[i];
+			Unlocks unlock = unlocksList[i];
 
 			// A positive businessIndex is a 1-based strain. 0 is an all-strains row, counted only
 			// when every strain reaches its goal.
-			if (a.businessIndex > 0 && gameState.businesses[a.businessIndex -1].baseAmount >= a.goal  )
+			if (unlock.businessIndex > 0 && gameState.businesses[unlock.businessIndex -1].baseAmount >= unlock.goal  )
 			{
 				numUnlocked++;
 			}
-			else if (a.businessIndex == 0)
+			else if (unlock.businessIndex == 0)
 			{
 				bool unlocked = true;
 
 				for (int j = 0; j < gameState.businesses.Length; j ++ )
 				{
-					if (gameState.businesses[j].baseAmount < a.goal)
+					if (gameState.businesses[j].baseAmount < unlock.goal)
 					{
 						unlocked = false;
 						break;
@@ -1730,19 +1727,19 @@ public class GameController : Singleton<GameController>
 		{
 			for (i = 0; i < unlocksList.Length; i++)
 			{
-				Unlocks a = unlocksList[i];
+				Unlocks unlock = unlocksList[i];
 
-				if (a == null)
+				if (unlock == null)
 				{
 					continue;
 				}
 
-				if (a.businessIndex < 1)
+				if (unlock.businessIndex < 1)
 				{
 					continue;
 				}
 
-				int bizIndex = a.businessIndex - 1;
+				int bizIndex = unlock.businessIndex - 1;
 
 				// -1 means no candidate has been picked yet. Otherwise the lower goal wins, so
 				// each strain ends with its lowest goal not yet reached.
@@ -1753,12 +1750,12 @@ public class GameController : Singleton<GameController>
 					continue;
 				}
 
-				if (currentMin != -1 && (a.goal >= unlocksList[currentMin].goal))
+				if (currentMin != -1 && (unlock.goal >= unlocksList[currentMin].goal))
 				{
 					continue;
 				}
 
-				if (a.goal <= gameState.businesses[bizIndex].baseAmount)
+				if (unlock.goal <= gameState.businesses[bizIndex].baseAmount)
 				{
 					// This bonus is before we got the business
 					continue;
@@ -1773,9 +1770,9 @@ public class GameController : Singleton<GameController>
 			{
 				UnlockItemDetail[] bonuses = unlocksPanel[p].GetComponentsInChildren<UnlockItemDetail>(true);
 
-				foreach (UnlockItemDetail thing in bonuses)
+				foreach (UnlockItemDetail detail in bonuses)
 				{
-					thing.SetTexts();
+					detail.SetTexts();
 				}
 			}
 			
@@ -1784,9 +1781,9 @@ public class GameController : Singleton<GameController>
 			// This block runs for both values of newGame.
 			UnlockItem[] bonuses = unlocksMainPanel.GetComponentsInChildren<UnlockItem>(true);
 
-			foreach (UnlockItem thing in bonuses)
+			foreach (UnlockItem unlockItem in bonuses)
 			{
-				int idx = thing.index;
+				int idx = unlockItem.index;
 				Unlocks unlock = null;
 				
 				// Item 10 is the all-strains entry. It shows the row whose goal equals
@@ -1794,9 +1791,9 @@ public class GameController : Singleton<GameController>
 				if (idx == 10)
 				{
 					
-					int enU = gameState.nextEntrepreneurUnlock;
+					int entrepreneurGoal = gameState.nextEntrepreneurUnlock;
 					
-					if (enU == -1)
+					if (entrepreneurGoal == -1)
 					{
 						continue;
 					}
@@ -1806,10 +1803,10 @@ public class GameController : Singleton<GameController>
 
 						for (int k = 0; k < unlocksList.Length ; k++)
 						{
-							Unlocks unDash = unlocksList[k];
-							if (unDash.businessIndex == 0 && unDash.goal == enU)
+							Unlocks allStrainsUnlock = unlocksList[k];
+							if (allStrainsUnlock.businessIndex == 0 && allStrainsUnlock.goal == entrepreneurGoal)
 							{
-								unlock = unDash;
+								unlock = allStrainsUnlock;
 							}
 						}
 					}
@@ -1829,8 +1826,8 @@ public class GameController : Singleton<GameController>
 
 				if (unlock != null)
 				{
-					thing.achievement = unlock;
-					thing.SetTexts();
+					unlockItem.achievement = unlock;
+					unlockItem.SetTexts();
 				}
 			}
 		}
@@ -1918,8 +1915,8 @@ public class GameController : Singleton<GameController>
 		if (MODE_GOT && !gameState.bongTimerCooldown)
 		{
 			// FIRST TIME
-			BongTimerUI bongC = bongTapBar.GetComponent<BongTimerUI>();
-			if (bongC.tokeTime > 0)
+			BongTimerUI bongTimer = bongTapBar.GetComponent<BongTimerUI>();
+			if (bongTimer.tokeTime > 0)
 			{
 				gameState.bongTimerCurrentTime = gameState.stopTime;
 				gameState.bongTimerCooldown = true;
@@ -2054,11 +2051,11 @@ public class GameController : Singleton<GameController>
 			unlocksList[i - 1] = unlock;
 			
 			// instantiate new gameobject
-			GameObject go = (GameObject) Instantiate(unlocksPrefab) ;
-			UnlockItemDetail thing = go.GetComponent<UnlockItemDetail>();
-			thing.achievement = unlock;
-			thing.index = i-1;
-			thing.SetTexts();
+			GameObject go = Instantiate(unlocksPrefab) ;
+			UnlockItemDetail detail = go.GetComponent<UnlockItemDetail>();
+			detail.achievement = unlock;
+			detail.index = i-1;
+			detail.SetTexts();
 				
 			// unlocksPanel is indexed by businessIndex directly, with 0 as the all-strains panel.
 			// It needs an entry for every businessIndex value used in the table.
@@ -2506,8 +2503,7 @@ public class GameController : Singleton<GameController>
 				addTrimmer(label, price, bizIndex, ManagerItem.TrimmerType.Discount);
 			}
 
-			double budRossPrice = double.Parse("9E+126", System.Globalization.NumberStyles.Float);
-			addTrimmer("Bud Ross", budRossPrice, 0, ManagerItem.TrimmerType.Discount);
+			addTrimmer("Bud Ross", double.Parse("9E+126", System.Globalization.NumberStyles.Float), 0, ManagerItem.TrimmerType.Discount);
 		}
 
 		updatePanels();
@@ -2603,11 +2599,11 @@ public class GameController : Singleton<GameController>
 		}
 	}
 
-	private void addUpgradeItem(CashUpgrade ach, int idx)
+	private void addUpgradeItem(CashUpgrade upgrade, int idx)
 	{
-		GameObject go = (GameObject) Instantiate(upgradePrefab);
+		GameObject go = Instantiate(upgradePrefab);
 		UpgradeItem item = go.GetComponent<UpgradeItem>(); 
-		item.upgrade = ach;
+		item.upgrade = upgrade;
 		item.index = idx;
 
 		item.transform.SetParent(upgradesPanel.transform, false);
@@ -2652,7 +2648,7 @@ public class GameController : Singleton<GameController>
 	
 	private void addUpgradePuffItem(PuffPuffUpgrade ppu, int idx)
 	{
-		GameObject go = (GameObject) Instantiate(upgradePuffPrefab);
+		GameObject go = Instantiate(upgradePuffPrefab);
 		UpgradePuffItem item = go.GetComponent<UpgradePuffItem>(); 
 		item.upgrade = ppu;
 		item.index = idx;
@@ -2726,11 +2722,11 @@ public class GameController : Singleton<GameController>
 
 	public double FastPurchaseUpgradeCost()
 	{
-		double returnVal = 0;
+		double totalCost = 0;
 		
 		// This simulates the purchase loop in the same panel order with a running balance.
 		// Example: cash 100 and prices 60, 50, 30 take 60 and 30, skip 50, and return 90.
-		double tmpTotal = gameState.totalCash;
+		double remainingCash = gameState.totalCash;
 
 		UpgradeItem[] upgrades = upgradesPanel.GetComponentsInChildren<UpgradeItem>(true);
 
@@ -2746,15 +2742,15 @@ public class GameController : Singleton<GameController>
 				continue;
 			}
 
-			if (upg.upgrade.price <= tmpTotal)
+			if (upg.upgrade.price <= remainingCash)
 			{
 				//buy it
-				tmpTotal -= upg.upgrade.price;
-				returnVal += upg.upgrade.price;
+				remainingCash -= upg.upgrade.price;
+				totalCost += upg.upgrade.price;
 			}
 		}
 
-		return returnVal;
+		return totalCost;
 	}
 	
 	public void ActivateFastPurchaseUpgrade()
@@ -2808,9 +2804,9 @@ public class GameController : Singleton<GameController>
 
 	public double FastPurchaseUpgradePuffCost()
 	{
-		double returnVal = 0;
+		double totalCost = 0;
 		
-		double tmpTotal = gameState.ppp * .01;
+		double remainingPuffs = gameState.ppp * .01;
 
 		UpgradePuffItem[] upgrades = upgradesPuffPanel.GetComponentsInChildren<UpgradePuffItem>(true);
 
@@ -2826,15 +2822,15 @@ public class GameController : Singleton<GameController>
 				continue;
 			}
 
-			if (upg.upgrade.price <= tmpTotal)
+			if (upg.upgrade.price <= remainingPuffs)
 			{
 				//buy it
-				tmpTotal -= upg.upgrade.price;
-				returnVal += upg.upgrade.price;
+				remainingPuffs -= upg.upgrade.price;
+				totalCost += upg.upgrade.price;
 			}
 		}
 		
-		return returnVal;
+		return totalCost;
 	}
 	
 	public void ActivateFastPurchaseUpgradePuff()
@@ -3125,16 +3121,16 @@ public class GameController : Singleton<GameController>
 		
 	}
 
-	public void updateSimpleUpgrader(CashUpgrade na = null)
+	public void updateSimpleUpgrader(CashUpgrade nextAffordUpgrade = null)
 	{
 		simpleUpgrader.SetActive(gameState.simpleUpgrader);
 
 		Button simpleBuyBtn = simpleUpgrader.GetComponent<Button>();
 
 		// null keeps the previous target, so a call without an argument just refreshes the button.
-		if (na != null)
+		if (nextAffordUpgrade != null)
 		{
-			nextAfford = na;
+			nextAfford = nextAffordUpgrade;
 		}
 
 		if (nextAfford != null)
@@ -3142,16 +3138,16 @@ public class GameController : Singleton<GameController>
 			Image bg = simpleUpgrader.GetComponent<Image>();
 			
 			
-			Text num = simpleUpgrader.transform.Find("AmtTxt").GetComponent<Text>();
+			Text amountText = simpleUpgrader.transform.Find("AmtTxt").GetComponent<Text>();
 
 			Image icon = simpleUpgrader.transform.Find("ItemImg").GetComponent<Image>();
 
-			string txt = string.Empty;
+			string amountLabel = string.Empty;
 			
 			// Rows without a profit multiplier are shown as their puff effectiveness in percent.
 			if (nextAfford.profitMultiplier > 0)
 			{
-				txt = "*" + Math.Floor(nextAfford.profitMultiplier);
+				amountLabel = "*" + Math.Floor(nextAfford.profitMultiplier);
 
 				// businessIndex 0 (all strains) uses the multiplier icon. Otherwise the 1-based
 				// index picks the strain sprite.
@@ -3166,22 +3162,22 @@ public class GameController : Singleton<GameController>
 			}
 			else
 			{
-				txt = Math.Floor(nextAfford.pppEffectiveness) + "%";
+				amountLabel = Math.Floor(nextAfford.pppEffectiveness) + "%";
 				icon.sprite = pppEffectivenessImg;
 			}
 			
-			if (txt.Length > 4)
+			if (amountLabel.Length > 4)
 			{
-				txt = txt.Substring(0, 4);
+				amountLabel = amountLabel.Substring(0, 4);
 			}
 
-			num.text = txt;
+			amountText.text = amountLabel;
 
 			if (nextAfford.price <= gameState.totalCash)
 			{
 				bg.color = Color.white;
 				simpleBuyBtn.enabled = true;
-				num.color = new Color(193f / 255f, 1f, (119f / 255f));
+				amountText.color = new Color(193f / 255f, 1f, (119f / 255f));
 				icon.color = Color.white;
 				
 				// Clearing first stops repeated refreshes from stacking click handlers.
@@ -3218,7 +3214,7 @@ public class GameController : Singleton<GameController>
 				bg.color = new Color ( .5f, .5f, .5f, .9f);
 				icon.color =  new Color ( .5f, .5f, .5f, .9f);
 				simpleBuyBtn.enabled = false;
-				num.color = new Color(200f / 255f, 200f / 255f, 200f / 255f);
+				amountText.color = new Color(200f / 255f, 200f / 255f, 200f / 255f);
 			}
 		}
 		else
@@ -3257,46 +3253,46 @@ public class GameController : Singleton<GameController>
 	{
 		
 		
-		// bypass is true while the item is still for sale. Only those rows are shown and counted
+		// forSale is true while the item is still for sale. Only those rows are shown and counted
 		// in numTrimmers, which sizes the trimmer panel.
-		bool bypass = false;
+		bool forSale = false;
 		
 		switch (type)
 		{
 			case ManagerItem.TrimmerType.Normal:
 				if (!gameState.businesses[index].automatic)
 				{
-					bypass = true;
+					forSale = true;
 				}
 				break;
 			case ManagerItem.TrimmerType.Analyst:
 				if (!gameState.businesses[index].analyst)
 				{
-					bypass = true;
+					forSale = true;
 				}
 				break;
 			case ManagerItem.TrimmerType.Discount:
 				if (!gameState.businesses[index].discount)
 				{
-					bypass = true;
+					forSale = true;
 				}
 				break;
 			case ManagerItem.TrimmerType.UpgradeSimple:
 				if (!gameState.simpleUpgrader)
 				{
-					bypass = true;
+					forSale = true;
 				}
 				break;
 			default:
 				if (!gameState.fastPurchaseUpgrader)
 				{
-					bypass = true;
+					forSale = true;
 				}
 				break;
 		}
 		
 		
-		GameObject go = (GameObject) Instantiate(trimmerPrefab);
+		GameObject go = Instantiate(trimmerPrefab);
 		ManagerItem item = go.GetComponent<ManagerItem>(); ;
 		
 		item.type = type;
@@ -3306,7 +3302,7 @@ public class GameController : Singleton<GameController>
 
 		item.transform.SetParent(trimmerPanel.transform, false);
 		item.transform.localScale = new Vector3(1,1,1);
-		if (bypass)
+		if (forSale)
 		{
 			numTrimmers++;
 		}
@@ -3346,7 +3342,7 @@ public class GameController : Singleton<GameController>
 		bool guanoTutorialShown = false;
 
 		int amountMultiplier = 1;
-		double goldTimeLeft = 0;
+		double videoBonusTimeLeft = 0;
 		
 		double bongTime = 0;
 		bool bongCD = false;
@@ -3376,7 +3372,7 @@ public class GameController : Singleton<GameController>
 			videoWatched = gameState.videoWatched;
 			gotGold = gameState.goldPurchased;
 			gotGold420 = gameState.goldPurchased420;
-			goldTimeLeft = gameState.videoBonusTimeLeft;
+			videoBonusTimeLeft = gameState.videoBonusTimeLeft;
 			playerGOSUnlockTimeLeft = gameState.GOSUnlockTimeLeft;
 
 			gems = gameState.gems;
@@ -3532,7 +3528,7 @@ public class GameController : Singleton<GameController>
 		gameState.upInSmokeTutorialShown = upInSmokeTutorialShown;
 		gameState.goldTutorialShown = goldTutorialShown;
 		gameState.guanoTutorialShown = guanoTutorialShown;
-		gameState.videoBonusTimeLeft = goldTimeLeft;
+		gameState.videoBonusTimeLeft = videoBonusTimeLeft;
 		gameState.GOSUnlockTimeLeft = playerGOSUnlockTimeLeft;
 
 		gameState.goldPurchased = gotGold;
@@ -3633,8 +3629,8 @@ public class GameController : Singleton<GameController>
 			// No matter what set the bonus if in jamaica mode
 			if (SPECIAL_EVENT && USES_BONG_TAP_BAR)
 			{
-				BongTimerUI bongC = bongTapBar.GetComponent<BongTimerUI>();
-				if (bongC.tokeTime > 0)
+				BongTimerUI bongTimer = bongTapBar.GetComponent<BongTimerUI>();
+				if (bongTimer.tokeTime > 0)
 				{
 					gameState.bongTimerCurrentTime = UnixTimeNow();
 					gameState.bongTimerCooldown = true;
@@ -3936,7 +3932,7 @@ public class GameController : Singleton<GameController>
 			}
 			
 			PersistancePays.Save(gameState);
-			lastSaveTime = (float) Time.realtimeSinceStartup; 
+			lastSaveTime = Time.realtimeSinceStartup; 
 		}
 	}
 
@@ -4023,28 +4019,28 @@ public class GameController : Singleton<GameController>
 				// Three bars visible move below  - 700
 				
 				
-				RectTransform par = businessPanelHolder.transform.GetComponent<RectTransform>();
-				par.offsetMax = new Vector2(par.offsetMax.x, -700);
+				RectTransform holderRect = businessPanelHolder.transform.GetComponent<RectTransform>();
+				holderRect.offsetMax = new Vector2(holderRect.offsetMax.x, -700);
 
 				
 				//main
-				RectTransform tr = businessPanelMain.transform.GetComponent<RectTransform>();
-				tr.offsetMax = new Vector2(par.offsetMax.x, 0);
+				RectTransform mainRect = businessPanelMain.transform.GetComponent<RectTransform>();
+				mainRect.offsetMax = new Vector2(holderRect.offsetMax.x, 0);
 
-				tr.offsetMin = new Vector2(par.offsetMin.x, -2640);
+				mainRect.offsetMin = new Vector2(holderRect.offsetMin.x, -2640);
 				
 			}
 			else
 			{
 				// Normal three bars
-				RectTransform par = businessPanelHolder.transform.GetComponent<RectTransform>();
-				par.offsetMax = new Vector2(par.offsetMax.x, 0);
+				RectTransform holderRect = businessPanelHolder.transform.GetComponent<RectTransform>();
+				holderRect.offsetMax = new Vector2(holderRect.offsetMax.x, 0);
 				
 				
-				RectTransform tr = businessPanelMain.transform.GetComponent<RectTransform>();
-				tr.offsetMax = new Vector2(par.offsetMax.x, 0);
+				RectTransform mainRect = businessPanelMain.transform.GetComponent<RectTransform>();
+				mainRect.offsetMax = new Vector2(holderRect.offsetMax.x, 0);
 
-				tr.offsetMin = new Vector2(par.offsetMin.x, -2140);
+				mainRect.offsetMin = new Vector2(holderRect.offsetMin.x, -2140);
 			}
 
 			updateBongTimer();
@@ -4059,8 +4055,7 @@ public class GameController : Singleton<GameController>
 
 			if (firstTime)
 			{
-				bool guanoState = gameState.businesses[b.myIndex].guano;
-				b.GuanoUIUpdate(guanoState);
+				b.GuanoUIUpdate(gameState.businesses[b.myIndex].guano);
 				
 				b.RefreshUINewAmount();
 			}
@@ -4138,34 +4133,34 @@ public class GameController : Singleton<GameController>
 		// bonus, then * (1 + effectiveness * puffs), then the video doubling. Example: 10 units at
 		// 1 with multiplier 1, effectiveness 0.02 and 50 puffs gives 10 * 2 = 20, or 40 with the
 		// video bonus.
-		double ppe = gameState.pppEffectiveness;
+		double effectiveness = gameState.pppEffectiveness;
 
 		if (gameState.facebookBonus)
 		{
 			// This adds 5 points to per-puff effectiveness. At 0.02 and 50 puffs the bonus rises
 			// from *2 to *4.5.
-			ppe += .05d; // 5% Increase
+			effectiveness += .05d; // 5% Increase
 		}
 		
-		double pctBonus = ppe * gameState.ppp;
+		double pctBonus = effectiveness * gameState.ppp;
 
-		double retProfit = gameState.businesses[idx].baseAmount * gameState.businesses[idx].profitPerCycle * gameState.profitMultiplier;
+		double profit = gameState.businesses[idx].baseAmount * gameState.businesses[idx].profitPerCycle * gameState.profitMultiplier;
 
-		BongTimerUI bct;
+		BongTimerUI bongTimer;
 		// In the special event with the tap bar, an active toke outside its cooldown makes cycles
 		// pay nine times.
 		if (SPECIAL_EVENT && !gameState.bongTimerCooldown && USES_BONG_TAP_BAR)
 		{
-			bct = bongTapBar.GetComponent<BongTimerUI>();
+			bongTimer = bongTapBar.GetComponent<BongTimerUI>();
 
-			if (bct.tokeTime > 0)
+			if (bongTimer.tokeTime > 0)
 			{
-				retProfit *= 9;
+				profit *= 9;
 			}
 
 		}
 
-		retProfit += (retProfit * pctBonus);
+		profit += (profit * pctBonus);
 
 		// videoBonusTimeLeft holds an absolute Unix time, and the bonus is live while that time
 		// lies in the future.
@@ -4174,10 +4169,10 @@ public class GameController : Singleton<GameController>
 		// Add in GOLD BONUS if it's alive
 		if (videoBonusTimeLeft > 0)
 		{
-			retProfit *= 2;
+			profit *= 2;
 		}
 		
-		return retProfit;
+		return profit;
 	}
 
 	public void updateBongTimer()
@@ -4244,13 +4239,13 @@ public class GameController : Singleton<GameController>
 		
 		double costPerCycle = gameState.businesses[idx].costPerCycle;
 		double coeffecient = gameState.businesses[idx].coeffecient;
-		double basAmount = gameState.businesses[idx].baseAmount;
+		double baseAmount = gameState.businesses[idx].baseAmount;
 		
 		double total = 0;
 		
 		for (int i = 0; i < amount; i++)
 		{
-			total += costPerCycle * System.Math.Pow(coeffecient, (basAmount + i));
+			total += costPerCycle * System.Math.Pow(coeffecient, (baseAmount + i));
 		}
 
 		return total;
@@ -4265,12 +4260,12 @@ public class GameController : Singleton<GameController>
 		double coeffecient = gameState.businesses[idx].coeffecient;
 		int baseAmount = gameState.businesses[idx].baseAmount;
 		
-		double gp = costPerCycle * (1 - System.Math.Pow(coeffecient, baseAmount));
-		double sm = (1 - coeffecient);
+		double amountSpent = costPerCycle * (1 - System.Math.Pow(coeffecient, baseAmount));
+		double divisor = (1 - coeffecient);
 
-		gp = gp / sm;
+		amountSpent = amountSpent / divisor;
 		
-		return gp;
+		return amountSpent;
 	}
 
 	public double getNumPuffPuff()
@@ -4280,23 +4275,23 @@ public class GameController : Singleton<GameController>
 		
 		// Below the earnings worth one puff, nothing is awarded. In the main game that threshold
 		// is ceil(1e15 / 22500) = 44,444,444,445.
-		double minPuff = getCashFromPuffPuff(1);
+		double cashForOnePuff = getCashFromPuffPuff(1);
 		
-		if (gameState.lifetimeEarnings < minPuff)
+		if (gameState.lifetimeEarnings < cashForOnePuff)
 		{
 			// Have to get at least one
 			return 0;
 		}
 		
-		double needed = 150;
+		double puffScale = 150;
 		if (MODE_GOT)
 		{
-			needed = 165;
+			puffScale = 165;
 		}
 		
 		// Example in the main game: lifetime earnings of 4e15 give 150 * sqrt(4) = 300. With 100
 		// puffs held or spent, 200 are awarded.
-		double total = needed * System.Math.Sqrt((earns)/System.Math.Pow(10,15));
+		double total = puffScale * System.Math.Sqrt((earns)/System.Math.Pow(10,15));
 		
 		
 		total -= usedPuffs;
@@ -4431,14 +4426,14 @@ public class GameController : Singleton<GameController>
 		int i = 0;
 		while (total < gameState.totalCash)
 		{
-			double tmp = total + costPerCycle * System.Math.Pow(coefficient, baseAmount + i);
+			double totalWithNext = total + costPerCycle * System.Math.Pow(coefficient, baseAmount + i);
 			
 			// The comparison is strict, so a unit costing exactly the remaining cash is not
 			// counted. With zero cash the loop never runs and the count is 0.
-			if (tmp < gameState.totalCash)
+			if (totalWithNext < gameState.totalCash)
 			{
 				i++;
-				total = tmp;
+				total = totalWithNext;
 			}
 			else
 			{
@@ -4526,9 +4521,7 @@ public class GameController : Singleton<GameController>
 
 		if (gameState.businesses[idx].baseAmount >= unlock.goal)
 		{
-			int cUn = gameState.businesses[idx].nextBonusIndex;
-			
-			awardBonus( cUn );
+			awardBonus( gameState.businesses[idx].nextBonusIndex );
 				
 			gameState.businesses[idx].nextBonusIndex = -1;
 			// This relies on each strain's rows being in ascending goal order. Every goal already
@@ -4565,24 +4558,24 @@ public class GameController : Singleton<GameController>
 			{
 				UnlockItem[] bonuses = unlocksMainPanel.GetComponentsInChildren<UnlockItem>(true);
 
-				foreach (UnlockItem thing in bonuses)
+				foreach (UnlockItem unlockItem in bonuses)
 				{
-					if (thing.index == 10 && gameState.nextEntrepreneurUnlock != -1)
+					if (unlockItem.index == 10 && gameState.nextEntrepreneurUnlock != -1)
 					{
 						for (int k = 0; k < unlocksList.Length; k++)
 						{
-							Unlocks unDash = unlocksList[k];
-							if (unDash.businessIndex == 0 && unDash.goal == gameState.nextEntrepreneurUnlock)
+							Unlocks allStrainsUnlock = unlocksList[k];
+							if (allStrainsUnlock.businessIndex == 0 && allStrainsUnlock.goal == gameState.nextEntrepreneurUnlock)
 							{
-								thing.achievement = unDash;
-								thing.SetTexts();
+								unlockItem.achievement = allStrainsUnlock;
+								unlockItem.SetTexts();
 							}
 						}
 					}
-					else if (thing.achievement != null && thing.achievement.businessIndex - 1 == idx)
+					else if (unlockItem.achievement != null && unlockItem.achievement.businessIndex - 1 == idx)
 					{
-						thing.achievement = unlocksList[gameState.businesses[idx].nextBonusIndex];
-						thing.SetTexts();
+						unlockItem.achievement = unlocksList[gameState.businesses[idx].nextBonusIndex];
+						unlockItem.SetTexts();
 					}
 				}
 			}
@@ -4609,21 +4602,21 @@ public class GameController : Singleton<GameController>
 				
 				if (unlocked)
 				{
-					int current = gameState.nextEntrepreneurUnlock;
-					bool testForNextMatch = false;
+					int currentGoal = gameState.nextEntrepreneurUnlock;
+					bool foundNextGoal = false;
 					
-					bool badgeAward = false;
+					bool currentGoalAwarded = false;
 					
 					// This assumes all-strains rows (businessIndex 0) are in ascending goal order.
 					// The row equal to the current target is awarded once, and the first larger
 					// goal becomes the next target.
 					for (int i = 0; i < unlocksList.Length ; i++)
 					{
-						Unlocks a = unlocksList[i];
+						Unlocks unlock = unlocksList[i];
 					
-						if (a.businessIndex == 0)
+						if (unlock.businessIndex == 0)
 						{
-							if (a.goal == current && !badgeAward)
+							if (unlock.goal == currentGoal && !currentGoalAwarded)
 							{
 								bool puffInSmokePopup = true;
 								
@@ -4633,14 +4626,14 @@ public class GameController : Singleton<GameController>
 									// a trophy level: -1 bronze, -2 silver, -3 gold. Levels only
 									// rise, and these rows show the badge popup instead of the
 									// bonus notice.
-									if (a.targetBusinessIndex == -1)
+									if (unlock.targetBusinessIndex == -1)
 									{
 										// At least Bronze Level  - Stash $10Q
 
 										if (gameState.badgeGOSLevel < 1)
 										{
 											gameState.badgeGOSLevel = 1;
-											gui.ShowBadgePopup(4);
+											gui.ShowBadgePopup((int) SpecialEvents.GOS);
 											platformUtils.SendEvent("Trophy", "Bronze", true);
 											platformUtils.SavePPI();
 											platformUtils.SendGOSAchievement(1);
@@ -4651,14 +4644,14 @@ public class GameController : Singleton<GameController>
 
 										puffInSmokePopup = false;
 		                             }
-									else if (a.targetBusinessIndex == -2)
+									else if (unlock.targetBusinessIndex == -2)
 									{
 										// At least Silver Level  - Stash $1000Q
 
 										if (gameState.badgeGOSLevel < 2)
 										{
 											gameState.badgeGOSLevel = 2;
-											gui.ShowBadgePopup(4);
+											gui.ShowBadgePopup((int) SpecialEvents.GOS);
 											platformUtils.SendEvent("Trophy", "Silver", true);
 											platformUtils.SavePPI();
 											platformUtils.SendGOSAchievement(2);
@@ -4669,14 +4662,14 @@ public class GameController : Singleton<GameController>
 
 										puffInSmokePopup = false;
 									}
-									else if (a.targetBusinessIndex == -3)
+									else if (unlock.targetBusinessIndex == -3)
 									{
 										// At least Gold Level  - Stash $1Qt
 
 										if (gameState.badgeGOSLevel < 3)
 										{
 											gameState.badgeGOSLevel = 3;
-											gui.ShowBadgePopup(4);
+											gui.ShowBadgePopup((int) SpecialEvents.GOS);
 											platformUtils.SendEvent("Trophy", "Gold", true);
 											platformUtils.SavePPI();
 											platformUtils.SendGOSAchievement(3);
@@ -4690,14 +4683,14 @@ public class GameController : Singleton<GameController>
 								}
 								else if (SPECIAL_EVENT)
 								{
-									if (a.targetBusinessIndex == -1)
+									if (unlock.targetBusinessIndex == -1)
 									{
 										// At least Bronze Level  - Stash $10Q
 
 										if (gameState.badgeLoveLevel < 1)
 										{
 											gameState.badgeLoveLevel = 1;
-											gui.ShowBadgePopup(2);
+											gui.ShowBadgePopup((int) SpecialEvents.LOVE);
 											platformUtils.SendEvent("Trophy", "Bronze", true);
 											platformUtils.SavePPI();
 											platformUtils.SendEventAchievement(1);
@@ -4708,14 +4701,14 @@ public class GameController : Singleton<GameController>
 
 										puffInSmokePopup = false;
 		                             }
-									else if (a.targetBusinessIndex == -2)
+									else if (unlock.targetBusinessIndex == -2)
 									{
 										// At least Silver Level  - Stash $1000Q
 
 										if (gameState.badgeLoveLevel < 2)
 										{
 											gameState.badgeLoveLevel = 2;
-											gui.ShowBadgePopup(2);
+											gui.ShowBadgePopup((int) SpecialEvents.LOVE);
 											platformUtils.SendEvent("Trophy", "Silver", true);
 											platformUtils.SavePPI();
 											platformUtils.SendEventAchievement(2);
@@ -4726,14 +4719,14 @@ public class GameController : Singleton<GameController>
 
 										puffInSmokePopup = false;
 									}
-									else if (a.targetBusinessIndex == -3)
+									else if (unlock.targetBusinessIndex == -3)
 									{
 										// At least Gold Level  - Stash $1Qt
 
 										if (gameState.badgeLoveLevel < 3)
 										{
 											gameState.badgeLoveLevel = 3;
-											gui.ShowBadgePopup(2);
+											gui.ShowBadgePopup((int) SpecialEvents.LOVE);
 											platformUtils.SendEvent("Trophy", "Gold", true);
 											platformUtils.SavePPI();
 											platformUtils.SendEventAchievement(3);
@@ -4748,7 +4741,7 @@ public class GameController : Singleton<GameController>
 								
 								// The review prompt comes at the 25-unit all-strains milestone,
 								// and only while numResets is at most 3.
-								if (!MODE_GOT && !SPECIAL_EVENT && a.goal == 25 && gameState.numResets <= 3)
+								if (!MODE_GOT && !SPECIAL_EVENT && unlock.goal == 25 && gameState.numResets <= 3)
 								{
 									// ask for review after first puffpuff
 									platformUtils.AskForReviewNow();
@@ -4756,21 +4749,21 @@ public class GameController : Singleton<GameController>
 								
 								awardBonus(i, puffInSmokePopup);
 								
-								badgeAward = true;
+								currentGoalAwarded = true;
 								
-								if (!MODE_GOT && !SPECIAL_EVENT && a.goal == 5000)
+								if (!MODE_GOT && !SPECIAL_EVENT && unlock.goal == 5000)
 								{
 									platformUtils.SendEvent("End Game", null, true);
 								}
 							}
 
-							if (a.goal > current)
+							if (unlock.goal > currentGoal)
 							{
-								gameState.nextEntrepreneurUnlock = a.goal;
+								gameState.nextEntrepreneurUnlock = unlock.goal;
 
 								Debug.Log("Next Entrepreneur Bonus: " + gameState.nextEntrepreneurUnlock);
 								
-								testForNextMatch = true;
+								foundNextGoal = true;
 								// Returning true makes the caller check again at once, in case the
 								// new target is also already met.
 								return true;
@@ -4778,7 +4771,7 @@ public class GameController : Singleton<GameController>
 						}
 					}
 					
-					if (!testForNextMatch)
+					if (!foundNextGoal)
 					{
 						// With no larger goal, -1 records that no all-strains milestones remain.
 						gameState.nextEntrepreneurUnlock = -1;
@@ -4796,7 +4789,7 @@ public class GameController : Singleton<GameController>
 		
 		// Business Unlocks
 		string title = award.name;
-		string des = string.Empty;
+		string description = string.Empty;
 		
 		// lastBonusAmount stores the goal just reached for that strain. businessIndex is 1-based.
 		if (award.businessIndex > 0)
@@ -4814,7 +4807,7 @@ public class GameController : Singleton<GameController>
 			{
 				multiplyProfits(0, award.profitMultiplier);
 				Debug.Log("Awarded profit ALL *" + award.profitMultiplier);
-				des = "*" + award.profitMultiplier + " Profit\nTo All Strains!";
+				description = "*" + award.profitMultiplier + " Profit\nTo All Strains!";
 			}
 			else if (award.speedMultiplier > 0)
 			{
@@ -4825,7 +4818,7 @@ public class GameController : Singleton<GameController>
 				}
 				
 				Debug.Log("Awarded speed ALL *" + award.speedMultiplier);
-				des = "*" + award.speedMultiplier + " Speed\nTo All Strains!";
+				description = "*" + award.speedMultiplier + " Speed\nTo All Strains!";
 			}
 		}
 		else if (award.targetBusinessIndex >= 0)
@@ -4836,31 +4829,31 @@ public class GameController : Singleton<GameController>
 			{
 				multiplyProfits(award.targetBusinessIndex, award.profitMultiplier);
 				Debug.Log("Awarded profit *" + award.profitMultiplier);
-				des = "*" + award.profitMultiplier + " Profit\nTo " + gameState.businesses[award.targetBusinessIndex - 1].name;
+				description = "*" + award.profitMultiplier + " Profit\nTo " + gameState.businesses[award.targetBusinessIndex - 1].name;
 			}
 			else if (award.speedMultiplier > 0)
 			{
 				gameState.businesses[award.targetBusinessIndex - 1].cooldownTime = gameState.businesses[award.targetBusinessIndex - 1].cooldownTime / award.speedMultiplier;
 				Debug.Log("Awarded speed *" + award.speedMultiplier);
-				des = "*" + award.speedMultiplier + " Speed\nTo " + gameState.businesses[award.targetBusinessIndex - 1].name;
+				description = "*" + award.speedMultiplier + " Speed\nTo " + gameState.businesses[award.targetBusinessIndex - 1].name;
 			}
 		}
 		
 		// Only the detail row matching both business and goal is refreshed.
 		UnlockItemDetail[] bonuses = unlocksPanel[award.businessIndex].GetComponentsInChildren<UnlockItemDetail>(true);
 
-		foreach (UnlockItemDetail thing in bonuses)
+		foreach (UnlockItemDetail detail in bonuses)
 		{
-			if (thing.achievement.businessIndex == award.businessIndex && thing.achievement.goal == award.goal)
+			if (detail.achievement.businessIndex == award.businessIndex && detail.achievement.goal == award.goal)
 			{
-				thing.SetTexts();
+				detail.SetTexts();
 				break;
 			}
 		}
 
 		if (showNotif)
 		{
-			gui.OpenNotification(title, des, award.businessIndex - 1);
+			gui.OpenNotification(title, description, award.businessIndex - 1);
 		}
 	}
 	
@@ -4869,8 +4862,7 @@ public class GameController : Singleton<GameController>
 		float posX;
 		// Random.Range with ints excludes the maximum, so the offset is -20 to 19.
 		posX = Input.mousePosition.x + UnityEngine.Random.Range(-20, 20);
-		Vector3 pos = new Vector3(posX, Input.mousePosition.y, Input.mousePosition.z);
-                GameObject go = ( GameObject ) Instantiate ( Resources.Load ( "GeneratedText" , typeof( GameObject ) ) , pos , Quaternion.identity ) ; 
+                GameObject go = ( GameObject ) Instantiate ( Resources.Load ( "GeneratedText" , typeof( GameObject ) ) , new Vector3(posX, Input.mousePosition.y, Input.mousePosition.z) , Quaternion.identity ) ; 
                 go.GetComponent<Text>().text = str;
 	}
 	
@@ -5063,35 +5055,35 @@ public class GameController : Singleton<GameController>
 	
 	private IEnumerator LoadUpInSmokeAnim()
 	{
-		TestAnimator anim = upInSmokeAnimation.GetComponent<TestAnimator>();
+		TestAnimator upInSmokeAnim = upInSmokeAnimation.GetComponent<TestAnimator>();
 
 		Sprite[] upSmokeSprites = Resources.LoadAll<Sprite>("UpInSmoke");
 
-		anim.sprites = new Sprite[upSmokeSprites.Length];
+		upInSmokeAnim.sprites = new Sprite[upSmokeSprites.Length];
 		for (var i = 0; i < upSmokeSprites.Length; i++)
 		{
-			anim.sprites[i] = upSmokeSprites[i];
+			upInSmokeAnim.sprites[i] = upSmokeSprites[i];
 		}
 		
 		Sprite[] celebSprites = Resources.LoadAll<Sprite>("PuffPuffCeleb");
 
-		TestAnimator anim2 = puffPuffCelebAnimation1.GetComponent<TestAnimator>();
-		TestAnimator anim3 = puffPuffCelebAnimation2.GetComponent<TestAnimator>();
-		TestAnimator anim4 = puffPuffCelebAnimation3.GetComponent<TestAnimator>();
-		TestAnimator anim5 = puffPuffCelebAnimation4.GetComponent<TestAnimator>();
+		TestAnimator celebAnim1 = puffPuffCelebAnimation1.GetComponent<TestAnimator>();
+		TestAnimator celebAnim2 = puffPuffCelebAnimation2.GetComponent<TestAnimator>();
+		TestAnimator celebAnim3 = puffPuffCelebAnimation3.GetComponent<TestAnimator>();
+		TestAnimator celebAnim4 = puffPuffCelebAnimation4.GetComponent<TestAnimator>();
 		
     	// The four celebration animators share the same frames, each in its own array.
-    	anim2.sprites = new Sprite[celebSprites.Length];
-    	anim3.sprites = new Sprite[celebSprites.Length];
-    	anim4.sprites = new Sprite[celebSprites.Length];
-    	anim5.sprites = new Sprite[celebSprites.Length];
+    	celebAnim1.sprites = new Sprite[celebSprites.Length];
+    	celebAnim2.sprites = new Sprite[celebSprites.Length];
+    	celebAnim3.sprites = new Sprite[celebSprites.Length];
+    	celebAnim4.sprites = new Sprite[celebSprites.Length];
 		
 		for (var i = 0; i < celebSprites.Length; i++)
 		{
-			anim2.sprites[i] = celebSprites[i];
-			anim3.sprites[i] = celebSprites[i];
-			anim4.sprites[i] = celebSprites[i];
-			anim5.sprites[i] = celebSprites[i];
+			celebAnim1.sprites[i] = celebSprites[i];
+			celebAnim2.sprites[i] = celebSprites[i];
+			celebAnim3.sprites[i] = celebSprites[i];
+			celebAnim4.sprites[i] = celebSprites[i];
 		}
 		
 		yield return null;
